@@ -1,0 +1,10 @@
+namespace PriteMex.Models
+{
+    public class CanalVendaRelatorioVendaItem
+    {
+        public int id_relatorio_item { get; set; }
+        public string tipo { get; set; }
+        public string descricao { get; set; }
+        public float quantidade { get; set; }
+    }
+}

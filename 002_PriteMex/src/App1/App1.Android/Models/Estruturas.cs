@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace PriteMex.Models
+{
+    class Estruturas
+    {
+        public List<Estrutura> estruturas { get; set; }
+    }
+}

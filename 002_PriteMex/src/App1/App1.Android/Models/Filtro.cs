@@ -1,0 +1,8 @@
+namespace PriteMex.Models
+{
+    class Filtro
+    {
+        public int id_filtro { get; set; }
+        public string dfiltro { get; set; }
+    }
+}

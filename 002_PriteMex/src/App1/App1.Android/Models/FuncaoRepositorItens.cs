@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace PriteMex.Models
+{
+    class FuncaoRepositorItens
+    {
+        public Funcionario repositor { get; set; }
+        public List<OfertaProduto> itens { get; set; }
+    }
+}

@@ -1,0 +1,30 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using AndroidX.CardView.Widget;
+using AndroidX.RecyclerView.Widget;
+using System;
+
+namespace PriteMex.Adapters
+{
+    class PaymentsVh : RecyclerView.ViewHolder
+    {
+        public CardView card;
+        public TextView countText;
+        public PaymentsVh(View itemView, int viewType, Action<int> cardClickListener) : base(itemView)
+        {
+            card = ItemView.FindViewById<CardView>(Resource.Id.card);
+            countText = ItemView.FindViewById<TextView>(Resource.Id.countText);
+
+
+            //adding fade animation to the item
+            card.Click += (e, i) =>
+            {
+                card.StartAnimation(new Android.Views.Animations.AlphaAnimation(1f, 0.8f));
+                cardClickListener(viewType);
+            };
+        }
+    }
+}
