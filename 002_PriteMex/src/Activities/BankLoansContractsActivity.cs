@@ -9,7 +9,6 @@ using Android.Widget;
 using AndroidX.AppCompat.App;
 using PriteMex.Adapters;
 using PriteMex.Api;
-using PriteMex.Components;
 using PriteMex.Models;
 using Google.Android.Material.Button;
 using Google.Android.Material.TextField;

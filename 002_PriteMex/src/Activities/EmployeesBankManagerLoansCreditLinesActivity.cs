@@ -10,7 +10,6 @@ using AndroidX.AppCompat.App;
 using AndroidX.RecyclerView.Widget;
 using PriteMex.Adapters;
 using PriteMex.Api;
-using PriteMex.Components;
 using PriteMex.Helpers;
 using PriteMex.Models;
 using Newtonsoft.Json;

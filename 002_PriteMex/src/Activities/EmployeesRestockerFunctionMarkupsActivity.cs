@@ -18,7 +18,6 @@ using RaltaTor.Helpers;
 using AndroidX.CardView.Widget;
 using AndroidX.RecyclerView.Widget;
 using Android.Views.Animations;
-using PriteMex.Adapters.Grid;
 using Android.Graphics;
 using Android.Text;
 using static Android.Views.ViewGroup;

@@ -7,8 +7,6 @@ using AndroidX.CardView.Widget;
 using AndroidX.RecyclerView.Widget;
 using PriteMex.Helpers;
 using PriteMex.Models;
-using PriteMex.RequestHttp;
-using PriteMex.Statics;
 
 namespace PriteMex.Adapters
 {

@@ -6,8 +6,6 @@ using AndroidX.RecyclerView.Widget;
 using Bumptech.Glide.Load.Resource.Bitmap;
 using Bumptech.Glide.Load;
 using PriteMex.Models;
-using PriteMex.RequestHttp;
-using PriteMex.Statics;
 using Bumptech.Glide;
 using AndroidX.CardView.Widget;
 

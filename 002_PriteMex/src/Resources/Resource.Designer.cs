@@ -140,6 +140,15 @@ namespace PriteMex {
 			{
 			}
 		}
+
+		public partial class Style {
+			static Style() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Style() {
+			}
+		}
 	}
 }
 #pragma warning restore 1591

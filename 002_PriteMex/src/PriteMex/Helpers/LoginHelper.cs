@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Content;
 using Android.Preferences;
 using PriteMex.Activities;
 using PriteMex.Api;
@@ -23,11 +24,11 @@ namespace PriteMex.Helpers
             return _usuario;
         }
 
-        public void SetUsuario(Usuario usuario, bool updatePreferences = true)
+        public void SetUsuario(Usuario usuario, bool save = true)
         {
             _usuario = usuario;
 
-            if (updatePreferences)
+            if (save)
             {
                 ISharedPreferencesEditor editor = PreferenceManager.GetDefaultSharedPreferences(_context.Application).Edit();
 

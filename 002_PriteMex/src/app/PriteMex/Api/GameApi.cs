@@ -89,6 +89,45 @@ namespace PriteMex.Api
                 return "{retorno:\"error\"}";
             }
         }
+        public async Task<string> GetRedeEmpresasContasAReceberGerente(Usuario usuario, LoginHelper loginHelper, int id_rede)
+        {
+            try
+            {
+                using (HttpClient WC = new HttpClient(new NativeMessageHandler()))
+                {
+                    WC.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", usuario.accessToken);
+
+                    string body = JsonConvert.SerializeObject(new { id_user = usuario.email });
+
+                    string host = ApiHelper.apiHost + "/game/getRedeEmpresasContasAReceberGerente/" + id_rede;
+
+                    using (var req = new HttpRequestMessage(HttpMethod.Post, host))
+                    {
+                        req.Content = new StringContent(body);
+                        HttpResponseMessage response = await WC.SendAsync(req);
+                        if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+                        {
+                            if (TryRefreshToken(usuario, loginHelper))
+                            {
+                                return GetRedeEmpresasContasAReceberGerente(usuario, loginHelper, id_rede).Result;
+                            }
+                            else
+                            {
+                                return "{retorno: \"unauthorized\"}";
+                            }
+                        }
+                        else
+                        {
+                            return response.Content.ReadAsStringAsync().Result;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                return "{retorno:\"error\"}";
+            }
+        }
         public async Task<string> PagarTipoContaRedeEmpresasGerente(Usuario usuario, LoginHelper loginHelper, int id_rede, int rodada_vencto, System.Collections.Generic.List<string> contas_selecionadas)
         {
             try

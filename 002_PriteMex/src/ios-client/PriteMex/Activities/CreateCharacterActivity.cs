@@ -10,7 +10,6 @@ using PriteMex.Api;
 using PriteMex.Helpers;
 using PriteMex.Models;
 using Newtonsoft.Json;
-using static PriteMex.Api.ApiHelpers;
 
 namespace PriteMex.Activities
 {

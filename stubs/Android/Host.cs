@@ -1,0 +1,132 @@
+// Stand-in for the Android host: one UI thread (a queue the device runs), the activity back stack,
+// resources read from the app assembly. No real Android; the device (examples/PriteMex.Device) drives it.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.Content;
+
+namespace Android.App
+{
+    public sealed class UiContext : SynchronizationContext
+    {
+        readonly BlockingCollection<(SendOrPostCallback, object)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
+        public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state));
+        public override void Send(SendOrPostCallback d, object state) => d(state);
+        public override SynchronizationContext CreateCopy() => this;
+        public bool RunOne(int timeoutMs)
+        {
+            if (!queue.TryTake(out var item, timeoutMs)) return false;
+            Host.Run(() => item.Item1(item.Item2));
+            return true;
+        }
+    }
+
+    public static class Host
+    {
+        public static readonly UiContext Ui = new UiContext();
+        public static Assembly AppAssembly;
+        public static string DataDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pritemex-device");
+        public static string ManifestPath;
+        public static readonly List<Activity> Stack = new List<Activity>();
+        public static readonly List<string> Toasts = new List<string>();
+        public static readonly List<Dialog> Dialogs = new List<Dialog>();
+        public static int Pending;
+        public static Action<System.Exception> OnError = e => Console.Error.WriteLine(e);
+        static Application application;
+
+        public static Application Application => application ??= new Application();
+        public static Activity Top => Stack.LastOrDefault();
+
+        public static void Run(Action action)
+        {
+            var old = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(Ui);
+            try { action(); }
+            catch (System.Exception e) { OnError(e); }
+            finally { SynchronizationContext.SetSynchronizationContext(old); }
+        }
+
+        /// Runs the UI queue until it is empty and no background request is left.
+        public static void RunUntilIdle(int quietMs = 150, int maxMs = 20000)
+        {
+            var start = Environment.TickCount64;
+            while (Environment.TickCount64 - start < maxMs)
+            {
+                if (Ui.RunOne(quietMs)) continue;
+                if (Volatile.Read(ref Pending) > 0) continue;
+                if (Ui.RunOne(quietMs)) continue;
+                break;
+            }
+        }
+
+        public static void Start(Type activity, Intent intent = null)
+        {
+            Run(() => Launch(null, activity, intent ?? new Intent(Application, activity), -1));
+            RunUntilIdle();
+        }
+
+        internal static void Launch(Activity from, Type type, Intent intent, int requestCode)
+        {
+            if ((intent.Flags & ActivityFlags.ClearTask) != 0)
+                foreach (var a in Stack.ToArray()) a.Destroy();
+            else if (from != null && from.NoHistory && Stack.Contains(from) && requestCode < 0)
+                from.Finish();
+            var activity = (Activity)Activator.CreateInstance(type);
+            activity.Start(intent, from, requestCode);
+        }
+
+        public static Type Launcher(Assembly app) =>
+            app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+
+        static Dictionary<string, int> ids;
+        static Dictionary<int, string> layouts, idNames, strings;
+
+        static Dictionary<string, int> Constants(string kind) =>
+            AppAssembly?.GetType("PriteMex.Resource+" + kind)?.GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Where(f => f.FieldType == typeof(int)).GroupBy(f => f.Name).ToDictionary(g => g.Key, g => (int)g.First().GetValue(null))
+            ?? new Dictionary<string, int>();
+
+        public static int IdOf(string name)
+        {
+            ids ??= Constants("Id");
+            if (!ids.TryGetValue(name, out var id)) { id = 0x7f300000 + ids.Count; ids[name] = id; idNames = null; }
+            return id;
+        }
+
+        public static string IdName(int id)
+        {
+            ids ??= Constants("Id");
+            idNames ??= ids.GroupBy(p => p.Value).ToDictionary(g => g.Key, g => g.First().Key);
+            return idNames.TryGetValue(id, out var n) ? n : null;
+        }
+
+        public static string LayoutName(int id)
+        {
+            layouts ??= Constants("Layout").GroupBy(p => p.Value).ToDictionary(g => g.Key, g => g.First().Key);
+            return layouts.TryGetValue(id, out var n) ? n : null;
+        }
+
+        public static string ResourceText(string file) 
+        {
+            using var s = AppAssembly?.GetManifestResourceStream(file);
+            return s == null ? null : new System.IO.StreamReader(s).ReadToEnd();
+        }
+
+        public static string GetString(int id)
+        {
+            if (strings == null)
+            {
+                strings = new Dictionary<int, string>();
+                var names = Constants("String");
+                var xml = ResourceText("values/strings.xml");
+                if (xml != null)
+                    foreach (var e in System.Xml.Linq.XDocument.Parse(xml).Root.Elements("string"))
+                        if (names.TryGetValue((string)e.Attribute("name"), out var v)) strings[v] = e.Value;
+            }
+            return strings.TryGetValue(id, out var s) ? s : "";
+        }
+    }
+}

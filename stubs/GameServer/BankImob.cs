@@ -1,0 +1,125 @@
+// A plain stand-in of the game's server (not the game): the /bank/ and /imob/ paths and the character's properties.
+using Newtonsoft.Json.Linq;
+using static PriteMex.GameServer.G;
+
+namespace PriteMex.GameServer
+{
+    public static partial class GameServer
+    {
+        static JObject BankSummary(JObject e) => JObject.FromObject(new { qtde_linhas_credito = L(e, "linhas_credito").Count, qtde_propostas = L(e, "propostas").Count(p => (string)p["status"] == "pendente"), qtde_contratos = L(e, "contratos").Count, vr_total_credito = L(e, "contratos").Sum(x => (double)x["vr_credito"]), vr_total_contrato = L(e, "contratos").Sum(x => (double)x["vr_total_contrato"]), margem_lucro = 0.0, lucro_esperado = L(e, "contratos").Sum(x => (double)x["vr_total_contrato"] - (double)x["vr_credito"]) });
+        static JObject ImobSummary(C c, JObject e) => JObject.FromObject(new { qtde_captacao = L(e, "captacao").Count, qtde_corretagem = L(e, "corretagem").Count, qtde_compra = Auctions(c, e, false).Count(), qtde_venda = OnSale(e).Count(), qtde_disputando = Auctions(c, e, true).Count(), vr_total_custo = OnSale(e).Sum(a => (double)a["vr_compra"]), vr_total_venda = OnSale(e).Sum(a => (double)a["vr_venda"]), margem_lucro = 0.0, lucro_esperado = OnSale(e).Sum(a => (double)a["vr_venda"] - (double)a["vr_compra"]) });
+        static JObject ImobAssets(JObject e) => JObject.FromObject(new { qtde_imoveis = L(e, "imoveis").Count(a => (string)a["tipo"] == "I"), qtde_lotes = L(e, "imoveis").Count(a => (string)a["tipo"] == "L"), vr_patrimonio = L(e, "imoveis").Sum(a => (double)a["vr_compra"]) });
+        static IEnumerable<JToken> OnSale(JObject e) => L(e, "imoveis").Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer);
+        static IEnumerable<JObject> Auctions(C c, JObject e, bool mine) => c.W["leiloes"].Children<JObject>().Where(l => !mine || L(l, "lances").Any(b => (int)b["id_empresa"] == (int)e["id_empresa"])).Select(l => Auction(l, e));
+        static JObject Auction(JObject l, JObject e) => G.Merge((JObject)l.DeepClone(), new { vr_ultimo_lance = L(l, "lances").Select(b => (double?)b["vr_lance"]).LastOrDefault(), vr_seu_lance = L(l, "lances").Where(b => (int)b["id_empresa"] == (int)e["id_empresa"]).Select(b => (double?)b["vr_lance"]).LastOrDefault() });
+        static IEnumerable<JObject> Search(JArray a, C c) => a.Children<JObject>().Where(x => (c.N(1) == 0 || (int?)x["rodada"] == c.N(1)) && (string.IsNullOrEmpty((string)c["search"]) || x.ToString().Contains((string)c["search"], StringComparison.OrdinalIgnoreCase)));
+
+        static void AddBankImob(Dictionary<string, Func<C, object>> H)
+        {
+            H["getBankEmprestimos"] = c => new { ofertas = BankSummary(c.E()) };
+            H["getBankLinhasCredito"] = H["getBankLinhasCreditoCriterios"] = c => new { linhas_credito = L(c.E(), "linhas_credito"), max_linhas_credito = 5 };
+            Func<bool, Func<C, object>> line = isNew => c =>
+            {
+                var e = c.E(); var l = isNew ? new JObject { ["id_produto_financeiro"] = c.Id(), ["dbanco"] = e["nome_fantasia"], ["criterios"] = JObject.FromObject(new { score_min = 0, tempo_atividade_min = 0, faturamento_min = 0.0, max_contratos_ativos = 1 }) } : Find(e["linhas_credito"], "id_produto_financeiro", c["id_produto_financeiro"], "linha-invalida");
+                if (isNew && L(e, "linhas_credito").Count >= 5) throw new Fail("max-linhas-credito");
+                if (c.V("min_vr_credito") <= 0 || c.V("max_vr_credito") < c.V("min_vr_credito") || c.I("min_qtde_parcelas") <= 0 || c.I("max_qtde_parcelas") < c.I("min_qtde_parcelas")) throw new Fail("valor-insuficiente");
+                var r = c.Pay(0, e);
+                l["dproduto"] = c["nome_linha"]; foreach (var k in new[] { "min_vr_credito", "max_vr_credito", "min_qtde_parcelas", "max_qtde_parcelas", "perc_taxa_parcela" }) l[k] = c[k];
+                l["garantia_recebiveis"] = (bool?)c["exige_garantia"] == true || (int?)c["exige_garantia"] == 1 ? 1 : 0;
+                if (isNew) L(e, "linhas_credito").Add(l);
+                return G.Merge(r, new { erro_aposentado = false });
+            };
+            H["criarLinhaCreditoEmprestimo"] = line(true); H["alterarLinhaCreditoEmprestimo"] = line(false);
+            H["removerLinhaCreditoEmprestimo"] = c => { var e = c.E(); var l = Find(e["linhas_credito"], "id_produto_financeiro", c["id_produto_financeiro"], "linha-invalida"); var r = c.Pay(0, e); l.Remove(); return r; };
+            H["setBankLinhasCreditoCriterios"] = c =>
+            {
+                var e = c.E(); var l = Find(e["linhas_credito"], "id_produto_financeiro", c["id_produto_financeiro"], "linha-invalida"); var r = c.Pay(0, e);
+                l["criterios"] = JObject.FromObject(new { score_min = c.I("score_min"), tempo_atividade_min = c.I("tempo_atividade_min"), faturamento_min = c.V("faturamento_min"), max_contratos_ativos = c.I("max_contratos_ativos") }); return r;
+            };
+            H["getBankPropostas"] = c => new { propostas = Search(L(c.E(), "propostas"), c).Where(p => (string)p["status"] == "pendente") };
+            H["getBankPropostasPorRodada"] = c => new { propostas = L(c.E(), "propostas").Children<JObject>().Where(p => (string)p["status"] == "pendente").GroupBy(p => (int)p["rodada"]).Select(g => new { rodada = g.Key, qtde_propostas = g.Count(), vr_credito_solicitado = g.Sum(p => (double)p["vr_credito"]), vr_lucro_estimado = g.Sum(p => (double)p["vr_total_taxa"]) }) };
+            H["setBankPropostaStatus"] = c =>
+            {
+                var e = c.E(); var p = Find(e["propostas"], "id_proposta", c["id_proposta"], "proposta-invalida");
+                if ((string)p["status"] != "pendente") throw new Fail("proposta-invalida");
+                bool ok = (bool?)c["aprovar"] ?? false; var r = c.Pay(ok ? (double)p["vr_credito"] : 0, e);
+                p["status"] = ok ? "aprovada" : "rejeitada"; p["motivo_rejeitado"] = ok ? null : c["motivo_rejeitado"];
+                var borrower = c.Biz.FirstOrDefault(b => (int)b["id_empresa"] == (int?)p["id_empresa_solicitante"]);
+                var sv = borrower == null ? null : L(borrower, "servicos").FirstOrDefault(s => (int?)s["proposta_emprestimo"]?["id_proposta"] == (int)p["id_proposta"]);
+                if (sv != null) sv["proposta_emprestimo"] = p.DeepClone();
+                if (ok)
+                {
+                    var k = JObject.FromObject(new { id_contrato = c.Id(), qtde_parcelas = p["qtde_parcelas"], perc_taxa_parcela = p["perc_taxa_parcela"], vr_credito = p["vr_credito"], vr_total_taxa = p["vr_total_taxa"], vr_total_contrato = p["vr_total_contrato"], vr_parcela = p["vr_parcela"], qtde_parcelas_pagas = 0, qtde_parcelas_pendentes = p["qtde_parcelas"], qtde_parcelas_atraso = 0, dcliente = p["solicitante"]["nome_fantasia"], dbanco = e["nome_fantasia"], garantia_recebiveis = p["garantia_recebiveis"], qtde_rodadas_atraso = 0, finalizado_at = (string)null, rodada = c.W["rodada"], id_empresa_cliente = p["id_empresa_solicitante"] });
+                    L(e, "contratos").Add(k);
+                    if (borrower != null) { borrower["dinheiro"] = (double)borrower["dinheiro"] + (double)p["vr_credito"]; if (sv != null) sv["contrato_emprestimo"] = k.DeepClone(); }
+                }
+                return r;
+            };
+            H["getBankContratos"] = c => new { contratos = Search(L(c.E(), "contratos"), c) };
+            H["getBankContratosPorRodada"] = c => new { contratos = L(c.E(), "contratos").Children<JObject>().GroupBy(p => (int)p["rodada"]).Select(g => new { rodada = g.Key, qtde_contratos = g.Count(), vr_credito_solicitado = g.Sum(p => (double)p["vr_credito"]), vr_lucro_esperado = g.Sum(p => (double)p["vr_total_taxa"]), perc_pago = 0.0, perc_pendente = 100.0, perc_inadimplente = 0.0 }) };
+            H["cancelarContratoEmprestimo"] = c => { var e = c.E(); var k = Find(e["contratos"], "id_contrato", c["id_contrato"], "contrato-invalido"); var r = c.Pay(0, e); k.Remove(); return r; };
+
+            H["getPersonagemPropriedades"] = c => new { propriedades = L(c.Pj, "propriedades") };
+            H["comprarPropriedadePersonagem"] = c =>
+            {
+                var seller = c.Chars.FirstOrDefault(p => p != c.P && L(p, "propriedades").Any(a => (int)a["id_ativo"] == c.I("id_ativo") && a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer));
+                var a = seller != null ? Find(seller["propriedades"], "id_ativo", c["id_ativo"]) : Find(c.W["imoveis"], "id_ativo", c["id_ativo"], "imovel-invalido");
+                double price = (double?)a["vr_venda"] ?? (double)a["vr_compra"]; var r = c.Pay(price);
+                if (seller != null) { a.Remove(); seller["dinheiro"] = (double)seller["dinheiro"] + price; } else { a = (JObject)a.DeepClone(); a["id_ativo"] = c.Id(); }
+                a["vr_compra"] = price; a["vr_venda"] = null; a["dt_venda"] = null; L(c.Pj, "propriedades").Add(a); return r;
+            };
+            Func<bool, Func<C, object>> sale = on => c =>
+            {
+                var a = Find(c.Pj["propriedades"], "id_ativo", c["id_ativo"], "imovel-invalido"); c.Pay(0);
+                a["vr_venda"] = on ? (double?)c["vr_venda"] ?? Math.Max((double?)a["vr_base"] ?? 0, (double)a["vr_compra"]) : null;
+                return new { turnos = c.Pj["turnos"], ativo = a };
+            };
+            H["setOfertaVendaPropriedadePersonagem"] = sale(true); H["removerOfertaVendaPropriedadePersonagem"] = sale(false);
+
+            H["getImobOfertas"] = c => new { ofertas = ImobSummary(c, c.E()) };
+            H["getImobAtivos"] = c => new { ativos = ImobAssets(c.E()) };
+            H["getImobImoveis"] = c => new { imoveis = L(c.E(), "imoveis") };
+            H["getImobOfertasVenda"] = c => new { ofertas = OnSale(c.E()) };
+            H["getImobOfertasCaptacao"] = c => new { ofertas = L(c.E(), "captacao") };
+            H["getImobOfertasCorretagem"] = c => new { ofertas = L(c.E(), "corretagem").Select(x => Strip((JObject)x)) };
+            H["getImobOfertasCompra"] = c => new { leiloes = Auctions(c, c.E(), false).Where(l => (int)l["finalizado"] == 0) };
+            H["getImobOfertasDisputando"] = c => new { leiloes = Auctions(c, c.E(), true) };
+            H["getImobLeilao"] = c =>
+            {
+                var l = Find(c.W["leiloes"], "id_leilao", c.A.Length > 0 ? c.N(0) : c.I("id_leilao"), "leilao-invalido");
+                var e = c.P == null ? null : L(c.Pj, "empresas").Children<JObject>().FirstOrDefault(x => (int)x["id_segmento"] == 3);
+                return new { leilao = Auction(l, e ?? new JObject { ["id_empresa"] = 0 }) };
+            };
+            H["setImobLeilaoLance"] = c =>
+            {
+                var e = c.E(); var l = Find(c.W["leiloes"], "id_leilao", c["id_leilao"], "leilao-invalido"); var v = c.V("vr_lance"); var last = L(l, "lances").LastOrDefault();
+                if ((int)l["finalizado"] == 1) throw new Fail("leilao-invalido");
+                if (last != null && (int)last["id_empresa"] == (int)e["id_empresa"]) throw new Fail("lance-invalido", new JObject { ["erro_mesmo_usuario"] = 1 });
+                if (v > (double)l["vr_max_venda"]) throw new Fail("lance-invalido", new JObject { ["erro_max_lance"] = 1 });
+                if (v < Math.Max((double)l["vr_lance_inicial"], (double?)last?["vr_lance"] + 0.01 ?? 0)) throw new Fail("lance-invalido");
+                c.Pay(0, e); L(l, "lances").Add(JObject.FromObject(new { vr_lance = v, dt_lance = DateTime.UtcNow.ToString("s"), id_empresa = e["id_empresa"], empresa = e["nome_fantasia"] }));
+                return new { turnos = c.Pj["turnos"], erro_mesmo_usuario = 0, erro_max_lance = 0 };
+            };
+            H["getImobOfertasCorretagemVisitacoes"] = c => new { visitacoes = L(Find(c.E()["corretagem"], "id_corretagem", c["id_corretagem"], "corretagem-invalida"), "visitacoes") };
+            H["setImobCorretagemRealizarVisitacao"] = c =>
+            {
+                var e = c.E(); var v = Find(Find(e["corretagem"], "id_corretagem", c["id_corretagem"], "corretagem-invalida")["visitacoes"], "id_visitacao", c["id_visitacao"], "visitacao-invalida");
+                var r = c.Pay(0, e); v["dt_visitacao"] = DateTime.UtcNow.ToString("s");
+                return G.Merge(r, new { compra_realizada = false, vr_comissao = 0.0, feedback_msg = v["feedback_msg"] });
+            };
+            H["imobComprarPropriedadePersonagem"] = c =>
+            {
+                var e = c.E(); var seller = c.Chars.FirstOrDefault(p => L(p, "propriedades").Any(a => (int)a["id_ativo"] == c.I("id_ativo") && a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer)) ?? throw new Fail("imovel-invalido");
+                var a = Find(seller["propriedades"], "id_ativo", c["id_ativo"]); double price = (double)a["vr_venda"]; var r = c.Pay(price, e);
+                a.Remove(); seller["dinheiro"] = (double)seller["dinheiro"] + price; a["vr_compra"] = price; a["vr_venda"] = null; a["dimobiliaria"] = e["nome_fantasia"]; L(e, "imoveis").Add(a); return r;
+            };
+            H["setImobOfertaVenda"] = c =>
+            {
+                var e = c.E(); var a = Find(e["imoveis"], "id_ativo", c["id_ativo"], "imovel-invalido"); var v = (double?)(c["vr_venda"] ?? c["preco_venda"]) ?? 0; double b = (double?)a["vr_base"] ?? (double)a["vr_compra"];
+                var lim = new JObject { ["erro_vr_min"] = b * 0.5, ["erro_vr_max"] = b * 2 };
+                if (v != 0 && (v < b * 0.5 || v > b * 2)) throw new Fail("valor-invalido", lim);
+                c.Pay(0, e); a["vr_venda"] = v == 0 ? null : v; return G.Merge(lim, new { turnos = c.Pj["turnos"], erro_aposentado = false });
+            };
+        }
+    }
+}

@@ -1,0 +1,195 @@
+// A plain stand-in of the game's server (not the game): businesses, chains, finances, staff, stock, mail, banks and real estate.
+using Newtonsoft.Json.Linq;
+using static PriteMex.GameServer.G;
+
+namespace PriteMex.GameServer
+{
+    public static partial class GameServer
+    {
+        static Dictionary<string, Func<C, object>> Handlers(Dictionary<string, (string, bool)> tokens)
+        {
+            var H = new Dictionary<string, Func<C, object>>();
+            AddAccounts(H, tokens); AddBusiness(H); AddMoney(H); AddBankImob(H);
+            return H;
+        }
+
+        static JObject Rede(C c, JObject r) => G.Merge(Strip(r), new { empresa_ativa_idx = 0, empresas = c.Units(r).Select(e => Emp(c, e)) });
+        static IEnumerable<JObject> Unchained(C c) => L(c.Pj, "empresas").Children<JObject>().Where(e => !L(c.Pj, "redes").Any(r => r["empresas_ids"].Any(i => (int)i == (int)e["id_empresa"])));
+        static IEnumerable<JObject> Offers(C c, string k, JObject e) => c.W[k].Children<JObject>().Where(o => o["id_ramo_atividade"] == null || (int)o["id_ramo_atividade"] == (int)e["id_ramo_atividade"]);
+        static JObject Estoque(JObject e, IEnumerable<JToken> ps = null) { ps ??= L(e, "produtos"); return new() { ["qtde_produtos"] = ps.Sum(p => (double)p["qtde_estoque"]), ["max_produtos"] = L(e, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "estoque")?["capacidade"] ?? 1000, ["vr_total_custo"] = ps.Sum(p => (double)p["qtde_estoque"] * (double)p["vr_un_custo"]), ["qualidade_media"] = ps.Select(p => (double)p["qualidade"]).DefaultIfEmpty(0).Average() }; }
+        static JObject Area(JObject e, JObject a)
+        {
+            var ps = L(e, "produtos").Where(p => (int?)p["id_tipo_area_venda"] == (int)a["id_tipo_area_venda"]).ToList();
+            double custo = ps.Sum(p => (double)p["qtde_area_venda"] * (double)p["vr_un_custo"]), venda = ps.Sum(p => (double)p["qtde_area_venda"] * (double)p["vr_un_venda"]);
+            return G.Merge((JObject)a.DeepClone(), new { qtde_produtos = ps.Sum(p => (double)p["qtde_area_venda"]), vr_total_custo = custo, vr_total_venda = venda, lucro_esperado = venda - custo, margem_lucro = custo > 0 ? (venda - custo) / custo * 100 : 0 });
+        }
+
+        static void AddBusiness(Dictionary<string, Func<C, object>> H)
+        {
+            H["getPersonagemRedesEmpresas"] = c => new { redes = L(c.Pj, "redes").Children<JObject>().Select(r => Rede(c, r)).Concat(c.N(0) == 1 ? Unchained(c).Select(e => new JObject { ["id_rede"] = 0, ["drede"] = e["nome_fantasia"], ["id_ramo_atividade"] = e["id_ramo_atividade"], ["dramo_atividade"] = e["dramo_atividade"], ["dinheiro"] = e["dinheiro"], ["empresa_ativa_idx"] = 0, ["empresas"] = new JArray(Emp(c, e)) }) : []) };
+            H["getPersonagemEmpresasSemRede"] = c => new { empresas = Unchained(c).Select(e => Emp(c, e)) };
+            H["getRegioes"] = c => new { regioes = c.W["regioes"] };
+            H["getRegiao"] = c => new { regiao = Find(c.W["regioes"], "id_regiao", c.N(0), "regiao-invalida"), faixas_renda = c.W["faixas_renda"], faixas_etarias = c.W["faixas_etarias"] };
+            H["searchOfertasEmpresa"] = c =>
+            {
+                var lic = c.W["licencas"][(int?)c.Pj["licenca"] ?? 0];
+                var full = L(c.Pj, "empresas").Count >= (int)lic["max_qtde_empresas"];
+                return new { ofertas = c.W["ofertas_empresa"].Where(o => c.I("id_segmento") == 0 || (int)o["id_segmento"] == c.I("id_segmento")), licenca_requerida = full ? c.W["licencas"][((int?)c.Pj["licenca"] ?? 0) + 1] : null };
+            };
+            H["comprarLicencaExpansao"] = c =>
+            {
+                var n = ((int?)c.Pj["licenca"] ?? 0) + 1;
+                var lic = n < ((JArray)c.W["licencas"]).Count ? c.W["licencas"][n] : throw new Fail("licenca-invalida");
+                var r = c.Pay((double)lic["vr_licenca"]); c.Pj["licenca"] = n; return r;
+            };
+            H["searchOfertasImoveis"] = c => new
+            {
+                ofertas = c.I("propriedades_personagem") == 1 ? L(c.Pj, "propriedades").Where(a => a["id_empresa"] == null || a["id_empresa"].Type == JTokenType.Null)
+                    : c.W["imoveis"].Concat(c.Chars.Where(p => p != c.P).SelectMany(p => L(p, "propriedades")).Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer))
+            };
+            H["fundarEmpresa"] = c =>
+            {
+                var of = Find(c.W["ofertas_empresa"], "id_oferta", c["id_oferta"]);
+                var own = L(c.Pj, "propriedades").Children<JObject>().FirstOrDefault(a => (int)a["id_ativo"] == c.I("id_imovel"));
+                var im = own ?? Find(c.W["imoveis"], "id_ativo", c["id_imovel"], "imovel-invalido");
+                var nome = ((string)c["nome_fantasia"] ?? "").Trim();
+                if (nome == "") throw new Fail("nome-invalido");
+                if (c.Biz.Any(e => (string)e["nome_fantasia"] == nome)) throw new Fail("nome-fantasia-existe");
+                var lic = c.W["licencas"][(int?)c.Pj["licenca"] ?? 0];
+                if (L(c.Pj, "empresas").Count >= (int)lic["max_qtde_empresas"]) throw new Fail("licenca-requerida");
+                var r = c.Pay((double)of["valor"]);
+                var e = new JObject
+                {
+                    ["id_empresa"] = c.Id(), ["nome_fantasia"] = nome, ["id_ativo"] = im["id_ativo"], ["area_util_total"] = im["area_util_total"], ["area_util_construida"] = im["area_util_construida"], ["id_regiao"] = im["id_regiao"], ["dregiao"] = im["dregiao"],
+                    ["id_ramo_atividade"] = of["id_ramo_atividade"], ["dramo_atividade"] = of["dramo_atividade"], ["id_segmento"] = of["id_segmento"], ["dsegmento"] = of["dsegmento"] ?? of["dramo_atividade"],
+                    ["dinheiro"] = 0.0, ["valuation"] = of["valor"], ["status_type"] = "ok", ["status_msg"] = "Open", ["avaliacao_geral"] = null, ["estruturas"] = (im["estruturas"] ?? c.W["estruturas"]).DeepClone(),
+                    ["areas_venda"] = (int)of["id_segmento"] == 1 ? c.W["areas_venda"].DeepClone() : new JArray(), ["formas_pagto"] = c.W["tipos_pagto"].DeepClone()
+                };
+                if (own != null) own["id_empresa"] = e["id_empresa"];
+                L(c.Pj, "empresas").Add(e);
+                return G.Merge(r, new { empresa = Emp(c, e) });
+            };
+            H["getEmpresaModulos"] = c =>
+            {
+                var e = c.E(); int seg = (int)e["id_segmento"];
+                var rede = L(c.Pj, "redes").Children<JObject>().FirstOrDefault(r => r["empresas_ids"].Any(i => (int)i == (int)e["id_empresa"]));
+                JObject M(string k, string d, string prop, object v) => new() { ["cmodulo"] = k, ["dmodulo"] = d, [prop] = v == null ? null : JToken.FromObject(v) };
+                var mods = new List<JObject> { M("info", "Business", "info", new { nome_fantasia = e["nome_fantasia"], segmento_ramo = e["dramo_atividade"], avaliacao_geral = e["avaliacao_geral"], status = e["status_msg"], qtde_novas_atividades = L(e, "atividades").Count(a => (int?)a["lido"] != 1), qtde_novos_alertas = L(e, "alertas").Count(a => (int?)a["lido"] != 1), config_pagamentos = L(e, "formas_pagto").Any(f => f["forma_pagto"]?.Type == JTokenType.Object), rede = rede == null ? null : Strip(rede) }) };
+                if (seg == 1) { mods.Add(M("mostruario", "Showcase", "mostruario", L(e, "areas_venda").Children<JObject>().Select(a => Area(e, a)).FirstOrDefault())); mods.Add(M("estoque", "Storage", "estoque", Estoque(e))); }
+                if (seg == 2) mods.Add(M("bank_emprestimos", "Loans", "bank_emprestimos", BankSummary(e)));
+                if (seg == 3) { mods.Add(M("ofertas_imobiliarias", "Offers", "ofertas_imobiliarias", ImobSummary(c, e))); mods.Add(M("ativos_imobiliarios", "Assets", "ativos_imobiliarios", ImobAssets(e))); }
+                mods.Add(M("funcionarios", "Employees", "funcionarios", new { qtde_funcionarios = L(e, "funcionarios").Count, qualidade_media = L(e, "funcionarios").Select(f => (double)f["qualidade"]).DefaultIfEmpty(0).Average(), max_funcionarios = e["max_funcionarios"] ?? 10 }));
+                mods.Add(M("servicos", "Services", "servicos", new { tipos_servico = L(e, "servicos").GroupBy(s => (string)s["dtipo_servico"]).Select(g => new { dtipo_servico = g.Key, qtde_contratos = g.Count(), vr_contratos = g.Sum(s => (double)s["vr_rodada"]) }) }));
+                mods.Add(M("estrutura", "Structures", "estruturas", new { estruturas = L(e, "estruturas") }));
+                mods.Add(M("financeiro", "Finances", "financeiro", new { fluxo_caixa = L(e, "fluxo_caixa") }));
+                return new { modulos = mods, dinheiro = e["dinheiro"], rodada = c.W["rodada"], turnos = c.Pj["turnos"], relatorio = L(e, "relatorios").LastOrDefault() };
+            };
+            H["getEmpresaAlertas"] = c => new { alertas = L(c.E(), "alertas") };
+            H["getEmpresaEstruturas"] = c => { var e = c.E(); return new { estruturas = L(e, "estruturas"), area_util_total = e["area_util_total"], area_util_construida = e["area_util_construida"], id_regiao = e["id_regiao"], dregiao = e["dregiao"], id_ativo = e["id_ativo"] }; };
+            H["upgradeEstruturaEmpresa"] = c =>
+            {
+                var e = c.E(); var s = Find(e["estruturas"], "cod_estrutura", c["cod_estrutura"], "estrutura-invalida");
+                var r = c.Pay((double?)s["upgrade_custo"] ?? 0, e);
+                s["nivel"] = (int)s["nivel"] + 1; s["capacidade"] = (int)s["capacidade"] + ((int?)s["upgrade_capacidade"] ?? 0);
+                return r;
+            };
+            H["trocarImovelEmpresa"] = c =>
+            {
+                var e = c.E(); var im = Find(c.W["imoveis"], "id_ativo", c["id_ativo"], "imovel-invalido"); var r = c.Pay(0, e);
+                foreach (var k in new[] { "id_ativo", "area_util_total", "area_util_construida", "id_regiao", "dregiao" }) e[k] = im[k];
+                e["estruturas"] = (c["reestruturacao"] is JArray a && a.Count > 0 ? a : im["estruturas"] ?? c.W["estruturas"]).DeepClone();
+                return G.Merge(r, new { empresa = Emp(c, e) });
+            };
+            H["getReestruturacaoImovel"] = c =>
+            {
+                var im = c.W["imoveis"].Children<JObject>().FirstOrDefault(i => (int)i["id_ativo"] == c.N(0));
+                var e = c.A.Length > 1 ? L(c.Pj, "empresas").Children<JObject>().FirstOrDefault(x => (int)x["id_empresa"] == c.N(1)) : null;
+                return new { estruturas = e != null && (int?)e["id_ativo"] == c.N(0) ? e["estruturas"] : im?["estruturas"] ?? c.W["estruturas"], vr_base = (double?)im?["vr_base"] ?? 0 };
+            };
+            H["reestruturarImovelEmpresa"] = c => { var e = c.E(); var r = c.Pay(0, e); e["estruturas"] = c["reestruturacao"].DeepClone(); return r; };
+            H["getEmpresaContasParaFechar"] = c => new { contas = L(c.E(), "contas_a_pagar").Select(b => new { descricao = b["descricao"], valor = b["valor"], tipo = "P" }).Concat(L(c.E(), "servicos").Select(s => new { descricao = s["dservico"], valor = s["vr_cancelamento"] ?? 0, tipo = "S" })) };
+            H["fecharEmpresa"] = c =>
+            {
+                var e = c.E(); var r = c.Pay(0);
+                c.Pj["dinheiro"] = (double)c.Pj["dinheiro"] + (double)e["dinheiro"] - L(e, "contas_a_pagar").Sum(b => (double)b["valor"]);
+                foreach (var rd in L(c.Pj, "redes")) rd["empresas_ids"].FirstOrDefault(i => (int)i == (int)e["id_empresa"])?.Remove();
+                e.Remove(); return c.T();
+            };
+
+            H["getEmpresaFuncionarios"] = c => new { funcionarios = L(c.E(), "funcionarios") };
+            H["getEmpresaCargos"] = c => new { cargos = c.W["cargos"] };
+            H["searchOfertasFuncionarios"] = c => new { ofertas = c.W["ofertas_funcionario"] };
+            H["contratarFuncionario"] = c =>
+            {
+                var e = c.E(); var of = Find(c.W["ofertas_funcionario"], "id_oferta", c["id_oferta"]);
+                if (L(e, "funcionarios").Count >= ((int?)e["max_funcionarios"] ?? 10)) throw new Fail("cap-incompativel");
+                var r = c.Pay((double)of["salario"] + (double)of["vr_beneficios"], e);
+                var f = (JObject)of.DeepClone(); f.Remove("id_oferta"); f.AddFirst(new JProperty("id_funcionario", c.Id()));
+                L(e, "funcionarios").Add(f); return r;
+            };
+            H["demitirFuncionario"] = c => { var e = c.E(); var r = c.Pay(0, e); Find(e["funcionarios"], "id_funcionario", c["id_funcionario"], "funcionario-invalido").Remove(); return r; };
+            JArray withRole(JObject e, int cargo) => new(L(e, "funcionarios").Where(f => (int?)f["cargo"]?["id_cargo"] == cargo));
+            H["getEmpresaFuncaoComprador"] = c =>
+            {
+                var e = c.E(); var s = (JObject)(e["comprador"] ??= new JObject { ["id_estrategia"] = 1, ["vr_caixa_minimo"] = 0.0 });
+                var itens = s["compradores_itens"] ?? new JArray(withRole(e, 2).Select(f => new JObject { ["comprador"] = f, ["itens"] = new JArray() }));
+                return new { vr_caixa_minimo = s["vr_caixa_minimo"], id_estrategia = s["id_estrategia"], estrategias = c.W["estrategias"], compradores_itens = itens };
+            };
+            H["atuEmpresaFuncaoComprador"] = c => { var e = c.E(); var r = c.Pay(0, e); c.B.Remove("email"); e["comprador"] = c.B; return r; };
+            H["getEmpresaFuncaoRepositorEstrategias"] = c =>
+            {
+                var e = c.E(); var s = (JObject)(e["repositor"] ??= new JObject { ["estrategia_base"] = 1, ["id_estrategia_1"] = 1, ["id_estrategia_2"] = 2, ["id_estrategia_3"] = 3, ["id_estrategia_4"] = 4 });
+                var o = (JObject)s.DeepClone(); o["estrategias"] = c.W["estrategias"];
+                o["repositores_itens"] = s["repositores_itens"] ?? new JArray(withRole(e, 1).Select(f => new JObject { ["repositor"] = f, ["itens"] = new JArray() }));
+                return o;
+            };
+            H["atuEmpresaFuncaoRepositorEstrategias"] = c => { var e = c.E(); var r = c.Pay(0, e); c.B.Remove("email"); e["repositor"] = c.B; return r; };
+            H["getEmpresaFuncaoRepositorMargens"] = c => { var e = c.E(); return new { tipos_produtos = e["margens"] ?? new JArray(Offers(c, "tipos_produto", e)) }; };
+            H["atuEmpresaFuncaoRepositorMargens"] = c => { var e = c.E(); var r = c.Pay(0, e); e["margens"] = c["tipos_produtos"]; return r; };
+
+            H["getEmpresaTiposProduto"] = c => new { tipos_produto = Offers(c, "tipos_produto", c.E()) };
+            H["searchOfertasProduto"] = c => { var e = c.E(); return new { ofertas = Offers(c, "ofertas_produto", e), tipos_produto = Offers(c, "tipos_produto", e) }; };
+            H["comprarProduto"] = c =>
+            {
+                var e = c.E(); var of = Find(c.W["ofertas_produto"], "id_oferta", c["id_oferta_"] ?? c["id_oferta"]); var q = (int?)(c["quantidade_"] ?? c["quantidade"]) ?? 0;
+                if (q <= 0) throw new Fail("qtde-insuficiente");
+                var st = Estoque(e); if ((double)st["qtde_produtos"] + q > (double)st["max_produtos"]) throw new Fail("qtde-excedente");
+                var r = c.Pay((double)of["valor"] * q, e);
+                var tp = c.W["tipos_produto"].First(t => (int)t["id_tipo_produto"] == (int)of["id_tipo_produto"]);
+                var p = L(e, "produtos").Children<JObject>().FirstOrDefault(p => (int)p["id_produto"] == (int)of["id_produto"]);
+                if (p == null) L(e, "produtos").Add(p = new JObject { ["id_produto"] = of["id_produto"], ["id_tipo_produto"] = of["id_tipo_produto"], ["dproduto"] = of["dproduto"], ["nome_foto"] = of["nome_foto"], ["qualidade"] = of["qualidade"], ["qtde_estoque"] = 0, ["qtde_mostruario"] = 0, ["qtde_area_venda"] = 0, ["vr_un_venda"] = (double)of["valor"] * 1.5, ["margem_min"] = tp["margem_min"], ["margem_max"] = tp["margem_max"], ["margem_produto"] = 50 });
+                p["qtde_estoque"] = (double)p["qtde_estoque"] + q; p["vr_un_custo"] = of["valor"];
+                return G.Merge(r, new { qtde_disponivel = p["qtde_estoque"], produtoLista = p });
+            };
+            H["getEmpresaCategoriasEstoque"] = c => { var e = c.E(); return new { categorias = L(e, "produtos").GroupBy(p => (int)p["id_tipo_produto"]).Select(g => G.Merge(Estoque(e, g), new { id_tipo_produto = g.Key, dtipo_produto = c.W["tipos_produto"].First(t => (int)t["id_tipo_produto"] == g.Key)["dtipo_produto"] })) }; };
+            H["getEmpresaCategoriaEstoqueProdutos"] = c => new { produtos = L(c.E(), "produtos").Where(p => (int)p["id_tipo_produto"] == c.N(1)) };
+            H["getEmpresaAreasVenda"] = c => { var e = c.E(); return new { areas_venda = L(e, "areas_venda").Children<JObject>().Select(a => Area(e, a)) }; };
+            H["getEmpresaAreaVendaProdutos"] = c => new { produtos = L(c.E(), "produtos").Where(p => (int?)p["id_tipo_area_venda"] == c.N(1)) };
+            H["alterarAreaVendaProduto"] = c =>
+            {
+                var e = c.E(); var a = Find(e["areas_venda"], "id_tipo_area_venda", c.N(1), "area-invalida"); var p = Find(e["produtos"], "id_produto", c.N(2), "produto-invalido");
+                var q = c.I("quantidade"); var total = (double)p["qtde_estoque"] + ((int?)p["id_tipo_area_venda"] == c.N(1) ? (double)p["qtde_area_venda"] : 0);
+                if (q < 0 || q > total) throw new Fail("qtde-insuficiente");
+                var other = (double)Area(e, a)["qtde_produtos"] - ((int?)p["id_tipo_area_venda"] == c.N(1) ? (double)p["qtde_area_venda"] : 0);
+                if (other + q > (double)a["max_produtos"]) throw new Fail("qtde-excedente");
+                c.Pay(0, e);
+                p["qtde_estoque"] = total - q; p["qtde_area_venda"] = q; p["qtde_mostruario"] = q; p["id_tipo_area_venda"] = c.N(1); p["vr_un_venda"] = c.V("preco_venda");
+                var s = Area(e, a); return new { qtde_produtos = s["qtde_produtos"], max_produtos = s["max_produtos"], turnos = c.Pj["turnos"] };
+            };
+
+            H["getEmpresaUltimasAtividades"] = c => new { itens = L(c.E(), "atividades"), boosts = new JArray() };
+            H["getEmpresaFeedbacksVisita"] = c => new { feedbacks = L(c.E(), "feedbacks").Where(f => (int)f["id_visita"] == c.N(1)) };
+            H["getEmpresaUltimosRelatoriosVenda"] = c => new { relatorios = L(c.E(), "relatorios") };
+            H["getEmpresaRelatorioVenda"] = c => new { relatorio = L(c.Pj, "empresas").SelectMany(e => L(e, "relatorios")).FirstOrDefault(r => (int)r["id_relatorio"] == c.N(0)) ?? throw new Fail("relatorio-invalido") };
+            H["getPersonagemEmails"] = c => new { emails = L(c.Pj, "emails") };
+            H["getPersonagemEmail"] = c => { var m = Find(c.Pj["emails"], "id_email", c.N(0), "email-invalido"); m["lido"] = 1; return new { email = m }; };
+            H["getEmailRelatorioVenda"] = c =>
+            {
+                var m = Find(c.Pj["emails"], "id_email", c.N(0), "email-invalido"); m["lido"] = 1;
+                var e = c.E(1); var rel = L(e, "relatorios").Children<JObject>().FirstOrDefault(r => (int)r["rodada"] == c.N(2)) ?? throw new Fail("relatorio-invalido");
+                var o = Strip(rel); o.Remove("id_relatorio"); o["id_email"] = m["id_email"]; o["nome_fantasia"] = e["nome_fantasia"]; return new { email = o };
+            };
+            H["removerPersonagemEmails"] = c => { foreach (var m in L(c.B, "emails")) L(c.Pj, "emails").FirstOrDefault(x => (int)x["id_email"] == (int)m["id_email"])?.Remove(); return new { }; };
+        }
+    }
+}
