@@ -121,6 +121,8 @@ namespace AndroidX.Fragment.App
         public View View { get; internal set; }
         public Bundle Arguments { get; set; }
         public bool IsAdded => Activity != null;
+        public bool IsRemoving { get; internal set; }
+        public bool IsVisible => View != null && !IsRemoving && View.IsShown;
         public string Tag { get; internal set; }
         public FragmentManager FragmentManager => Activity == null ? null : new FragmentManager(Activity);
         public FragmentManager ChildFragmentManager => FragmentManager;
@@ -163,6 +165,7 @@ namespace AndroidX.Fragment.App
 
         internal void Detach()
         {
+            IsRemoving = true;
             OnPause(); OnStop(); OnDestroyView(); OnDestroy(); OnDetach();
         }
     }
@@ -352,6 +355,7 @@ namespace AndroidX.RecyclerView.Widget
         public void AddItemDecoration(ItemDecoration d) { }
         public void ScrollToPosition(int position) { }
         public void SmoothScrollToPosition(int position) { }
+        public void SmoothScrollBy(int dx, int dy) { }
         public void AddOnScrollListener(OnScrollListener l) { }
         public void ClearOnScrollListeners() { }
         public event EventHandler<ScrollEventArgs> ScrollChange;

@@ -50,6 +50,7 @@ namespace Android.App
         public AndroidX.Fragment.App.FragmentManager SupportFragmentManager => new AndroidX.Fragment.App.FragmentManager(this);
         public AndroidX.Fragment.App.FragmentManager FragmentManager => SupportFragmentManager;
         public View CurrentFocus => null;
+        public IWindowManager WindowManager { get; } = new WindowManagerImpl();
 
         internal void Start(Intent intent, Activity from, int code)
         {

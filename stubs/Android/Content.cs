@@ -63,11 +63,11 @@ namespace Android.Content
         public bool HasExtra(string name) => extras.ContainsKey(name);
         T Get<T>(string name, T def) => extras.TryGetValue(name, out var v) && v != null ? (T)Convert.ChangeType(v, typeof(T)) : def;
         public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v?.ToString() : null;
-        public int GetIntExtra(string name, int def) => Get(name, def);
-        public long GetLongExtra(string name, long def) => Get(name, def);
-        public bool GetBooleanExtra(string name, bool def) => Get(name, def);
-        public double GetDoubleExtra(string name, double def) => Get(name, def);
-        public float GetFloatExtra(string name, float def) => Get(name, def);
+        public int GetIntExtra(string name, int defaultValue) => Get(name, defaultValue);
+        public long GetLongExtra(string name, long defaultValue) => Get(name, defaultValue);
+        public bool GetBooleanExtra(string name, bool defaultValue) => Get(name, defaultValue);
+        public double GetDoubleExtra(string name, double defaultValue) => Get(name, defaultValue);
+        public float GetFloatExtra(string name, float defaultValue) => Get(name, defaultValue);
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent SetType(string type) => this;
@@ -175,7 +175,7 @@ namespace Android.Content.Res
 {
     public class Resources : Java.Lang.Object
     {
-        public DisplayMetrics DisplayMetrics => new DisplayMetrics();
+        public Android.Util.DisplayMetrics DisplayMetrics => new Android.Util.DisplayMetrics();
         public string GetString(int id) => Host.GetString(id);
         public Android.Graphics.Color GetColor(int id) => Android.Graphics.Color.Black;
         public Android.Graphics.Color GetColor(int id, Theme theme) => GetColor(id);
@@ -183,14 +183,6 @@ namespace Android.Content.Res
         public string[] GetStringArray(int id) => new string[0];
         public float GetDimension(int id) => 0;
         public class Theme : Java.Lang.Object { }
-    }
-
-    public class DisplayMetrics : Java.Lang.Object
-    {
-        public float Density = 1;
-        public int WidthPixels = 1080;
-        public int HeightPixels = 1920;
-        public float ScaledDensity = 1;
     }
 
     public class AssetManager : Java.Lang.Object { }

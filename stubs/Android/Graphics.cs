@@ -57,7 +57,8 @@ namespace Android.Graphics
     public class Rect : Java.Lang.Object { public int Left, Top, Right, Bottom; public Rect() { } public Rect(int l, int t, int r, int b) { Left = l; Top = t; Right = r; Bottom = b; } }
     public class RectF : Java.Lang.Object { }
     public class ColorFilter : Java.Lang.Object { }
-    public class ColorMatrixColorFilter : ColorFilter { }
+    public class ColorMatrixColorFilter : ColorFilter { public ColorMatrixColorFilter() { } public ColorMatrixColorFilter(ColorMatrix matrix) { } }
+    public class ColorMatrix : Java.Lang.Object { public float Saturation { get; private set; } = 1; public void SetSaturation(float sat) => Saturation = sat; }
     public class PorterDuffColorFilter : ColorFilter { public PorterDuffColorFilter(Color c, PorterDuff.Mode m) { } }
     public class PorterDuff { public enum Mode { SrcIn, SrcAtop, Multiply } }
 
@@ -91,8 +92,15 @@ namespace Android.Graphics.Drawables
 namespace Android.Util
 {
     public interface IAttributeSet { }
+    public class DisplayMetrics : Java.Lang.Object
+    {
+        public float Density = 1;
+        public int WidthPixels = 1080;
+        public int HeightPixels = 1920;
+        public float ScaledDensity = 1;
+    }
     public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
-    public static class TypedValue { public static float ApplyDimension(ComplexUnitType unit, float value, Android.Content.Res.DisplayMetrics metrics) => value * metrics.Density; }
+    public static class TypedValue { public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics) => value * metrics.Density; }
     public static class Log
     {
         public static int Debug(string tag, string msg) => 0;
@@ -213,6 +221,9 @@ namespace Android.Animation
     {
         public const int Infinite = -1;
         public int RepeatCount { get; set; }
+        public bool IsRunning { get; private set; }
+        public override void Start() => IsRunning = true;
+        public override void Cancel() => IsRunning = false;
         public ValueAnimatorRepeatMode RepeatMode { get; set; }
         public void SetEvaluator(ITypeEvaluator evaluator) { }
         public void SetInterpolator(Java.Lang.Object i) { }
@@ -226,5 +237,5 @@ namespace Android.Animation
         public static ObjectAnimator OfFloat(Java.Lang.Object target, string property, params float[] values) => new ObjectAnimator();
         public override Animator SetDuration(long ms) => this;
     }
-    public class AnimatorSet : Animator { public void PlayTogether(params Animator[] items) { } }
+    public class AnimatorSet : Animator { public void PlayTogether(params Animator[] items) { } public void PlaySequentially(params Animator[] items) { } }
 }

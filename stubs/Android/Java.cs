@@ -46,6 +46,8 @@ namespace Java.Lang
         public Float(float value) { Value = value; }
         public Float(double value) { Value = (float)value; }
         public float FloatValue() => Value;
+        public int IntValue() => (int)Value;
+        public static Float ValueOf(float value) => new Float(value);
         public override string ToString() => Value.ToString();
     }
 

@@ -18,6 +18,7 @@ namespace Android.Views
     public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
 
     public interface IMenuItem { int ItemId { get; } }
+    public enum WindowFeatures { NoTitle = 1 }
     public interface IMenu { }
 
     public class View : Java.Lang.Object
@@ -77,6 +78,8 @@ namespace Android.Views
         public event EventHandler<FocusChangeEventArgs> FocusChange;
         public event EventHandler<KeyEventArgs> KeyPress;
 
+        public bool HasFocus { get; internal set; }
+        public bool HasOnClickListeners => clickListener != null || Click != null;
         public bool IsShown { get { View v = this; while (v != null) { if (v.Visibility != ViewStates.Visible) return false; v = v.Parent as View; } return true; } }
 
         public virtual bool PerformClick()
@@ -87,9 +90,19 @@ namespace Android.Views
             return true;
         }
 
+        /// The device's touch: the listener and the Touch event see it; returns whether it was handled.
+        public virtual bool DispatchTouchEvent(MotionEvent e)
+        {
+            var handled = touchListener?.OnTouch(this, e) ?? false;
+            var args = new TouchEventArgs(handled, e);
+            Touch?.Invoke(this, args);
+            return args.Handled;
+        }
+
         IOnClickListener clickListener;
+        IOnTouchListener touchListener;
         public void SetOnClickListener(IOnClickListener l) => clickListener = l;
-        public void SetOnTouchListener(IOnTouchListener l) { }
+        public void SetOnTouchListener(IOnTouchListener l) => touchListener = l;
         public void SetOnLongClickListener(IOnLongClickListener l) { }
         public void SetBackgroundColor(Color color) => Background = new ColorDrawable(color);
         public void SetBackgroundResource(int resid) => Background = new Drawable { ResourceId = resid };
@@ -246,6 +259,10 @@ namespace Android.Views
         public void SetGravity(GravityFlags gravity) { }
         class FrameLayoutRoot : ViewGroup { }
     }
+
+    public interface IWindowManager { Display DefaultDisplay { get; } }
+    class WindowManagerImpl : Java.Lang.Object, IWindowManager { public Display DefaultDisplay { get; } = new Display(); }
+    public class Display : Java.Lang.Object { public void GetMetrics(Android.Util.DisplayMetrics outMetrics) { } }
 
     public class WindowManagerLayoutParams : ViewGroup.LayoutParams
     {

@@ -63,7 +63,7 @@ namespace Android.Widget
         public Typeface Typeface { get; set; }
         public GravityFlags Gravity { get; set; }
         public InputTypes InputType { get; set; }
-        public int PaintFlags { get; set; }
+        public PaintFlags PaintFlags { get; set; }
         public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
         public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
         public IEditable EditableText => new Editable(Text);

@@ -57,7 +57,7 @@ namespace PriteMex.Activities
                 String savedUsuario = savedInstanceState.GetString("savedUsuario");
                 if (savedUsuario != null)
                 {
-                    loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(savedUsuario), silentLogin: true);
+                    loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(savedUsuario), save: true);
                 }
             }
 
@@ -96,7 +96,7 @@ namespace PriteMex.Activities
 
             newsText2.Text = usuario.rodada.ToString();
             turnsText.Text = usuario.personagem.turnos.ToString();
-            balanceText.Text = MaskHelper.ToMoney(usuario.empresa.dinheiro, maskDividerValue: 99999);
+            balanceText.Text = MaskHelper.ToMoney(usuario.empresa.dinheiro, minValueToFormat: 99999);
             businessText2.Text = "$ Business";
         }
 
@@ -204,7 +204,7 @@ namespace PriteMex.Activities
 
                 brokerageResultCommissionText.Visibility = ViewStates.Visible;
                 brokerageResultCommissionValue.Visibility = ViewStates.Visible;
-                brokerageResultCommissionValue.Text = MaskHelper.ToMoney(vr_comissao, maskDividerValue: 10000);
+                brokerageResultCommissionValue.Text = MaskHelper.ToMoney(vr_comissao, minValueToFormat: 10000);
             }
             else
             {
@@ -387,10 +387,10 @@ namespace PriteMex.Activities
                             {
                                 this.usuario.personagem.turnos = response.turnos;
                                 this.usuario.empresa.dinheiro = response.dinheiro;
-                                this.loginHelper.SetUsuario(this.usuario, silentLogin: true);
+                                this.loginHelper.SetUsuario(this.usuario, save: true);
 
                                 this.turnsText.Text = response.turnos.ToString();
-                                this.balanceText.Text = MaskHelper.ToMoney(response.dinheiro, maskDividerValue: 99999);
+                                this.balanceText.Text = MaskHelper.ToMoney(response.dinheiro, minValueToFormat: 99999);
 
                                 this.toggleBrokerageStatus(response.compra_realizada, response.vr_comissao, response.feedback_msg);
                             }, null);

@@ -259,7 +259,7 @@ namespace PriteMex.Activities
                 : "Buy and/or change Building";
 
             // Open confirmation fragment
-            var fragment = new PerformOperationFragment(this, usuario, title, 1, (float)value, usuario.empresa.dinheiro, moneyTitle: "Business Balance", cashEntity: "Legal Person", sideLabel: "Cash");
+            var fragment = new PerformOperationFragment(this, usuario, title, 1, (float)value, usuario.empresa.dinheiro, accountType: "Business Balance", holderType: "Legal Person", paymentType: "Cash");
             fragment.Show(SupportFragmentManager, "performOperation");
 
             fragment.OnConfirm += () =>

@@ -53,7 +53,7 @@ namespace PriteMex.Activities
                 if (savedUsuario != null)
                 {
                     var recoveredUsuario = JsonConvert.DeserializeObject<Usuario>(savedUsuario);
-                    loginHelper.SetUsuario(recoveredUsuario, saveGrafico: true);
+                    loginHelper.SetUsuario(recoveredUsuario, save: true);
                 }
             }
 
@@ -85,7 +85,7 @@ namespace PriteMex.Activities
 
             closeBtn.Click += (e, i) =>
             {
-                closeBtn.StartAnimation(new AlphaAnimation(alphaFrom: 1.0f, alphaTo: 0.8f));
+                closeBtn.StartAnimation(new AlphaAnimation(1.0f, 0.8f));
                 Finish();
             };
 
@@ -97,7 +97,7 @@ namespace PriteMex.Activities
             productNameTxt.Text = oferta.dproduto;
 
             qualificationTxt.Text = oferta.qualidade.ToString("N1");
-            rentabilityTxt.Text = MaskHelper.ToMoney(oferta.valor, max: 1000, returnRounded: true);
+            rentabilityTxt.Text = MaskHelper.ToMoney(oferta.valor, minValueToFormat: 1000, showCents: false);
             dailyRequestTxt.Text = oferta.qtde_estoque.ToString();
             stockQuantityTxt.Text = oferta.qtde_mostruario.ToString();
 
@@ -125,7 +125,7 @@ namespace PriteMex.Activities
             //confirma operação
             confirmBtn.Click += (e, i) =>
             {
-                confirmBtn.StartAnimation(new AlphaAnimation(alphaFrom: 1.0f, alphaTo: 0.8f));
+                confirmBtn.StartAnimation(new AlphaAnimation(1.0f, 0.8f));
                 //obtem quantidade da compra
                 //se a quantidade for invalida, informa o usuario 
                 if (!int.TryParse(quantityEdt.Text.Trim(), out quantidade) || quantidade < 1)
@@ -174,7 +174,7 @@ namespace PriteMex.Activities
 
             weekTurnsTxt.Text = usuario.rodada.ToString();
             turnsTxt.Text = usuario.personagem.turnos.ToString();
-            moneyTxt.Text = MaskHelper.ToMoney(usuario.empresa.dinheiro, max: 99999, returnRounded: false);
+            moneyTxt.Text = MaskHelper.ToMoney(usuario.empresa.dinheiro, minValueToFormat: 99999, showCents: true);
             moneyTypeTxt.Text = "Business $";
         }
 

@@ -166,7 +166,7 @@ namespace PriteMex.Activities
             }
             //Populate Spinner
             quantitySpinner.Adapter = new ArrayAdapter<int>(this, Android.Resource.Layout.SimpleSpinnerItem, quantityList);
-            quantitySpinner.SetSelection(produto.qtde_mostruario);
+            quantitySpinner.SetSelection((int)produto.qtde_mostruario);
 
 
             //Setup Cost Edt

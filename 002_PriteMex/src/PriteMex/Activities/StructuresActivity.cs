@@ -163,7 +163,7 @@ namespace PriteMex.Activities {
                 return;
             }
 
-            PerformOperationFragment fragment = new PerformOperationFragment(this, usuario, "Upgrade structure", 1, (float)estrutura.custo, usuario.empresa.dinheiro, label_balance: "Business Balance", label_person_type: "Legal Person", label_type_account: "Cash");
+            PerformOperationFragment fragment = new PerformOperationFragment(this, usuario, "Upgrade structure", 1, (float)estrutura.custo, usuario.empresa.dinheiro, accountType: "Business Balance", holderType: "Legal Person", paymentType: "Cash");
             fragment.Show(this.SupportFragmentManager, "performOperation");
             fragment.OnConfirm += () => {
                 fragment.Dismiss();

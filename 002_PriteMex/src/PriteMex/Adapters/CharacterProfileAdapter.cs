@@ -47,8 +47,8 @@ namespace PriteMex.Adapters
 			{
 				var vh = (holder as CharacterProfileHeaderVh);
 
-				vh.patrimonyText.Text = MaskHelper.ToMoney(personagem.patrimonio, 99999, withCents: false, currencySymbol: "$ ");
-				vh.moneyText.Text = MaskHelper.ToMoney(personagem.dinheiro, 99999, withCents: false, currencySymbol: "$ ");
+				vh.patrimonyText.Text = MaskHelper.ToMoney(personagem.patrimonio, 99999, showCents: false, symbol: "$ ");
+				vh.moneyText.Text = MaskHelper.ToMoney(personagem.dinheiro, 99999, showCents: false, symbol: "$ ");
 
                 vh.patrimonyRankText.Text = "Rank #" + personagem.rank_patrimonio.ToString();
                 vh.moneyRankText.Text = "Rank #" + personagem.rank_dinheiro.ToString();
@@ -62,7 +62,7 @@ namespace PriteMex.Adapters
 
 				vh.businessNameText.Text = item.nome_fantasia;
 				vh.segmentText.Text = item.dramo_atividade;
-				vh.valuationText.Text = MaskHelper.ToMoney(item.valuation, 1000, withCents: false, currencySymbol: "$ ");
+				vh.valuationText.Text = MaskHelper.ToMoney(item.valuation, 1000, showCents: false, symbol: "$ ");
 
 				var itemAvatar = item.inventario.FirstOrDefault(x => x.equipped == 1 && x.item.dtipo_cosmetico == "Avatars");
 				var itemBorder = item.inventario.FirstOrDefault(x => x.equipped == 1 && x.item.dtipo_cosmetico == "Borders");

@@ -47,7 +47,7 @@ namespace PriteMex.Adapters
             var vh = new EmployeesBuyerFunctionMaxItemsVh(row);
 
             vh.productNameText.Text = item.dproduto;
-            vh.costText.Text = MaskHelper.ToMoney(item.valor, 1000, withCents: false, "$ ");
+            vh.costText.Text = MaskHelper.ToMoney(item.valor, 1000, showCents: false, "$ ");
             vh.ratingText.Text = item.qualidade.ToString("N1");
 
             vh.maxQtyEdt.Text = item.max_estoque.ToString();

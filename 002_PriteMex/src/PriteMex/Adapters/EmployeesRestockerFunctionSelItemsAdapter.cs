@@ -55,7 +55,7 @@ namespace PriteMex.Adapters
             var vh = new EmployeesRestockerFunctionSelItemsVh(row);
 
             vh.productNameText.Text = item.dproduto;
-            vh.costText.Text = MaskHelper.ToMoney(item.valor, 1000, withCents: false, "$ ");
+            vh.costText.Text = MaskHelper.ToMoney(item.valor, 1000, showCents: false, "$ ");
             vh.ratingText.Text = item.qualidade.ToString("N1");
 
             vh.checkbox.Checked = selectedItems.Any(x => x.id_produto == item.id_produto);

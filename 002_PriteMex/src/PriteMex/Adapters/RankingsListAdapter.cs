@@ -28,7 +28,7 @@ namespace PriteMex.Adapters
 
         public Action<int> OnRowClick;
 
-        public RankingsListAdapter(Context context, List<Personagem> items, Usuario usuario, int currentPosition, bool isPatrimony)
+        public RankingsListAdapter(Context context, List<Personagem> items, Usuario usuario, int currentPosition, bool isPatrimony = false)
         {
             this.context = context;
             this.items = items;
@@ -51,7 +51,7 @@ namespace PriteMex.Adapters
                 vh.rankNumberText.Text = "#" + currentPosition.ToString();
                 vh.characterNameText.Text = usuario.personagem.nome + " " + usuario.personagem.sobrenome;
                 vh.usernameText.Text = usuario.usuario;
-                vh.rankValueText.Text = isPatrimony ? MaskHelper.ToMoney(usuario.personagem.patrimonio, 99999, withCents: false, currencySymbol: "$ ") : MaskHelper.ToMoney(usuario.personagem.dinheiro, 99999, withCents: false, currencySymbol: "$ ");
+                vh.rankValueText.Text = isPatrimony ? MaskHelper.ToMoney(usuario.personagem.patrimonio, 99999, showCents: false, symbol: "$ ") : MaskHelper.ToMoney(usuario.personagem.dinheiro, 99999, showCents: false, symbol: "$ ");
 
                 usernameLower = usuario.personagem.nome.ToLower().Substring(0, 2);
                 itemAvatar = usuario.personagem.inventario.FirstOrDefault(x => x.equipped == 1 && x.item.dtipo_cosmetico == "Avatars");
@@ -63,7 +63,7 @@ namespace PriteMex.Adapters
                 vh.rankNumberText.Text = "#" + position.ToString();
                 vh.characterNameText.Text = item.nome + " " + item.sobrenome;
                 vh.usernameText.Text = item.usuario;
-                vh.rankValueText.Text = isPatrimony ? MaskHelper.ToMoney(item.patrimonio, 99999, withCents: false, currencySymbol: "$ ") : MaskHelper.ToMoney(item.dinheiro, 99999, withCents: false, currencySymbol: "$ ");
+                vh.rankValueText.Text = isPatrimony ? MaskHelper.ToMoney(item.patrimonio, 99999, showCents: false, symbol: "$ ") : MaskHelper.ToMoney(item.dinheiro, 99999, showCents: false, symbol: "$ ");
 
                 usernameLower = item.nome.ToLower().Substring(0, 2);
                 itemAvatar = item.inventario.FirstOrDefault(x => x.equipped == 1 && x.item.dtipo_cosmetico == "Avatars");

@@ -2,9 +2,9 @@ using Android.Widget;
 
 namespace PriteMex.Helpers
 {
-    class ListHelper
+    static class ListHelper
     {
-        public static void SetDynamicHeight(Android.Widget.ListView mListView)
+        public static void SetDynamicHeight(this Android.Widget.ListView mListView)
         {
 
             var mListAdapter = mListView.Adapter;

@@ -40,7 +40,7 @@ namespace PriteMex.Activities
                 if (savedUsuarioJson != null)
                 {
                     var savedUsuario = JsonConvert.DeserializeObject<Usuario>(savedUsuarioJson);
-                    loginHelper.SetUsuario(savedUsuario, bypass: true); // bypass just for sure no new api interaction will be made
+                    loginHelper.SetUsuario(savedUsuario, save: true); // bypass just for sure no new api interaction will be made
                 }
             }
 

@@ -42,7 +42,7 @@ namespace PriteMex.Activities
                 string savedUsuario = savedInstanceState.GetString("savedUsuario");
                 if (savedUsuario != null)
                 {
-                    loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(savedUsuario), updateCache: true);
+                    loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(savedUsuario), save: true);
                 }
             }
             usuario = loginHelper.GetUsuario();

@@ -46,7 +46,7 @@ namespace PriteMex.Activities
 
                 if (savedUsuarioJson != null)
                 {
-                    this.loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(savedUsuarioJson), skipValidation: true);
+                    this.loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(savedUsuarioJson), save: true);
                 }
             }
 
@@ -209,7 +209,7 @@ namespace PriteMex.Activities
                                 {
                                     this.usuario.empresa.dinheiro = ofertaResponse.dinheiro;
                                     this.usuario.personagem.turnos = ofertaResponse.turnos;
-                                    this.loginHelper.SetUsuario(this.usuario, skipValidation: true);
+                                    this.loginHelper.SetUsuario(this.usuario, save: true);
 
                                     Toast.MakeText(this, $"Operation performed successfully!", ToastLength.Short).Show();
                                     var intent = new Intent(this, typeof(EmployeesActivity));

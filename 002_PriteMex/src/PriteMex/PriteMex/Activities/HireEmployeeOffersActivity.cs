@@ -44,7 +44,7 @@ namespace PriteMex.Activities
 
                 if (savedUsuarioJson != null)
                 {
-                    this.loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(savedUsuarioJson), skipValidation: true);
+                    this.loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(savedUsuarioJson), save: true);
                 }
             }
 

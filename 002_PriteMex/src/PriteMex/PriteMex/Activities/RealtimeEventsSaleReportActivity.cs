@@ -280,7 +280,7 @@ namespace PriteMex.Activities
             };
 
             pieDataSet.ValueTextSize = 12f;
-            pieDataSet.ValueFormatter = new PercentFormatter();
+            pieDataSet.ValueFormatter = new MikePhil.Charting.Formatter.PercentFormatter();
             pieDataSet.SetColors(colors.ToArray());
 
             var data = new PieData(pieDataSet);
@@ -340,7 +340,7 @@ namespace PriteMex.Activities
             };
 
             pieDataSet.ValueTextSize = 12f;
-            pieDataSet.ValueFormatter = new PercentFormatter();
+            pieDataSet.ValueFormatter = new MikePhil.Charting.Formatter.PercentFormatter();
             pieDataSet.SetColors(colors.ToArray());
 
             var data = new PieData(pieDataSet);

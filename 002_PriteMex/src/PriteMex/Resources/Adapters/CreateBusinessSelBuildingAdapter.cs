@@ -41,7 +41,7 @@ namespace PriteMex.Adapters
         private static readonly int HEADER_VIEW = 1;
         private static readonly int ROW_VIEW = 2;
 
-        public CreateBusinessSelBuildingAdapter(Context context, List<AtivoImobiliario> items, List<Filtro> areaFilters, Filtro selectedArea, List<Filtro> regionFilters, Filtro selectedRegion, Regiao regiaoPadrao, int propriedadesPersonagem, int area_util_construida = 0)
+        public CreateBusinessSelBuildingAdapter(Context context, List<AtivoImobiliario> items, List<Filtro> areaFilters, Filtro selectedArea, List<Filtro> regionFilters, Filtro selectedRegion, Regiao regiaoPadrao = null, int propriedadesPersonagem = 0, int area_util_construida = 0)
         {
             this.context = context;
             this.items = items;
@@ -55,7 +55,7 @@ namespace PriteMex.Adapters
             inflater = LayoutInflater.FromContext(context);
         }
 
-        public void UpdateItems(List<AtivoImobiliario> items, Filtro selectedArea, Filtro selectedRegion, List<Filtro> areaFilters, List<Filtro> regionFilters, Regiao regiaoPadrao, int propriedadesPersonagem)
+        public void UpdateItems(List<AtivoImobiliario> items, Filtro selectedArea, Filtro selectedRegion, List<Filtro> areaFilters, List<Filtro> regionFilters, Regiao regiaoPadrao = null, int propriedadesPersonagem = 0)
         {
             this.items = items;
             this.selectedArea = selectedArea;

@@ -68,7 +68,7 @@ namespace PriteMex.Activities
 
             closeBtn.Click += (e, i) =>
             {
-                closeBtn.StartAnimation(new AlphaAnimation(1f, alpha: 0.8f));
+                closeBtn.StartAnimation(new AlphaAnimation(1f, 0.8f));
                 Finish();
             };
         }
@@ -137,7 +137,7 @@ namespace PriteMex.Activities
 
                                             placeBitBtn.Click += (e, i) =>
                                             {
-                                                placeBitBtn.StartAnimation(new AlphaAnimation(1f, alpha: 0.8f));
+                                                placeBitBtn.StartAnimation(new AlphaAnimation(1f, 0.8f));
 
                                                 fragment = new RealestateAuctionPlaceBidFragment(this, usuario, 1, (double)(leilao.vr_ultimo_lance != null ? leilao.vr_ultimo_lance : leilao.vr_lance_inicial), leilao.vr_lance_inicial);
                                                 fragment.Show(SupportFragmentManager, "performOperation");

@@ -21,6 +21,7 @@ using Android.Content.Res;
 using Android.Graphics.Drawables;
 using Android.Text;
 using Android.Text.Style;
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 
 namespace PriteMex.Activities
 {

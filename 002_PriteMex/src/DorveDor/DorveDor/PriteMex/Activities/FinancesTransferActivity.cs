@@ -154,25 +154,25 @@ namespace PriteMex.Activities
                     performOperationFragment = new PerformOperationFragment(
                         this,
                         usuario,
-                        operacao: "Deposit funds",
-                        tipoTransacao: 1,
-                        finalValue: transferValue,
+                        operationName: "Deposit funds",
+                        costTurns: 1,
+                        costMoney: transferValue,
                         balance: usuario.personagem.dinheiro,
-                        leftText: "Safe Box",
-                        rightText: "Personal",
-                        bottomText: "Cash"
+                        accountType: "Safe Box",
+                        holderType: "Personal",
+                        paymentType: "Cash"
                     );
                 } else {
                     performOperationFragment = new PerformOperationFragment(
                         this,
                         usuario,
-                        operacao: "Withdraw funds",
-                        tipoTransacao: 1,
-                        finalValue: transferValue,
+                        operationName: "Withdraw funds",
+                        costTurns: 1,
+                        costMoney: transferValue,
                         balance: usuario.empresa.dinheiro,
-                        leftText: "Business Balance",
-                        rightText: "Legal Person",
-                        bottomText: "Cash"
+                        accountType: "Business Balance",
+                        holderType: "Legal Person",
+                        paymentType: "Cash"
                     );
                 }
 

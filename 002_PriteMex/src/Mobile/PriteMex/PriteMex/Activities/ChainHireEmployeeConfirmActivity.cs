@@ -144,7 +144,7 @@ namespace PriteMex.Activities
                         var exampleResponse = new
                         {
                             retorno = "",
-                            turnos = 0f,
+                            turnos = 0,
                             dinheiro = 0
                         };
                         var success = JsonConvert.DeserializeAnonymousType(response, exampleResponse);

@@ -29,7 +29,7 @@ namespace PriteMex.Fragments
         {
         }
 
-        public PerformOperationFragment(Activity context, Usuario usuario, string operationName, int costTurns, double costMoney, double? balance = null, string accountType = null, string holderType = null, string paymentType = null)
+        public PerformOperationFragment(Activity context, Usuario usuario, string operationName, int costTurns = 1, double costMoney = 0, double? balance = null, string accountType = null, string holderType = null, string paymentType = null)
         {
             this.context = context;
             this.usuario = usuario;
@@ -40,6 +40,11 @@ namespace PriteMex.Fragments
             this.accountType = accountType;
             this.holderType = holderType;
             this.paymentType = paymentType;
+        }
+
+        public enum Tipo
+        {
+            transferencia_inter_rede = 1
         }
 
         public Action OnConfirm;
