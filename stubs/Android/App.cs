@@ -168,6 +168,8 @@ namespace Android.App
             = new List<(string, EventHandler<DialogClickEventArgs>, DialogButtonType)>();
         public AlertDialog(Context context) : base(context) { }
 
+        public bool HasButton(string text) => buttons.Any(b => b.text == text);
+
         public void Press(string text)
         {
             var b = buttons.First(x => x.text == text);

@@ -156,9 +156,9 @@ namespace Android.Content.PM
     {
         internal static (string package, string versionName, int versionCode) Manifest()
         {
-            var path = Host.ManifestPath;
-            if (path == null || !File.Exists(path)) return ("", "", 0);
-            var root = System.Xml.Linq.XDocument.Load(path).Root;
+            var xml = Host.ResourceText("AndroidManifest.xml");
+            if (xml == null) return ("", "", 0);
+            var root = System.Xml.Linq.XDocument.Parse(xml).Root;
             System.Xml.Linq.XNamespace a = "http://schemas.android.com/apk/res/android";
             return ((string)root.Attribute("package"), (string)root.Attribute(a + "versionName"), (int?)root.Attribute(a + "versionCode") ?? 0);
         }

@@ -101,12 +101,13 @@ namespace Android.Util
     }
     public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
     public static class TypedValue { public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics) => value * metrics.Density; }
+    /// The log goes to standard error.
     public static class Log
     {
-        public static int Debug(string tag, string msg) => 0;
-        public static int Error(string tag, string msg) => 0;
-        public static int Info(string tag, string msg) => 0;
-        public static int WriteLine(LogPriority priority, string tag, string msg) => 0;
+        public static int Debug(string tag, string msg) => WriteLine(LogPriority.Debug, tag, msg);
+        public static int Error(string tag, string msg) => WriteLine(LogPriority.Error, tag, msg);
+        public static int Info(string tag, string msg) => WriteLine(LogPriority.Info, tag, msg);
+        public static int WriteLine(LogPriority priority, string tag, string msg) { System.Console.Error.WriteLine(priority + "/" + tag + ": " + msg); return 0; }
     }
     public enum LogPriority { Debug = 3, Info = 4, Error = 6 }
 }

@@ -16,6 +16,10 @@ namespace Android.App
         public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state));
         public override void Send(SendOrPostCallback d, object state) => d(state);
         public override SynchronizationContext CreateCopy() => this;
+        /// async void methods started on the UI thread and not yet finished: background work the device waits for.
+        public int Running;
+        public override void OperationStarted() => Interlocked.Increment(ref Running);
+        public override void OperationCompleted() => Interlocked.Decrement(ref Running);
         public bool RunOne(int timeoutMs)
         {
             if (!queue.TryTake(out var item, timeoutMs)) return false;
@@ -29,7 +33,6 @@ namespace Android.App
         public static readonly UiContext Ui = new UiContext();
         public static Assembly AppAssembly;
         public static string DataDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pritemex-device");
-        public static string ManifestPath;
         public static readonly List<Activity> Stack = new List<Activity>();
         public static readonly List<string> Toasts = new List<string>();
         public static readonly List<Dialog> Dialogs = new List<Dialog>();
@@ -56,10 +59,20 @@ namespace Android.App
             while (Environment.TickCount64 - start < maxMs)
             {
                 if (Ui.RunOne(quietMs)) continue;
-                if (Volatile.Read(ref Pending) > 0) continue;
+                if (Volatile.Read(ref Pending) > 0 || Volatile.Read(ref Ui.Running) > 0) continue;
                 if (Ui.RunOne(quietMs)) continue;
                 break;
             }
+        }
+
+        /// A fresh device: no activity, dialog, toast or queued work left from before.
+        public static void Reset()
+        {
+            foreach (var a in Stack.ToArray()) Run(a.Destroy);
+            Dialogs.Clear();
+            Toasts.Clear();
+            while (Ui.RunOne(0)) { }
+            strings = null;
         }
 
         public static void Start(Type activity, Intent intent = null)

@@ -184,7 +184,12 @@ namespace Android.Views
             children.Insert(Math.Min(Math.Max(index, 0), children.Count), child);
             child.Parent = this;
             child.Context ??= Context;
+            var lp = child.LayoutParameters;
+            if (lp == null || lp.GetType() == typeof(LayoutParams) || lp.GetType() == typeof(MarginLayoutParams))
+                child.LayoutParameters = GenerateLayoutParams(lp ?? new LayoutParams(-1, -2));
         }
+        /// The layout params a child of this group carries, as Android makes them.
+        protected virtual LayoutParams GenerateLayoutParams(LayoutParams p) => new MarginLayoutParams(p);
         public void AddView(View child, LayoutParams lp) { child.LayoutParameters = lp; AddView(child); }
         public void AddView(View child, int index, LayoutParams lp) { child.LayoutParameters = lp; AddView(child, index); }
         public void RemoveView(View child) { if (children.Remove(child)) child.Parent = null; }

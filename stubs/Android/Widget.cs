@@ -200,6 +200,7 @@ namespace Android.Widget
         public FrameLayout() { }
         public FrameLayout(Context context) : base(context) { }
         public FrameLayout(Context context, Android.Util.IAttributeSet attrs) : base(context) { }
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p.Width, p.Height);
         public new class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int w, int h) : base(w, h) { }
@@ -216,6 +217,7 @@ namespace Android.Widget
         public Orientation Orientation { get; set; } = Orientation.Vertical;
         public GravityFlags Gravity { get; set; }
         public float WeightSum { get; set; }
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p);
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
         public new class LayoutParams : ViewGroup.MarginLayoutParams
         {
@@ -231,6 +233,7 @@ namespace Android.Widget
     {
         public RelativeLayout() { }
         public RelativeLayout(Context context) : base(context) { }
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p);
         public new class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int w, int h) : base(w, h) { }
