@@ -50,12 +50,12 @@ namespace PriteMex.Device
             switch (w[0])
             {
                 case "tap" when w.Length == 2:
-                    Find(w[1]).PerformClick();
+                    Tap(Find(w[1]));
                     break;
                 case "tap":
                     var rest = w[2].Split(' ');
                     var row = Row(Find(w[1]), int.Parse(rest[0]));
-                    if (rest.Length > 1) Find(rest[1], row).PerformClick();
+                    if (rest.Length > 1) Tap(Find(rest[1], row));
                     else if (Find(w[1]) is AdapterView list) list.ClickRow(int.Parse(rest[0]));
                     else row.PerformClick();
                     break;
@@ -92,6 +92,14 @@ namespace PriteMex.Device
                 default:
                     throw new ArgumentException("unknown command: " + string.Join(" ", w));
             }
+        }
+
+        /// A finger's tap: the view itself, else the nearest parent that handles clicks.
+        static void Tap(View v)
+        {
+            var target = v;
+            while (target != null && !target.HasOnClickListeners && !(target is CompoundButton)) target = target.Parent as View;
+            (target ?? v).PerformClick();
         }
 
         static IEnumerable<View> Layers()

@@ -344,10 +344,18 @@ namespace AndroidX.RecyclerView.Widget
         public void SetLayoutManager(LayoutManager manager) => layoutManager = manager;
         public void SetAdapter(Adapter value)
         {
-            if (adapter != null) adapter.Changed -= Render;
+            if (adapter != null) adapter.Changed -= RequestRender;
             adapter = value;
-            if (adapter != null) adapter.Changed += Render;
-            Render();
+            if (adapter != null) adapter.Changed += RequestRender;
+            RequestRender();
+        }
+        bool renderPending;
+        /// View holders are made and bound in the next layout pass on the UI thread, as on Android.
+        void RequestRender()
+        {
+            if (renderPending) return;
+            renderPending = true;
+            Host.Ui.Post(_ => { renderPending = false; Render(); }, null);
         }
         public void SwapAdapter(Adapter value, bool remove) => SetAdapter(value);
         public void SetHasFixedSize(bool b) => HasFixedSize = b;

@@ -352,10 +352,18 @@ namespace Android.Widget
         public BaseAdapter RawAdapter => adapter;
         protected void SetRawAdapter(IAdapter value)
         {
-            if (adapter != null) adapter.Changed -= Render;
+            if (adapter != null) adapter.Changed -= RequestRender;
             adapter = value as BaseAdapter;
-            if (adapter != null) adapter.Changed += Render;
-            Render();
+            if (adapter != null) adapter.Changed += RequestRender;
+            RequestRender();
+        }
+        bool renderPending;
+        /// Rows are laid out in the next layout pass on the UI thread, as on Android.
+        void RequestRender()
+        {
+            if (renderPending) return;
+            renderPending = true;
+            Host.Ui.Post(_ => { renderPending = false; Render(); }, null);
         }
         protected virtual void Render()
         {
@@ -429,11 +437,15 @@ namespace Android.Widget
     {
         public AbsSpinner() { }
         public AbsSpinner(Context context) : base(context) { }
-        int selected = -1;
+        int selected = -1, notified = -1;
+        bool laidOut;
         public int SelectedItemPosition => selected;
         public Java.Lang.Object SelectedItem => selected >= 0 && RawAdapter != null && selected < RawAdapter.Count ? RawAdapter.GetItem(selected) : null;
-        public override ISpinnerAdapter Adapter { get => base.Adapter; set { base.Adapter = value; selected = -1; if (Count > 0) SetSelection(0); } }
-        public void SetSelection(int position) { if (position == selected || position < 0 || position >= Count) return; selected = position; Selected(position); }
+        public override ISpinnerAdapter Adapter { get => base.Adapter; set { selected = notified = -1; laidOut = false; base.Adapter = value; if (Count > 0) selected = 0; } }
+        /// The listener hears of a selection once the spinner is laid out, as on Android.
+        public void SetSelection(int position) { if (position < 0 || position >= Count) return; selected = position; if (laidOut) Notify(); }
+        void Notify() { if (selected >= 0 && selected != notified) { notified = selected; Selected(selected); } }
+        protected override void Render() { base.Render(); laidOut = true; if (selected < 0 && Count > 0) selected = 0; Notify(); }
         public void SetSelection(int position, bool animate) => SetSelection(position);
         protected override View RenderRow(int i) => RawAdapter.GetView(i, null, this);
         public override IEnumerable<View> Children => selected >= 0 && selected < Rows.Count ? new[] { Rows[selected] } : Enumerable.Empty<View>();

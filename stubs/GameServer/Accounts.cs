@@ -21,7 +21,7 @@ namespace PriteMex.GameServer
         static JObject Pers(C c, JObject p)
         {
             var u = c.Users.First(u => u["personagens"].Contains(p));
-            var o = Strip(p); o["patrimonio"] = Patrimonio(p); o["usuario"] = u["usuario"]; o["inventario"] = Inv(c, u, "p" + p["id_personagem"]);
+            var o = Strip(p); o["patrimonio"] = Patrimonio(p); o["aposentadoria"] = p["aposentadoria"]; o["usuario"] = u["usuario"]; o["inventario"] = Inv(c, u, "p" + p["id_personagem"]);
             var all = c.Chars.ToList();
             o["rank_dinheiro"] = all.Count(x => (double)x["dinheiro"] > (double)p["dinheiro"]) + 1;
             o["rank_patrimonio"] = all.Count(x => Patrimonio(x) > Patrimonio(p)) + 1;
@@ -92,6 +92,7 @@ namespace PriteMex.GameServer
             {
                 var p = c.Pj; var m = new { tempo_atividade = (int)c.W["rodada"], receita_media = L(p, "empresas").Sum(e => (double)e["dinheiro"]), lucro_medio = 0.0, score_credito = 500 };
                 if (c.I("aceite") == 1) { p.Remove(); c.U["atual"] = c.U["personagens"].FirstOrDefault()?["id_personagem"]; }
+                else if (p["aposentadoria"] is JObject a) a["aceite"] = 0;
                 return new { metricas = m };
             };
             H["getDadosPersonagem"] = c =>
