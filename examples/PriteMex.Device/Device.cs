@@ -182,6 +182,7 @@ namespace PriteMex.Device
             if (v is BaseSlider sl) parts.Add("value " + sl.Label);
             if (v is ProgressBar pb && !(v is SeekBar) && pb.Progress != 0) parts.Add("progress " + pb.Progress);
             if (!v.Enabled) parts.Add("(disabled)");
+            if (v.Activated) parts.Add("(active)");
             var chart = v.GetType().Namespace?.StartsWith("MikePhil") == true ? v.ToString() : null;
             if (chart != null && chart != v.GetType().FullName) parts.Add("chart " + chart);
             return string.Join("  ", parts);
