@@ -16,12 +16,12 @@ namespace PriteMex.GameServer
         static JObject Rede(C c, JObject r) => G.Merge(Strip(r), new { empresa_ativa_idx = 0, empresas = c.Units(r).Select(e => Emp(c, e)) });
         static IEnumerable<JObject> Unchained(C c) => L(c.Pj, "empresas").Children<JObject>().Where(e => !L(c.Pj, "redes").Any(r => r["empresas_ids"].Any(i => (int)i == (int)e["id_empresa"])));
         static IEnumerable<JObject> Offers(C c, string k, JObject e) => c.W[k].Children<JObject>().Where(o => o["id_ramo_atividade"] == null || (int)o["id_ramo_atividade"] == (int)e["id_ramo_atividade"]);
-        static JObject Estoque(JObject e, IEnumerable<JToken> ps = null) { ps ??= L(e, "produtos"); return new() { ["qtde_produtos"] = ps.Sum(p => (double)p["qtde_estoque"]), ["max_produtos"] = L(e, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "estoque")?["capacidade"] ?? 1000, ["vr_total_custo"] = ps.Sum(p => (double)p["qtde_estoque"] * (double)p["vr_un_custo"]), ["qualidade_media"] = ps.Select(p => (double)p["qualidade"]).DefaultIfEmpty(0).Average() }; }
+        static JObject Estoque(JObject e, IEnumerable<JToken> ps = null) { ps ??= L(e, "produtos"); return new() { ["qtde_produtos"] = ps.Sum(p => (int)p["qtde_estoque"]), ["max_produtos"] = L(e, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "estoque")?["capacidade"] ?? 1000, ["vr_total_custo"] = ps.Sum(p => (double)p["qtde_estoque"] * (double)p["vr_un_custo"]), ["qualidade_media"] = ps.Select(p => (double)p["qualidade"]).DefaultIfEmpty(0).Average() }; }
         static JObject Area(JObject e, JObject a)
         {
             var ps = L(e, "produtos").Where(p => (int?)p["id_tipo_area_venda"] == (int)a["id_tipo_area_venda"]).ToList();
             double custo = ps.Sum(p => (double)p["qtde_area_venda"] * (double)p["vr_un_custo"]), venda = ps.Sum(p => (double)p["qtde_area_venda"] * (double)p["vr_un_venda"]);
-            return G.Merge((JObject)a.DeepClone(), new { qtde_produtos = ps.Sum(p => (double)p["qtde_area_venda"]), vr_total_custo = custo, vr_total_venda = venda, lucro_esperado = venda - custo, margem_lucro = custo > 0 ? (venda - custo) / custo * 100 : 0 });
+            return G.Merge((JObject)a.DeepClone(), new { qtde_produtos = ps.Sum(p => (int)p["qtde_area_venda"]), vr_total_custo = custo, vr_total_venda = venda, lucro_esperado = venda - custo, margem_lucro = custo > 0 ? (venda - custo) / custo * 100 : 0 });
         }
 
         static void AddBusiness(Dictionary<string, Func<C, object>> H)
@@ -153,13 +153,13 @@ namespace PriteMex.GameServer
             {
                 var e = c.E(); var of = Find(c.W["ofertas_produto"], "id_oferta", c["id_oferta_"] ?? c["id_oferta"]); var q = (int?)(c["quantidade_"] ?? c["quantidade"]) ?? 0;
                 if (q <= 0) throw new Fail("qtde-insuficiente");
-                var st = Estoque(e); if ((double)st["qtde_produtos"] + q > (double)st["max_produtos"]) throw new Fail("qtde-excedente");
+                var st = Estoque(e); if ((double)st["qtde_produtos"] + q > (double)st["max_produtos"]) throw new Fail("qtde-insuficiente", new JObject { ["qtde_disponivel"] = (int)st["max_produtos"] - (int)st["qtde_produtos"] });
                 var r = c.Pay((double)of["valor"] * q, e);
                 var tp = c.W["tipos_produto"].First(t => (int)t["id_tipo_produto"] == (int)of["id_tipo_produto"]);
                 var p = L(e, "produtos").Children<JObject>().FirstOrDefault(p => (int)p["id_produto"] == (int)of["id_produto"]);
                 if (p == null) L(e, "produtos").Add(p = new JObject { ["id_produto"] = of["id_produto"], ["id_tipo_produto"] = of["id_tipo_produto"], ["dproduto"] = of["dproduto"], ["nome_foto"] = of["nome_foto"], ["qualidade"] = of["qualidade"], ["qtde_estoque"] = 0, ["qtde_mostruario"] = 0, ["qtde_area_venda"] = 0, ["vr_un_venda"] = (double)of["valor"] * 1.5, ["margem_min"] = tp["margem_min"], ["margem_max"] = tp["margem_max"], ["margem_produto"] = 50 });
                 p["qtde_estoque"] = (double)p["qtde_estoque"] + q; p["vr_un_custo"] = of["valor"];
-                return G.Merge(r, new { qtde_disponivel = p["qtde_estoque"], produtoLista = p });
+                return G.Merge(r, new { qtde_disponivel = (int)p["qtde_estoque"], produtoLista = p });
             };
             H["getEmpresaCategoriasEstoque"] = c => { var e = c.E(); return new { categorias = L(e, "produtos").GroupBy(p => (int)p["id_tipo_produto"]).Select(g => G.Merge(Estoque(e, g), new { id_tipo_produto = g.Key, dtipo_produto = c.W["tipos_produto"].First(t => (int)t["id_tipo_produto"] == g.Key)["dtipo_produto"] })) }; };
             H["getEmpresaCategoriaEstoqueProdutos"] = c => new { produtos = L(c.E(), "produtos").Where(p => (int)p["id_tipo_produto"] == c.N(1)) };
