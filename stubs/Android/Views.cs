@@ -295,6 +295,7 @@ namespace Android.Views
         }
 
         static readonly XNamespace A = "http://schemas.android.com/apk/res/android";
+        static readonly XNamespace App = "http://schemas.android.com/apk/res-auto";
         static Dictionary<string, Type> types;
 
         static Type TypeOf(string element)
@@ -328,6 +329,8 @@ namespace Android.Views
                 tv.Hint = Resolve((string)e.Attribute(A + "hint"));
             }
             if ((string)e.Attribute(A + "checked") == "true" && view is Android.Widget.CompoundButton cb) cb.Checked = true;
+            if (view is Google.Android.Material.Slider.BaseSlider sl && e.Attribute(App + "valueTo") is XAttribute to)
+            { sl.ValueFrom = float.Parse((string)e.Attribute(App + "valueFrom") ?? "0", System.Globalization.CultureInfo.InvariantCulture); sl.ValueTo = float.Parse(to.Value, System.Globalization.CultureInfo.InvariantCulture); }
             if (view is ViewGroup g)
                 foreach (var child in e.Elements()) g.AddView(Build(child));
             return view;
