@@ -144,9 +144,9 @@ namespace PriteMex.Activities
 
                     var valueString = value.ToString("N2");
 
-                    if (valueString.IndexOf(',') > -1)
+                    if (valueString.IndexOf('.') > -1)
                     {
-                        sellPriceEdt.Text = valueString.Remove(valueString.IndexOf(','), 1);
+                        sellPriceEdt.Text = valueString.Remove(valueString.IndexOf('.'), 1);
                     }
                     else
                     {
@@ -170,7 +170,7 @@ namespace PriteMex.Activities
 
 
             //Setup Cost Edt
-            sellPriceEdt.Text = produto.vr_un_venda.ToString("N2").Replace(",", string.Empty);
+            sellPriceEdt.Text = produto.vr_un_venda.ToString("N2").Replace(".", string.Empty);
             if (produto.vr_un_venda == 0)
             {
                 maskListener = new MaskCurrencyReverse(sellPriceEdt, "");
