@@ -58,11 +58,11 @@ namespace PriteMex.GameServer
                 L(e, "servicos").Add(s); return r;
             };
             H["cancelarServico"] = c => { var e = c.E(); var s = Find(e["servicos"], "id_servico", c["id_servico"], "servico-invalido"); var r = c.Pay((double?)s["vr_cancelamento"] ?? 0, e); s.Remove(); return r; };
-            H["getEmpresaPublicidadesAssistente"] = c => new { servicos = L(c.E(), "servicos").Where(s => (int?)s["id_tipo_servico"] == 2) };
+            H["getEmpresaPublicidadesAssistente"] = c => new { servicos = L(c.E(), "servicos").Where(s => (int?)s["id_tipo_servico"] == 2).Select(s => G.Merge((JObject)s.DeepClone(), new { vr_sinal = Renewal(s) })) };
             H["pagarPublicidadesEmpresaAssistente"] = c =>
             {
                 var e = c.E(); var ss = L(e, "servicos").Where(s => (int?)s["id_tipo_servico"] == 2 && L(c.B, "servicos_selecionados").Any(i => (int)i == (int)s["id_servico"])).ToList();
-                var r = c.Pay(ss.Sum(s => (double)s["vr_rodada"]), e); ss.ForEach(s => s["rodadas_restantes"] = ((int?)s["rodadas_restantes"] ?? 0) + 1); return r;
+                var r = c.Pay(ss.Sum(Renewal), e); ss.ForEach(s => s["rodadas_restantes"] = ((int?)s["rodadas_restantes"] ?? 0) + 1); return r;
             };
 
             H["searchOfertasEmprestimo"] = c =>
@@ -154,6 +154,7 @@ namespace PriteMex.GameServer
             H["demitirFuncionarioRede"] = c => { var rd = c.R(); var cg = Cargos(c, rd).FirstOrDefault(x => (int?)x["funcionario"]?["id_funcionario"] == c.I("id_funcionario")) ?? throw new Fail("funcionario-invalido"); var r = c.Pay(0); cg["funcionario"] = null; return r; };
         }
 
+        static double Renewal(JToken s) => (double?)s["vr_sinal"] ?? (double)s["vr_rodada"]; // an ad renews at its down payment, else one round
         static JArray Caixas(JObject e) => (JArray)(e["caixas"] ??= JArray.FromObject(new[] { new { num_caixa = 1, doperador = "-", dstatus = "Closed", is_operating = false, capacidade = 10 } }));
         static JArray Cargos(C c, JObject rd) => (JArray)(rd["cargos"] ??= c.W["cargos_rede"].DeepClone());
         static void Sigla(JObject rd, C c) { int i = 0; foreach (var e in c.Units(rd)) e["sigla_rede"] = ((string)rd["drede"]).ToUpper()[..Math.Min(3, ((string)rd["drede"]).Length)] + "-" + ++i; }

@@ -5,11 +5,14 @@ namespace PriteMex.Tests
     public class ServicesTests
     {
         // Demo Fashion (home row 1): $ 8.000, 40 turns, a radio ad for 3 rounds and an essential cleaning for 5.
-        static Game OpenServices()
+        // Demo Fashion II (its chain's second unit): $ 3.000, a marketing assistant, flyers for 1 round, $ 6.000 receivable, a loan of Rival Bank.
+        static Game OpenServices(bool second = false)
         {
             var g = new Game();
             g.SignIn();
-            g.Do("tap home_list 1 card", "back", "tap recyclerView 4 card");
+            g.Do("tap home_list 1 card", "back");
+            if (second) g.Do("tap chainList 1 chainBusinessItem");
+            g.Do("tap recyclerView 4 card");
             Assert.StartsWith("== ServicesActivity", g.Screen);
             return g;
         }
@@ -35,6 +38,50 @@ namespace PriteMex.Tests
             g.Do("tap services_list 1 card");
             Assert.Contains("cannot be canceled", g.Screen);
             Assert.DoesNotContain("cancelBtn", g.Screen);
+        }
+    
+        [Fact]
+        public void MarketingAssistantListsTheAdsDueAndPaysThem()
+        {
+            using var g = OpenServices(second: true);
+            g.Do("tap services_list 0 card");
+            Assert.StartsWith("== MarketingAssistantActivity", g.Screen);
+            Assert.Contains("marketingAssistantTextCostRow  TextView  \"Rounds left: 1. Cash signal: $ 80\"", g.Screen);
+            Assert.Contains("confirmBtn  Button  \"Renew - $ 80\"", g.Screen);
+            g.Do("tap confirmBtn", "tap confirm_btn");
+            Assert.StartsWith("== ServicesActivity", g.Screen);
+            Assert.Contains("roundsText  TextView  \"2 rounds\"", g.Screen);
+            g.Do("tap services_list 1 card");
+            Assert.Contains("tvMoneyInHand  TextView  \"$ 2.920\"", g.Screen);
+        }
+
+        [Fact]
+        public void BorrowsWithReceivablesAsGuaranteeCancelsTheProposalAndOpensALoan()
+        {
+            using var g = OpenServices(second: true);
+            g.Do("tap add_btn", "tap servicos_list 3 card");
+            Assert.Contains("bank_name_textView  TextView  \"Demo Bank\"", g.Screen);
+            Assert.Contains("bank_name_textView  TextView  \"Rival Bank\"", g.Screen);
+            g.Do("tap idRecyclerView 1 card_view", "check services_loans_proposal_create_guarantee_receivables");
+            Assert.Contains("disponivelText  TextView  \"$ 3.700\"", g.Screen);
+            g.Do("tap confirmBtn", "slide services_loans_proposal_create_credit_value 5000");
+            Assert.Contains("saldoNecessarioText  TextView  \"$ 5.300\"", g.Screen);
+            Assert.Contains("confirmBtn  Button  (disabled)", g.Screen);
+            Assert.Contains("guarantee_receivables  CheckBox  [ ]", g.Screen);
+
+            g.Do("back", "slide services_loans_proposal_create_credit_value 3000", "slide services_loans_proposal_create_term 4",
+                 "check services_loans_proposal_create_guarantee_receivables", "tap confirmBtn", "tap services_loans_proposal_create_confirm", "tap confirm_btn");
+            Assert.Contains("proposalStatusText  TextView  \"Pending proposal\"", g.Screen);
+            g.Do("tap services_list 3 card");
+            Assert.Contains("totalContractTv  TextView  \"$ 3.360\"", g.Screen);
+            Assert.Contains("requireGuaranteeTv  TextView  \"Yes\"", g.Screen);
+            g.Do("tap cancelProposalBtn", "button Cancel proposal");
+            Assert.StartsWith("== ServicesActivity", g.Screen);
+            Assert.DoesNotContain("Proposal #", g.Screen);
+
+            g.Do("tap services_list 2 card");
+            Assert.Contains("txContratoId  TextView  \"Contract #01702\"", g.Screen);
+            Assert.Contains("txInstallmentsPendent  TextView  \"Remaining installments: 4\"", g.Screen);
         }
     }
 }
