@@ -344,11 +344,14 @@ namespace AndroidX.RecyclerView.Widget
         public void SetLayoutManager(LayoutManager manager) => layoutManager = manager;
         public void SetAdapter(Adapter value)
         {
-            if (adapter != null) adapter.Changed -= Render;
+            if (adapter != null) adapter.Changed -= RequestLayoutPass;
             adapter = value;
-            if (adapter != null) adapter.Changed += Render;
-            Render();
+            if (adapter != null) adapter.Changed += RequestLayoutPass;
+            RequestLayoutPass();
         }
+        // as on Android, holders are created and bound at the next layout pass, after the caller's code has run
+        bool layoutRequested;
+        void RequestLayoutPass() { if (layoutRequested) return; layoutRequested = true; Android.App.Host.Ui.Post(_ => { layoutRequested = false; Render(); }, null); }
         public void SwapAdapter(Adapter value, bool remove) => SetAdapter(value);
         public void SetHasFixedSize(bool b) => HasFixedSize = b;
         public void SetItemAnimator(ItemAnimator a) { }
