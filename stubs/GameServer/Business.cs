@@ -24,6 +24,10 @@ namespace PriteMex.GameServer
             return G.Merge((JObject)a.DeepClone(), new { qtde_produtos = ps.Sum(p => (double)p["qtde_area_venda"]), vr_total_custo = custo, vr_total_venda = venda, lucro_esperado = venda - custo, margem_lucro = custo > 0 ? (venda - custo) / custo * 100 : 0 });
         }
 
+        // the building that comes with an offer (id_ativo 0), listed first when founding a business
+        static IEnumerable<JToken> Padrao(C c) => c.I("id_ramo_atividade") > 0 && c.I("area_util_atual") == 0 ? c.W["ofertas_empresa"].Where(o => (int)o["id_ramo_atividade"] == c.I("id_ramo_atividade")).Take(1)
+            .Select(o => new JObject { ["id_ativo"] = 0, ["tipo"] = "I", ["area_util_total"] = o["area_minima"], ["area_util_construida"] = o["area_minima"], ["id_regiao"] = 0, ["dregiao"] = "Any Zone", ["vr_base"] = 0.0, ["vr_compra"] = 0.0 }) : [];
+
         static void AddBusiness(Dictionary<string, Func<C, object>> H)
         {
             H["getPersonagemRedesEmpresas"] = c => new { redes = L(c.Pj, "redes").Children<JObject>().Select(r => Rede(c, r)).Concat(c.N(0) == 1 ? Unchained(c).Select(e => new JObject { ["id_rede"] = 0, ["drede"] = e["nome_fantasia"], ["id_ramo_atividade"] = e["id_ramo_atividade"], ["dramo_atividade"] = e["dramo_atividade"], ["dinheiro"] = e["dinheiro"], ["empresa_ativa_idx"] = 0, ["empresas"] = new JArray(Emp(c, e)) }) : []) };
@@ -44,20 +48,25 @@ namespace PriteMex.GameServer
             };
             H["searchOfertasImoveis"] = c => new
             {
-                ofertas = c.I("propriedades_personagem") == 1 ? L(c.Pj, "propriedades").Where(a => a["id_empresa"] == null || a["id_empresa"].Type == JTokenType.Null)
-                    : c.W["imoveis"].Concat(c.Chars.Where(p => p != c.P).SelectMany(p => L(p, "propriedades")).Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer))
+                ofertas = (c.I("propriedades_personagem") == 1 ? L(c.Pj, "propriedades").Where(a => a["id_empresa"] == null || a["id_empresa"].Type == JTokenType.Null)
+                    : Padrao(c).Concat(c.W["imoveis"].Concat(c.Chars.Where(p => p != c.P).SelectMany(p => L(p, "propriedades")).Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer))))
+                    .Select(a => G.Merge((JObject)a.DeepClone(), new { estruturas = a["estruturas"] ?? c.W["estruturas"], dimobiliaria = (string)a["dimobiliaria"] ?? "Market" }))
             };
             H["fundarEmpresa"] = c =>
             {
                 var of = Find(c.W["ofertas_empresa"], "id_oferta", c["id_oferta"]);
                 var own = L(c.Pj, "propriedades").Children<JObject>().FirstOrDefault(a => (int)a["id_ativo"] == c.I("id_imovel"));
-                var im = own ?? Find(c.W["imoveis"], "id_ativo", c["id_imovel"], "imovel-invalido");
+                var seller = c.Chars.FirstOrDefault(p => p != c.P && L(p, "propriedades").Any(a => (int)a["id_ativo"] == c.I("id_imovel") && a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer));
+                var reg = c.W["regioes"].Children<JObject>().FirstOrDefault(x => (int)x["id_regiao"] == c.I("id_regiao_padrao")) ?? c.W["regioes"].First();
+                var im = own ?? (c.I("id_imovel") == 0 ? new JObject { ["id_ativo"] = 0, ["area_util_total"] = of["area_minima"], ["area_util_construida"] = of["area_minima"], ["id_regiao"] = reg["id_regiao"], ["dregiao"] = reg["dregiao"] }
+                    : Find(seller?["propriedades"] ?? c.W["imoveis"], "id_ativo", c["id_imovel"], "imovel-invalido"));
+                var preco = own == null ? (double?)im["vr_venda"] ?? 0 : 0;
                 var nome = ((string)c["nome_fantasia"] ?? "").Trim();
                 if (nome == "") throw new Fail("nome-invalido");
                 if (c.Biz.Any(e => (string)e["nome_fantasia"] == nome)) throw new Fail("nome-fantasia-existe");
                 var lic = c.W["licencas"][(int?)c.Pj["licenca"] ?? 0];
                 if (L(c.Pj, "empresas").Count >= (int)lic["max_qtde_empresas"]) throw new Fail("licenca-requerida");
-                var r = c.Pay((double)of["valor"]);
+                var r = c.Pay((double)of["valor"] + preco);
                 var e = new JObject
                 {
                     ["id_empresa"] = c.Id(), ["nome_fantasia"] = nome, ["id_ativo"] = im["id_ativo"], ["area_util_total"] = im["area_util_total"], ["area_util_construida"] = im["area_util_construida"], ["id_regiao"] = im["id_regiao"], ["dregiao"] = im["dregiao"],
@@ -66,6 +75,7 @@ namespace PriteMex.GameServer
                     ["areas_venda"] = (int)of["id_segmento"] == 1 ? c.W["areas_venda"].DeepClone() : new JArray(), ["formas_pagto"] = c.W["tipos_pagto"].DeepClone()
                 };
                 if (own != null) own["id_empresa"] = e["id_empresa"];
+                if (preco > 0) { if (seller != null) seller["dinheiro"] = (double)seller["dinheiro"] + preco; im.Remove(); im["vr_compra"] = preco; im["vr_venda"] = null; im["id_empresa"] = e["id_empresa"]; L(c.Pj, "propriedades").Add(im); }
                 L(c.Pj, "empresas").Add(e);
                 return G.Merge(r, new { empresa = Emp(c, e) });
             };
