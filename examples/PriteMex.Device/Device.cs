@@ -82,10 +82,10 @@ namespace PriteMex.Device
                     break;
                 case "button":
                     var text = string.Join(" ", w.Skip(1));
-                    Host.Dialogs.OfType<AlertDialog>().Last(d => d.HasButton(text)).Press(text);
+                    Host.Shown.OfType<AlertDialog>().Last(d => d.HasButton(text)).Press(text);
                     break;
                 case "back":
-                    var top = Host.Dialogs.LastOrDefault();
+                    var top = Host.Shown.LastOrDefault();
                     if (top != null) { if (top.Fragment != null) top.Fragment.Dismiss(); else top.Dismiss(); }
                     else Host.Top?.OnBackPressed();
                     break;
@@ -96,7 +96,7 @@ namespace PriteMex.Device
 
         static IEnumerable<View> Layers()
         {
-            foreach (var d in Enumerable.Reverse(Host.Dialogs)) if (d.ContentView != null) yield return d.ContentView;
+            foreach (var d in Enumerable.Reverse(Host.Shown)) if (d.ContentView != null) yield return d.ContentView;
             if (Host.Top?.ContentView != null) yield return Host.Top.ContentView;
         }
 
@@ -127,7 +127,7 @@ namespace PriteMex.Device
             var top = Host.Top;
             sb.AppendLine("== " + (top?.GetType().Name ?? "(no activity)") + "   back stack: " + string.Join(" > ", Host.Stack.Select(a => a.GetType().Name)));
             if (top?.ContentView != null) Print(sb, top.ContentView, "");
-            foreach (var d in Host.Dialogs)
+            foreach (var d in Host.Shown)
             {
                 sb.AppendLine("-- " + (d.Fragment != null ? d.Fragment.GetType().Name + ": " : "dialog: ") + d.Describe());
                 if (d.ContentView != null) Print(sb, d.ContentView, "  ");

@@ -36,6 +36,8 @@ namespace Android.App
         public static readonly List<Activity> Stack = new List<Activity>();
         public static readonly List<string> Toasts = new List<string>();
         public static readonly List<Dialog> Dialogs = new List<Dialog>();
+        /// The dialogs on screen: a dialog shows in its activity's window, so only while that activity is on top.
+        public static IEnumerable<Dialog> Shown => Dialogs.Where(d => d.Owner == null || d.Owner == Top).ToList();
         public static int Pending;
         public static Action<System.Exception> OnError = e => Console.Error.WriteLine(e);
         static Application application;
