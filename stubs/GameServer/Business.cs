@@ -16,17 +16,30 @@ namespace PriteMex.GameServer
         static JObject Rede(C c, JObject r) => G.Merge(Strip(r), new { empresa_ativa_idx = 0, empresas = c.Units(r).Select(e => Emp(c, e)) });
         static IEnumerable<JObject> Unchained(C c) => L(c.Pj, "empresas").Children<JObject>().Where(e => !L(c.Pj, "redes").Any(r => r["empresas_ids"].Any(i => (int)i == (int)e["id_empresa"])));
         static IEnumerable<JObject> Offers(C c, string k, JObject e) => c.W[k].Children<JObject>().Where(o => o["id_ramo_atividade"] == null || (int)o["id_ramo_atividade"] == (int)e["id_ramo_atividade"]);
-        static JObject Estoque(JObject e, IEnumerable<JToken> ps = null) { ps ??= L(e, "produtos"); return new() { ["qtde_produtos"] = ps.Sum(p => (double)p["qtde_estoque"]), ["max_produtos"] = L(e, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "estoque")?["capacidade"] ?? 1000, ["vr_total_custo"] = ps.Sum(p => (double)p["qtde_estoque"] * (double)p["vr_un_custo"]), ["qualidade_media"] = ps.Select(p => (double)p["qualidade"]).DefaultIfEmpty(0).Average() }; }
+        static JObject Estoque(JObject e, IEnumerable<JToken> ps = null) { ps ??= L(e, "produtos"); return new() { ["qtde_produtos"] = (int)ps.Sum(p => (double)p["qtde_estoque"]), ["max_produtos"] = L(e, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "estoque")?["capacidade"] ?? 1000, ["vr_total_custo"] = ps.Sum(p => (double)p["qtde_estoque"] * (double)p["vr_un_custo"]), ["qualidade_media"] = ps.Select(p => (double)p["qualidade"]).DefaultIfEmpty(0).Average() }; }
         static JObject Area(JObject e, JObject a)
         {
             var ps = L(e, "produtos").Where(p => (int?)p["id_tipo_area_venda"] == (int)a["id_tipo_area_venda"]).ToList();
             double custo = ps.Sum(p => (double)p["qtde_area_venda"] * (double)p["vr_un_custo"]), venda = ps.Sum(p => (double)p["qtde_area_venda"] * (double)p["vr_un_venda"]);
-            return G.Merge((JObject)a.DeepClone(), new { qtde_produtos = ps.Sum(p => (double)p["qtde_area_venda"]), vr_total_custo = custo, vr_total_venda = venda, lucro_esperado = venda - custo, margem_lucro = custo > 0 ? (venda - custo) / custo * 100 : 0 });
+            return G.Merge((JObject)a.DeepClone(), new { qtde_produtos = (int)ps.Sum(p => (double)p["qtde_area_venda"]), vr_total_custo = custo, vr_total_venda = venda, lucro_esperado = venda - custo, margem_lucro = custo > 0 ? (venda - custo) / custo * 100 : 0 });
         }
 
         // the building that comes with an offer (id_ativo 0), listed first when founding a business
         static IEnumerable<JToken> Padrao(C c) => c.I("id_ramo_atividade") > 0 && c.I("area_util_atual") == 0 ? c.W["ofertas_empresa"].Where(o => (int)o["id_ramo_atividade"] == c.I("id_ramo_atividade")).Take(1)
             .Select(o => new JObject { ["id_ativo"] = 0, ["tipo"] = "I", ["area_util_total"] = o["area_minima"], ["area_util_construida"] = o["area_minima"], ["id_regiao"] = 0, ["dregiao"] = "Any Zone", ["vr_base"] = 0.0, ["vr_compra"] = 0.0 }) : [];
+
+        // a restructuring pays each level bought (niveis_reestruturacao above 0); capacities go between base (level 1) and current by the levels
+        static double Reestr(JToken l) => l?.Sum(s => ((double?)s["upgrade_custo"] ?? 0) * Math.Max((int?)s["niveis_reestruturacao"] ?? 0, 0)) ?? 0;
+        static JArray Niveis(JToken l, int sign) => new(l.Select(s => G.Merge((JObject)s.DeepClone(), new { capacidade = (int)s["capacidade"] + sign * ((int?)s["upgrade_capacidade"] ?? 0) * ((int)s["nivel"] - 1), niveis_reestruturacao = 0 })).Select(s => G.Merge(s, new { proxima_capacidade = (int)s["capacidade"] + ((int?)s["upgrade_capacidade"] ?? 0) })));
+
+        // what closing settles: the business's cash (C), its bills and the services' cancellation fees (D), and the total (T) the character receives
+        static List<JObject> Contas(JObject e)
+        {
+            var l = new List<JObject> { new() { ["descricao"] = "Business cash", ["valor"] = e["dinheiro"], ["tipo"] = "C" } };
+            l.AddRange(L(e, "contas_a_pagar").Select(b => new JObject { ["descricao"] = b["descricao"], ["valor"] = -(double)b["valor"], ["tipo"] = "D" }));
+            l.AddRange(L(e, "servicos").Select(s => new JObject { ["descricao"] = "Cancel " + s["dservico"], ["valor"] = -((double?)s["vr_cancelamento"] ?? 0), ["tipo"] = "D" }));
+            l.Add(new JObject { ["descricao"] = "Total", ["valor"] = l.Sum(x => (double)x["valor"]), ["tipo"] = "T" }); return l;
+        }
 
         static void AddBusiness(Dictionary<string, Func<C, object>> H)
         {
@@ -84,7 +97,7 @@ namespace PriteMex.GameServer
                 var e = c.E(); int seg = (int)e["id_segmento"];
                 var rede = L(c.Pj, "redes").Children<JObject>().FirstOrDefault(r => r["empresas_ids"].Any(i => (int)i == (int)e["id_empresa"]));
                 JObject M(string k, string d, string prop, object v) => new() { ["cmodulo"] = k, ["dmodulo"] = d, [prop] = v == null ? null : JToken.FromObject(v) };
-                var mods = new List<JObject> { M("info", "Business", "info", new { nome_fantasia = e["nome_fantasia"], segmento_ramo = e["dramo_atividade"], avaliacao_geral = e["avaliacao_geral"], status = e["status_msg"], qtde_novas_atividades = L(e, "atividades").Count(a => (int?)a["lido"] != 1), qtde_novos_alertas = L(e, "alertas").Count(a => (int?)a["lido"] != 1), config_pagamentos = L(e, "formas_pagto").Any(f => f["forma_pagto"]?.Type == JTokenType.Object), rede = rede == null ? null : Strip(rede) }) };
+                var mods = new List<JObject> { M("info", "Business", "info", new { nome_fantasia = e["nome_fantasia"], segmento_ramo = e["dramo_atividade"], avaliacao_geral = e["avaliacao_geral"], status = e["status_msg"], qtde_novas_atividades = L(e, "atividades").Count(a => (int?)a["lido"] != 1), qtde_novos_alertas = L(e, "alertas").Count(a => (int?)a["lido"] != 1), config_pagamentos = L(e, "formas_pagto").Any(f => f["forma_pagto"]?.Type == JTokenType.Object), rede = rede == null ? null : G.Merge(Rede(c, rede), new { empresa_ativa_idx = rede["empresas_ids"].Select(i => (int)i).ToList().IndexOf((int)e["id_empresa"]) }) }) };
                 if (seg == 1) { mods.Add(M("mostruario", "Showcase", "mostruario", L(e, "areas_venda").Children<JObject>().Select(a => Area(e, a)).FirstOrDefault())); mods.Add(M("estoque", "Storage", "estoque", Estoque(e))); }
                 if (seg == 2) mods.Add(M("bank_emprestimos", "Loans", "bank_emprestimos", BankSummary(e)));
                 if (seg == 3) { mods.Add(M("ofertas_imobiliarias", "Offers", "ofertas_imobiliarias", ImobSummary(c, e))); mods.Add(M("ativos_imobiliarios", "Assets", "ativos_imobiliarios", ImobAssets(e))); }
@@ -92,7 +105,8 @@ namespace PriteMex.GameServer
                 mods.Add(M("servicos", "Services", "servicos", new { tipos_servico = L(e, "servicos").GroupBy(s => (string)s["dtipo_servico"]).Select(g => new { dtipo_servico = g.Key, qtde_contratos = g.Count(), vr_contratos = g.Sum(s => (double)s["vr_rodada"]) }) }));
                 mods.Add(M("estrutura", "Structures", "estruturas", new { estruturas = L(e, "estruturas") }));
                 mods.Add(M("financeiro", "Finances", "financeiro", new { fluxo_caixa = L(e, "fluxo_caixa") }));
-                return new { modulos = mods, dinheiro = e["dinheiro"], rodada = c.W["rodada"], turnos = c.Pj["turnos"], relatorio = L(e, "relatorios").LastOrDefault() };
+                var rel = L(e, "relatorios").LastOrDefault(x => (int?)x["lido"] != 1); if (rel != null) rel["lido"] = 1; // the summary of a new report shows once
+                return new { modulos = mods, dinheiro = e["dinheiro"], rodada = c.W["rodada"], turnos = c.Pj["turnos"], relatorio = rel };
             };
             H["getEmpresaAlertas"] = c => new { alertas = L(c.E(), "alertas") };
             H["getEmpresaEstruturas"] = c => { var e = c.E(); return new { estruturas = L(e, "estruturas"), area_util_total = e["area_util_total"], area_util_construida = e["area_util_construida"], id_regiao = e["id_regiao"], dregiao = e["dregiao"], id_ativo = e["id_ativo"] }; };
@@ -101,27 +115,30 @@ namespace PriteMex.GameServer
                 var e = c.E(); var s = Find(e["estruturas"], "cod_estrutura", c["cod_estrutura"], "estrutura-invalida");
                 var r = c.Pay((double?)s["upgrade_custo"] ?? 0, e);
                 s["nivel"] = (int)s["nivel"] + 1; s["capacidade"] = (int)s["capacidade"] + ((int?)s["upgrade_capacidade"] ?? 0);
+                s["proxima_capacidade"] = (int)s["capacidade"] + ((int?)s["upgrade_capacidade"] ?? 0); var da = (int)s["proxima_area"] - (int)s["area"]; s["area"] = s["proxima_area"]; s["proxima_area"] = (int)s["area"] + da;
                 return r;
             };
             H["trocarImovelEmpresa"] = c =>
             {
-                var e = c.E(); var im = Find(c.W["imoveis"], "id_ativo", c["id_ativo"], "imovel-invalido"); var r = c.Pay(0, e);
+                var e = c.E(); var im = Find(c.W["imoveis"], "id_ativo", c["id_ativo"], "imovel-invalido"); var r = c.Pay(((double?)im["vr_base"] ?? 0) + Reestr(c["reestruturacao"]), e);
                 foreach (var k in new[] { "id_ativo", "area_util_total", "area_util_construida", "id_regiao", "dregiao" }) e[k] = im[k];
-                e["estruturas"] = (c["reestruturacao"] is JArray a && a.Count > 0 ? a : im["estruturas"] ?? c.W["estruturas"]).DeepClone();
+                e["estruturas"] = Niveis(c["reestruturacao"] is JArray a && a.Count > 0 ? a : im["estruturas"] ?? c.W["estruturas"], 1);
                 return G.Merge(r, new { empresa = Emp(c, e) });
             };
             H["getReestruturacaoImovel"] = c =>
             {
                 var im = c.W["imoveis"].Children<JObject>().FirstOrDefault(i => (int)i["id_ativo"] == c.N(0));
                 var e = c.A.Length > 1 ? L(c.Pj, "empresas").Children<JObject>().FirstOrDefault(x => (int)x["id_empresa"] == c.N(1)) : null;
-                return new { estruturas = e != null && (int?)e["id_ativo"] == c.N(0) ? e["estruturas"] : im?["estruturas"] ?? c.W["estruturas"], vr_base = (double?)im?["vr_base"] ?? 0 };
+                var own = e != null && (int?)e["id_ativo"] == c.N(0); // the business's own building: its structures at base capacity, nothing to pay for the building
+                return new { estruturas = own ? Niveis(e["estruturas"], -1) : im?["estruturas"] ?? c.W["estruturas"], vr_base = own ? 0 : (double?)im?["vr_base"] ?? 0 };
             };
-            H["reestruturarImovelEmpresa"] = c => { var e = c.E(); var r = c.Pay(0, e); e["estruturas"] = c["reestruturacao"].DeepClone(); return r; };
-            H["getEmpresaContasParaFechar"] = c => new { contas = L(c.E(), "contas_a_pagar").Select(b => new { descricao = b["descricao"], valor = b["valor"], tipo = "P" }).Concat(L(c.E(), "servicos").Select(s => new { descricao = s["dservico"], valor = s["vr_cancelamento"] ?? 0, tipo = "S" })) };
+            H["reestruturarImovelEmpresa"] = c => { var e = c.E(); var r = c.Pay(Reestr(c["reestruturacao"]), e); e["estruturas"] = Niveis(c["reestruturacao"], 1); return r; };
+            H["getEmpresaContasParaFechar"] = c => new { contas = Contas(c.E()) };
             H["fecharEmpresa"] = c =>
             {
                 var e = c.E(); var r = c.Pay(0);
-                c.Pj["dinheiro"] = (double)c.Pj["dinheiro"] + (double)e["dinheiro"] - L(e, "contas_a_pagar").Sum(b => (double)b["valor"]);
+                c.Pj["dinheiro"] = (double)c.Pj["dinheiro"] + Math.Max((double)Contas(e).Last()["valor"], 0);
+                foreach (var a in L(c.Pj, "propriedades").Where(a => (int?)a["id_empresa"] == (int)e["id_empresa"])) a["id_empresa"] = null;
                 foreach (var rd in L(c.Pj, "redes")) rd["empresas_ids"].FirstOrDefault(i => (int)i == (int)e["id_empresa"])?.Remove();
                 e.Remove(); return c.T();
             };
