@@ -40,6 +40,7 @@ namespace PriteMex.Device
             var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0] == "screen") return Screen();
             Host.Toasts.Clear();
+            Host.Outside.Clear();
             Host.Run(() => Act(words));
             Host.RunUntilIdle();
             return Screen();
@@ -141,6 +142,7 @@ namespace PriteMex.Device
                 if (d.ContentView != null) Print(sb, d.ContentView, "  ");
             }
             foreach (var t in Host.Toasts) sb.AppendLine("-- toast: " + t);
+            foreach (var o in Host.Outside) sb.AppendLine("-- outside the app: " + o);
             foreach (var e in Errors) { sb.AppendLine("!! " + e.Split('\n')[0]); Console.Error.WriteLine(e); }
             Errors.Clear();
             return sb.ToString();

@@ -35,6 +35,8 @@ namespace Android.App
         public static string DataDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pritemex-device");
         public static readonly List<Activity> Stack = new List<Activity>();
         public static readonly List<string> Toasts = new List<string>();
+        /// What implicit intents asked of other apps (a browser for ACTION_VIEW), as "action uri".
+        public static readonly List<string> Outside = new List<string>();
         public static readonly List<Dialog> Dialogs = new List<Dialog>();
         /// The dialogs on screen: a dialog shows in its activity's window, so only while that activity is on top.
         public static IEnumerable<Dialog> Shown => Dialogs.Where(d => d.Owner == null || d.Owner == Top).ToList();
@@ -73,6 +75,7 @@ namespace Android.App
             foreach (var a in Stack.ToArray()) Run(a.Destroy);
             Dialogs.Clear();
             Toasts.Clear();
+            Outside.Clear();
             while (Ui.RunOne(0)) { }
             strings = null;
         }
@@ -85,6 +88,7 @@ namespace Android.App
 
         internal static void Launch(Activity from, Type type, Intent intent, int requestCode)
         {
+            if (type == null) { Outside.Add(intent.Action + " " + intent.Data); return; }
             if ((intent.Flags & ActivityFlags.ClearTask) != 0)
                 foreach (var a in Stack.ToArray()) a.Destroy();
             else if (from != null && from.NoHistory && Stack.Contains(from) && requestCode < 0)
