@@ -126,6 +126,7 @@ namespace Android.App
             IsDestroyed = true;
         }
 
+        internal void NewIntent(Intent intent) { OnNewIntent(intent); OnRestart(); OnStart(); OnResume(); }
         public void FinishAffinity() { foreach (var a in Host.Stack.ToArray()) a.Destroy(); }
         public void FinishAndRemoveTask() => FinishAffinity();
         public void Recreate() { var i = Intent; Finish(); Host.Launch(null, GetType(), i, -1); }

@@ -87,6 +87,12 @@ namespace Android.App
                 foreach (var a in Stack.ToArray()) a.Destroy();
             else if (from != null && from.NoHistory && Stack.Contains(from) && requestCode < 0)
                 from.Finish();
+            if ((intent.Flags & ActivityFlags.ClearTop) != 0 && Stack.LastOrDefault(a => a.GetType() == type) is Activity old)
+            {
+                foreach (var a in Stack.Skip(Stack.IndexOf(old) + 1).Reverse().ToArray()) a.Destroy();
+                if ((intent.Flags & ActivityFlags.SingleTop) != 0) { old.NewIntent(intent); return; }
+                old.Destroy();
+            }
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Start(intent, from, requestCode);
         }

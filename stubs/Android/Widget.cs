@@ -151,11 +151,11 @@ namespace Android.Widget
     {
         public CompoundButton() { }
         public CompoundButton(Context context) : base(context) { }
-        bool isChecked;
+        bool isChecked, broadcasting;
         public bool Checked
         {
             get => isChecked;
-            set { if (isChecked == value) return; isChecked = value; CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value)); }
+            set { if (isChecked == value) return; isChecked = value; if (broadcasting) return; broadcasting = true; try { CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value)); } finally { broadcasting = false; } }
         }
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
         public void Toggle() => Checked = !Checked;
@@ -429,11 +429,11 @@ namespace Android.Widget
     {
         public AbsSpinner() { }
         public AbsSpinner(Context context) : base(context) { }
-        int selected = -1;
+        int selected = -1, reported = -1;
         public int SelectedItemPosition => selected;
         public Java.Lang.Object SelectedItem => selected >= 0 && RawAdapter != null && selected < RawAdapter.Count ? RawAdapter.GetItem(selected) : null;
-        public override ISpinnerAdapter Adapter { get => base.Adapter; set { base.Adapter = value; selected = -1; if (Count > 0) SetSelection(0); } }
-        public void SetSelection(int position) { if (position == selected || position < 0 || position >= Count) return; selected = position; Selected(position); }
+        public override ISpinnerAdapter Adapter { get => base.Adapter; set { base.Adapter = value; selected = reported = -1; if (Count > 0) SetSelection(0); } }
+        public void SetSelection(int position) { if (position == selected || position < 0 || position >= Count) return; selected = position; Android.App.Host.Ui.Post(_ => { if (selected >= 0 && selected != reported) Selected(reported = selected); }, null); }
         public void SetSelection(int position, bool animate) => SetSelection(position);
         protected override View RenderRow(int i) => RawAdapter.GetView(i, null, this);
         public override IEnumerable<View> Children => selected >= 0 && selected < Rows.Count ? new[] { Rows[selected] } : Enumerable.Empty<View>();
