@@ -123,8 +123,8 @@ namespace PriteMex.Activities
             TextView moneyCountText = base.FindViewById<TextView>(Resource.Id.moneyCount);
             TextView moneyLabelText = base.FindViewById<TextView>(Resource.Id.moneyLabel);
 
-            turnCountText.Text = usuario.rodada.ToString();
-            roundCountText.Text = usuario.personagem.turnos.ToString();
+            turnCountText.Text = usuario.personagem.turnos.ToString();
+            roundCountText.Text = usuario.rodada.ToString();
             moneyCountText.Text = MaskHelper.ToMoney(usuario.empresa.dinheiro, 99999, false);
             moneyLabelText.Text = "Business $";
         }
