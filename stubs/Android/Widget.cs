@@ -151,11 +151,11 @@ namespace Android.Widget
     {
         public CompoundButton() { }
         public CompoundButton(Context context) : base(context) { }
-        bool isChecked;
+        bool isChecked, broadcasting;
         public bool Checked
         {
             get => isChecked;
-            set { if (isChecked == value) return; isChecked = value; CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value)); }
+            set { if (isChecked == value) return; isChecked = value; if (broadcasting) return; broadcasting = true; try { CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value)); } finally { broadcasting = false; } }
         }
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
         public void Toggle() => Checked = !Checked;
