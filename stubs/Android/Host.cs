@@ -85,6 +85,8 @@ namespace Android.App
         {
             if ((intent.Flags & ActivityFlags.ClearTask) != 0)
                 foreach (var a in Stack.ToArray()) a.Destroy();
+            else if ((intent.Flags & ActivityFlags.ClearTop) != 0 && Stack.FindLastIndex(a => a.GetType() == type) is var top && top >= 0)
+                foreach (var a in Stack.Skip(top).ToArray()) a.Destroy();
             else if (from != null && from.NoHistory && Stack.Contains(from) && requestCode < 0)
                 from.Finish();
             var activity = (Activity)Activator.CreateInstance(type);

@@ -7,8 +7,8 @@ namespace PriteMex.GameServer
     public static partial class GameServer
     {
         static bool Sel(JToken sel, JObject bill) => sel == null || sel.Any(s => s.ToString() == bill["id_tipo_conta"]?.ToString() || s.ToString() == bill["id_conta"]?.ToString());
-        static IEnumerable<JObject> ChainBills(C c, JObject r) => c.Units(r).Select((e, i) => (e, i)).SelectMany(x => L(x.e, "contas_a_pagar").Children<JObject>().Select(b => G.Merge((JObject)b.DeepClone(), new { ordem_rede = x.i + 1, sigla_rede = x.e["sigla_rede"] ?? r["drede"] })));
-        static IEnumerable<JObject> ChainAds(C c, JObject r) => c.Units(r).Select((e, i) => (e, i)).SelectMany(x => L(x.e, "servicos").Children<JObject>().Where(s => (int?)s["id_tipo_servico"] == 2).Select(s => G.Merge((JObject)s.DeepClone(), new { id_empresa = x.e["id_empresa"], ordem_rede = x.i + 1, sigla_rede = x.e["sigla_rede"] ?? r["drede"] })));
+        static IEnumerable<JObject> ChainBills(C c, JObject r) => c.Units(r).Select((e, i) => (e, i)).SelectMany(x => L(x.e, "contas_a_pagar").Children<JObject>().Select(b => G.Merge((JObject)b.DeepClone(), new { ordem_rede = x.i, sigla_rede = x.e["sigla_rede"] ?? r["drede"] })));
+        static IEnumerable<JObject> ChainAds(C c, JObject r) => c.Units(r).Select((e, i) => (e, i)).SelectMany(x => L(x.e, "servicos").Children<JObject>().Where(s => (int?)s["id_tipo_servico"] == 2).Select(s => G.Merge((JObject)s.DeepClone(), new { id_empresa = x.e["id_empresa"], ordem_rede = x.i, sigla_rede = x.e["sigla_rede"] ?? r["drede"] })));
         static JObject PayBills(C c, IEnumerable<(JObject e, JObject b)> bills, JObject src)
         {
             var list = bills.ToList(); var r = c.Pay(list.Sum(x => (double)x.b["valor"]), src);
@@ -136,10 +136,10 @@ namespace PriteMex.GameServer
                 bool dep = (string)c["tipo_transferencia"] == "D"; c.Pay(v, dep ? c.Pj : rd); (dep ? rd : c.Pj)["dinheiro"] = (double)(dep ? rd : c.Pj)["dinheiro"] + v;
                 return new { turnos = c.Pj["turnos"], dinheiro_personagem = c.Pj["dinheiro"], dinheiro_rede = rd["dinheiro"] };
             };
-            H["getRedeEmpresasSaldosUnidades"] = c => { var rd = c.R(); return new { turnos = c.Pj["turnos"], dinheiro = rd["dinheiro"], saldos = c.Units(rd).Select((e, i) => new { ordem_rede = i + 1, sigla_rede = e["sigla_rede"], dinheiro = e["dinheiro"] }) }; };
+            H["getRedeEmpresasSaldosUnidades"] = c => { var rd = c.R(); return new { turnos = c.Pj["turnos"], dinheiro = rd["dinheiro"], saldos = c.Units(rd).Select((e, i) => new { ordem_rede = i, sigla_rede = e["sigla_rede"], dinheiro = e["dinheiro"] }) }; };
             H["transferirDinheiroRedeEmpresasUnidades"] = c =>
             {
-                var rd = c.R(); var v = c.V("valor"); var us = c.Units(rd).Where((e, i) => L(c.B, "unidades").Any(u => (int)u == i + 1 || (int)u == (int)e["id_empresa"])).ToList();
+                var rd = c.R(); var v = c.V("valor"); var us = c.Units(rd).Where((e, i) => L(c.B, "unidades").Any(u => (int)u == i || (int)u == (int)e["id_empresa"])).ToList();
                 if (v <= 0 || us.Count == 0) throw new Fail("valor-insuficiente");
                 c.Pay(v * us.Count, rd); us.ForEach(e => e["dinheiro"] = (double)e["dinheiro"] + v); return new { };
             };
