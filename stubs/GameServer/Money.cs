@@ -122,13 +122,13 @@ namespace PriteMex.GameServer
                 var rd = c.R(); var e = c.Units(rd).FirstOrDefault(e => L(e, "contas_a_pagar").Any(b => (int)b["id_conta"] == c.I("conta"))) ?? throw new Fail("conta-invalida");
                 var r = PayBills(c, [(e, Find(e["contas_a_pagar"], "id_conta", c["conta"]))], rd); return G.Merge(r, new { rede = Rede(c, rd) });
             };
-            H["pagarTipoContaRedeEmpresasAssistente"] = H["pagarTipoContaRedeEmpresasGerente"] = c => { var rd = c.R(); return PayBills(c, c.Units(rd).SelectMany(e => L(e, "contas_a_pagar").Children<JObject>().Where(b => (int)b["rodada_vencto"] == c.I("rodada_vencto") && Sel(c["contas_selecionadas"], b)).Select(b => (e, b))).ToList(), rd); };
+            H["pagarTipoContaRedeEmpresasAssistente"] = H["pagarTipoContaRedeEmpresasGerente"] = c => { var rd = c.R(); return PayBills(c, c.Units(rd).SelectMany((e, i) => L(e, "contas_a_pagar").Children<JObject>().Where(b => (int)b["rodada_vencto"] == c.I("rodada_vencto") && (Sel(c["contas_selecionadas"], b) || c["contas_selecionadas"].Any(s => s.ToString() == b["id_tipo_conta"] + "-" + i))).Select(b => (e, b))).ToList(), rd); };
             H["getRedeEmpresasPublicidadesGerente"] = c => { var rd = c.R(); return new { servicos = ChainAds(c, rd), gerente_pg_atrasado = false, assistentes = c.Units(rd).Select(e => true) }; };
             H["pagarPublicidadesRedeEmpresasGerente"] = c =>
             {
-                var rd = c.R(); var sel = L(c.B, "servicos_selecionados").Select(k => ((string)(k["Value"] ?? k), (string)(k["Key"] ?? ""))).ToList();
-                var ss = c.Units(rd).SelectMany(e => L(e, "servicos").Where(s => (int?)s["id_tipo_servico"] == 2 && sel.Any(x => x.Item1 == s["id_servico"].ToString() || x.Item2 == s["id_servico"].ToString()))).ToList();
-                var r = c.Pay(ss.Sum(s => (double)s["vr_rodada"]), rd); ss.ForEach(s => s["rodadas_restantes"] = ((int?)s["rodadas_restantes"] ?? 0) + 1); return r;
+                var rd = c.R(); var sel = L(c.B, "servicos_selecionados").Select(k => (string)(k is JObject ? k["Key"] : k)).ToList();
+                var ss = c.Units(rd).SelectMany(e => L(e, "servicos").Where(s => (int?)s["id_tipo_servico"] == 2 && sel.Contains(s["id_servico"].ToString()))).ToList();
+                var r = c.Pay(ss.Sum(s => (double?)s["vr_sinal"] ?? 0), rd); ss.ForEach(s => s["rodadas_restantes"] = ((int?)s["rodadas_restantes"] ?? 0) + 1); return r;
             };
             H["transferirDinheiroRedeEmpresas"] = c =>
             {
@@ -144,11 +144,11 @@ namespace PriteMex.GameServer
                 c.Pay(v * us.Count, rd); us.ForEach(e => e["dinheiro"] = (double)e["dinheiro"] + v); return new { };
             };
             H["getRedeCargosFuncionarios"] = c => new { cargos = Cargos(c, c.R()) };
-            H["searchOfertasRedeFuncionarios"] = c => new { ofertas = c.W["ofertas_funcionario"].Select(o => G.Merge((JObject)o.DeepClone(), new { cargo = Find(c.W["cargos_rede"], "id_cargo", c["cargo"], "cargo-invalido") })) };
+            H["searchOfertasRedeFuncionarios"] = c => new { ofertas = c.W["ofertas_funcionario_rede"].Where(o => o["cargo"]["id_cargo"].ToString() == Find(c.W["cargos_rede"], "id_cargo", c["cargo"], "cargo-invalido")["id_cargo"].ToString()) };
             H["contratarFuncionarioRede"] = c =>
             {
-                var rd = c.R(); var of = Find(c.W["ofertas_funcionario"], "id_oferta", c["id_oferta"]); var cg = Cargos(c, rd).FirstOrDefault(x => x["funcionario"]?.Type != JTokenType.Object) ?? throw new Fail("cap-incompativel");
-                var r = c.Pay((double)of["salario"] + (double)of["vr_beneficios"], rd);
+                var rd = c.R(); var of = Find(c.W["ofertas_funcionario_rede"], "id_oferta", c["id_oferta"]); var cg = Cargos(c, rd).FirstOrDefault(x => (int)x["id_cargo"] == (int)of["cargo"]["id_cargo"] && x["funcionario"]?.Type != JTokenType.Object) ?? throw new Fail("oferta-invalida");
+                var r = c.Pay((double)of["salario"] + (double)of["vr_previdencia"] + (double)of["vr_fgts"] + (double)of["vr_beneficios"], rd);
                 var f = (JObject)of.DeepClone(); f.Remove("id_oferta"); f.AddFirst(new JProperty("id_funcionario", c.Id())); f["cargo"] = Strip((JObject)cg); cg["funcionario"] = f; return r;
             };
             H["demitirFuncionarioRede"] = c => { var rd = c.R(); var cg = Cargos(c, rd).FirstOrDefault(x => (int?)x["funcionario"]?["id_funcionario"] == c.I("id_funcionario")) ?? throw new Fail("funcionario-invalido"); var r = c.Pay(0); cg["funcionario"] = null; return r; };

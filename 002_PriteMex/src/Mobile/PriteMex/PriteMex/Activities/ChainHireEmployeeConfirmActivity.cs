@@ -145,7 +145,7 @@ namespace PriteMex.Activities
                         {
                             retorno = "",
                             turnos = 0,
-                            dinheiro = 0
+                            dinheiro = 0.0
                         };
                         var success = JsonConvert.DeserializeAnonymousType(response, exampleResponse);
 
