@@ -117,6 +117,7 @@ namespace PriteMex.GameServer
             H["getRedeEmpresasContasAPagar"] = c => { var rd = c.R(); return new { dinheiro = rd["dinheiro"], contas_a_pagar = Group(ChainBills(c, rd), "contas_a_pagar"), assistente_financeiro = true }; };
             H["getRedeEmpresasContasAPagarAssistente"] = c => new { contas_a_pagar = Group(ChainBills(c, c.R()), "contas_a_pagar") };
             H["getRedeEmpresasContasAPagarGerente"] = c => { var rd = c.R(); return new { contas_a_pagar = Group(ChainBills(c, rd), "contas_a_pagar"), gerente_pg_atrasado = false, assistentes = c.Units(rd).Select(e => true) }; };
+            H["getRedeEmpresasContasAReceberGerente"] = c => { var rd = c.R(); return new { contas_a_receber = Group(c.Units(rd).SelectMany(e => L(e, "contas_a_receber").Children<JObject>()), "contas_a_receber"), gerente_pg_atrasado = false, assistentes = c.Units(rd).Select(e => true) }; };
             H["pagarContaRedeEmpresas"] = c =>
             {
                 var rd = c.R(); var e = c.Units(rd).FirstOrDefault(e => L(e, "contas_a_pagar").Any(b => (int)b["id_conta"] == c.I("conta"))) ?? throw new Fail("conta-invalida");
@@ -140,8 +141,8 @@ namespace PriteMex.GameServer
             H["transferirDinheiroRedeEmpresasUnidades"] = c =>
             {
                 var rd = c.R(); var v = c.V("valor"); var us = c.Units(rd).Where((e, i) => L(c.B, "unidades").Any(u => (int)u == i || (int)u == (int)e["id_empresa"])).ToList();
-                if (v <= 0 || us.Count == 0) throw new Fail("valor-insuficiente");
-                c.Pay(v * us.Count, rd); us.ForEach(e => e["dinheiro"] = (double)e["dinheiro"] + v); return new { };
+                if (v <= 0 || us.Count == 0 || us.Any(e => (double)e["dinheiro"] < v)) throw new Fail("valor-insuficiente");
+                c.Pay(0, rd); us.ForEach(e => e["dinheiro"] = (double)e["dinheiro"] - v); rd["dinheiro"] = (double)rd["dinheiro"] + v * us.Count; return new { };
             };
             H["getRedeCargosFuncionarios"] = c => new { cargos = Cargos(c, c.R()) };
             H["searchOfertasRedeFuncionarios"] = c => new { ofertas = c.W["ofertas_funcionario_rede"].Where(o => o["cargo"]["id_cargo"].ToString() == Find(c.W["cargos_rede"], "id_cargo", c["cargo"], "cargo-invalido")["id_cargo"].ToString()) };
