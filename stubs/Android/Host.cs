@@ -91,6 +91,8 @@ namespace Android.App
             if (type == null) { Outside.Add(intent.Action + " " + intent.Data); return; }
             if ((intent.Flags & ActivityFlags.ClearTask) != 0)
                 foreach (var a in Stack.ToArray()) a.Destroy();
+            else if ((intent.Flags & ActivityFlags.ClearTop) != 0 && Stack.FindLastIndex(a => a.GetType() == type) is var top && top >= 0)
+                foreach (var a in Stack.Skip(top).ToArray()) a.Destroy();
             else if (from != null && from.NoHistory && Stack.Contains(from) && requestCode < 0)
                 from.Finish();
             if ((intent.Flags & ActivityFlags.ClearTop) != 0 && Stack.LastOrDefault(a => a.GetType() == type) is Activity old)
