@@ -115,6 +115,14 @@ namespace Android.App
             }
         }
 
+        internal void ToFront(Intent intent)
+        {
+            var wasTop = Host.Top == this;
+            Host.Stack.Remove(this); Host.Stack.Add(this);
+            OnNewIntent(intent);
+            if (!wasTop) { OnRestart(); OnStart(); OnResume(); }
+        }
+
         internal void Destroy()
         {
             IsFinishing = true;

@@ -87,6 +87,10 @@ namespace Android.App
                 foreach (var a in Stack.ToArray()) a.Destroy();
             else if (from != null && from.NoHistory && Stack.Contains(from) && requestCode < 0)
                 from.Finish();
+            var open = Stack.LastOrDefault(a => a.GetType() == type && !a.IsFinishing);
+            if (open != null && (intent.Flags & ActivityFlags.ClearTop) != 0)
+                foreach (var a in Stack.Skip(Stack.IndexOf(open)).Reverse().ToArray()) a.Destroy();
+            else if (open != null && (intent.Flags & ActivityFlags.ReorderToFront) != 0) { open.ToFront(intent); return; }
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Start(intent, from, requestCode);
         }

@@ -38,6 +38,8 @@ namespace Java.Lang
         public Integer(int value) { Value = value; }
         public int IntValue() => Value;
         public override string ToString() => Value.ToString();
+        public override bool Equals(object obj) => obj is Integer i && i.Value == Value;
+        public override int GetHashCode() => Value;
     }
 
     public class Float : Object

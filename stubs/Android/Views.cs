@@ -132,7 +132,7 @@ namespace Android.Views
         public T FindViewById<T>(int id) where T : View => Find(id) as T;
         public View FindViewById(int id) => Find(id);
         internal virtual View Find(int id) => Id == id ? this : null;
-        public View FindViewWithTag(Java.Lang.Object tag) => null;
+        public View FindViewWithTag(Java.Lang.Object tag) => Equals(Tag, tag) ? this : Children.Select(c => c.FindViewWithTag(tag)).FirstOrDefault(v => v != null);
 
         /// Views that the device walks when it prints and looks up ids.
         public virtual IEnumerable<View> Children => Enumerable.Empty<View>();

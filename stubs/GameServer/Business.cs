@@ -16,12 +16,12 @@ namespace PriteMex.GameServer
         static JObject Rede(C c, JObject r) => G.Merge(Strip(r), new { empresa_ativa_idx = 0, empresas = c.Units(r).Select(e => Emp(c, e)) });
         static IEnumerable<JObject> Unchained(C c) => L(c.Pj, "empresas").Children<JObject>().Where(e => !L(c.Pj, "redes").Any(r => r["empresas_ids"].Any(i => (int)i == (int)e["id_empresa"])));
         static IEnumerable<JObject> Offers(C c, string k, JObject e) => c.W[k].Children<JObject>().Where(o => o["id_ramo_atividade"] == null || (int)o["id_ramo_atividade"] == (int)e["id_ramo_atividade"]);
-        static JObject Estoque(JObject e, IEnumerable<JToken> ps = null) { ps ??= L(e, "produtos"); return new() { ["qtde_produtos"] = ps.Sum(p => (double)p["qtde_estoque"]), ["max_produtos"] = L(e, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "estoque")?["capacidade"] ?? 1000, ["vr_total_custo"] = ps.Sum(p => (double)p["qtde_estoque"] * (double)p["vr_un_custo"]), ["qualidade_media"] = ps.Select(p => (double)p["qualidade"]).DefaultIfEmpty(0).Average() }; }
+        static JObject Estoque(JObject e, IEnumerable<JToken> ps = null) { ps ??= L(e, "produtos"); return new() { ["qtde_produtos"] = (int)ps.Sum(p => (double)p["qtde_estoque"]), ["max_produtos"] = L(e, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "estoque")?["capacidade"] ?? 1000, ["vr_total_custo"] = ps.Sum(p => (double)p["qtde_estoque"] * (double)p["vr_un_custo"]), ["qualidade_media"] = ps.Select(p => (double)p["qualidade"]).DefaultIfEmpty(0).Average() }; }
         static JObject Area(JObject e, JObject a)
         {
             var ps = L(e, "produtos").Where(p => (int?)p["id_tipo_area_venda"] == (int)a["id_tipo_area_venda"]).ToList();
             double custo = ps.Sum(p => (double)p["qtde_area_venda"] * (double)p["vr_un_custo"]), venda = ps.Sum(p => (double)p["qtde_area_venda"] * (double)p["vr_un_venda"]);
-            return G.Merge((JObject)a.DeepClone(), new { qtde_produtos = ps.Sum(p => (double)p["qtde_area_venda"]), vr_total_custo = custo, vr_total_venda = venda, lucro_esperado = venda - custo, margem_lucro = custo > 0 ? (venda - custo) / custo * 100 : 0 });
+            return G.Merge((JObject)a.DeepClone(), new { qtde_produtos = (int)ps.Sum(p => (double)p["qtde_area_venda"]), vr_total_custo = custo, vr_total_venda = venda, lucro_esperado = venda - custo, margem_lucro = custo > 0 ? (venda - custo) / custo * 100 : 0 });
         }
 
         static void AddBusiness(Dictionary<string, Func<C, object>> H)
@@ -74,7 +74,7 @@ namespace PriteMex.GameServer
                 var e = c.E(); int seg = (int)e["id_segmento"];
                 var rede = L(c.Pj, "redes").Children<JObject>().FirstOrDefault(r => r["empresas_ids"].Any(i => (int)i == (int)e["id_empresa"]));
                 JObject M(string k, string d, string prop, object v) => new() { ["cmodulo"] = k, ["dmodulo"] = d, [prop] = v == null ? null : JToken.FromObject(v) };
-                var mods = new List<JObject> { M("info", "Business", "info", new { nome_fantasia = e["nome_fantasia"], segmento_ramo = e["dramo_atividade"], avaliacao_geral = e["avaliacao_geral"], status = e["status_msg"], qtde_novas_atividades = L(e, "atividades").Count(a => (int?)a["lido"] != 1), qtde_novos_alertas = L(e, "alertas").Count(a => (int?)a["lido"] != 1), config_pagamentos = L(e, "formas_pagto").Any(f => f["forma_pagto"]?.Type == JTokenType.Object), rede = rede == null ? null : Strip(rede) }) };
+                var mods = new List<JObject> { M("info", "Business", "info", new { nome_fantasia = e["nome_fantasia"], segmento_ramo = e["dramo_atividade"], avaliacao_geral = e["avaliacao_geral"], status = e["status_msg"], qtde_novas_atividades = L(e, "atividades").Count(a => (int?)a["lido"] != 1), qtde_novos_alertas = L(e, "alertas").Count(a => (int?)a["lido"] != 1), config_pagamentos = seg == 1, rede = rede == null ? null : G.Merge(Strip(rede), new { empresas = c.Units(rede).Select(u => Emp(c, u)), empresa_ativa_idx = rede["empresas_ids"].Select(i => (int)i).ToList().IndexOf((int)e["id_empresa"]) }) }) };
                 if (seg == 1) { mods.Add(M("mostruario", "Showcase", "mostruario", L(e, "areas_venda").Children<JObject>().Select(a => Area(e, a)).FirstOrDefault())); mods.Add(M("estoque", "Storage", "estoque", Estoque(e))); }
                 if (seg == 2) mods.Add(M("bank_emprestimos", "Loans", "bank_emprestimos", BankSummary(e)));
                 if (seg == 3) { mods.Add(M("ofertas_imobiliarias", "Offers", "ofertas_imobiliarias", ImobSummary(c, e))); mods.Add(M("ativos_imobiliarios", "Assets", "ativos_imobiliarios", ImobAssets(e))); }

@@ -12,14 +12,14 @@ namespace PriteMex.GameServer
         static JObject PayBills(C c, IEnumerable<(JObject e, JObject b)> bills, JObject src)
         {
             var list = bills.ToList(); var r = c.Pay(list.Sum(x => (double)x.b["valor"]), src);
-            foreach (var (e, b) in list) { L(e, "contas_pagas").Add(b.DeepClone()); b.Remove(); }
+            foreach (var (e, b) in list) { L(e, "contas_pagas").Add(G.Merge((JObject)b.DeepClone(), new { rodada_pagto = c.W["rodada"] })); b.Remove(); }
             return r;
         }
 
         static void AddMoney(Dictionary<string, Func<C, object>> H)
         {
             H["getEmpresaFinanceiro"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_pagar = L(e, "contas_a_pagar"), contas_a_receber = L(e, "contas_a_receber"), fluxo_caixa = L(e, "fluxo_caixa") }; };
-            H["getEmpresaContasAPagar"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_pagar = Group(L(e, "contas_a_pagar").Children<JObject>(), "contas_a_pagar"), assistente_financeiro = L(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == 3) }; };
+            H["getEmpresaContasAPagar"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_pagar = Group(L(e, "contas_a_pagar").Concat(L(e, "contas_pagas")).Cast<JObject>(), "contas_a_pagar"), assistente_financeiro = L(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == 3) }; };
             H["getEmpresaContasAPagarAssistente"] = c => new { contas_a_pagar = Group(L(c.E(), "contas_a_pagar").Children<JObject>(), "contas_a_pagar") };
             H["getEmpresaContasAReceber"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_receber = Group(L(e, "contas_a_receber").Children<JObject>(), "contas_a_receber") }; };
             H["pagarContaEmpresa"] = c => { var e = c.E(); var r = PayBills(c, [(e, Find(e["contas_a_pagar"], "id_conta", c["id_conta"], "conta-invalida"))], e); return G.Merge(r, new { empresa = Emp(c, e) }); };
