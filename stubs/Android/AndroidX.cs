@@ -347,7 +347,7 @@ namespace AndroidX.RecyclerView.Widget
             if (adapter != null) adapter.Changed -= Render;
             adapter = value;
             if (adapter != null) adapter.Changed += Render;
-            Render();
+            Host.Ui.Post(_ => { if (adapter == value) Render(); }, null); // as on Android: holders are made at the next layout pass
         }
         public void SwapAdapter(Adapter value, bool remove) => SetAdapter(value);
         public void SetHasFixedSize(bool b) => HasFixedSize = b;
