@@ -26,8 +26,9 @@ namespace PriteMex.GameServer
             H["pagarTipoContaEmpresaAssistente"] = c => { var e = c.E(); return PayBills(c, L(e, "contas_a_pagar").Children<JObject>().Where(b => (int)b["rodada_vencto"] == c.I("rodada_vencto") && Sel(c["contas_selecionadas"], b)).Select(b => (e, b)), e); };
             H["transferirDinheiroEmpresa"] = c =>
             {
-                var e = c.E(); var v = c.V("valor"); if (v <= 0) throw new Fail("valor-insuficiente");
-                bool dep = (string)c["tipo_transferencia"] == "D"; c.Pay(v, dep ? c.Pj : e); (dep ? e : c.Pj)["dinheiro"] = (double)(dep ? e : c.Pj)["dinheiro"] + v;
+                var e = c.E(); var v = c.V("valor"); bool dep = (string)c["tipo_transferencia"] == "D";
+                if (v <= 0 || (double)(dep ? c.Pj : e)["dinheiro"] < v) throw new Fail("valor-insuficiente");
+                c.Pay(v, dep ? c.Pj : e); (dep ? e : c.Pj)["dinheiro"] = (double)(dep ? e : c.Pj)["dinheiro"] + v;
                 return new { turnos = c.Pj["turnos"], dinheiro_personagem = c.Pj["dinheiro"], dinheiro_empresa = e["dinheiro"] };
             };
             H["getEmpresaSaqueProgramado"] = c => { var e = c.E(); return new { turnos = c.Pj["turnos"], dinheiro = e["dinheiro"], saque_programado = e["saque_programado"] ?? 0, assistente_financeiro = L(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == 3), acesso_antecipado = c.U["acesso_antecipado"] ?? 0 }; };
