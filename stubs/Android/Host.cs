@@ -91,16 +91,16 @@ namespace Android.App
             if (type == null) { Outside.Add(intent.Action + " " + intent.Data); return; }
             if ((intent.Flags & ActivityFlags.ClearTask) != 0)
                 foreach (var a in Stack.ToArray()) a.Destroy();
-            else if ((intent.Flags & ActivityFlags.ClearTop) != 0 && Stack.FindLastIndex(a => a.GetType() == type) is var top && top >= 0)
-                foreach (var a in Stack.Skip(top).ToArray()) a.Destroy();
             else if (from != null && from.NoHistory && Stack.Contains(from) && requestCode < 0)
                 from.Finish();
-            if ((intent.Flags & ActivityFlags.ClearTop) != 0 && Stack.LastOrDefault(a => a.GetType() == type) is Activity old)
+            var open = Stack.LastOrDefault(a => a.GetType() == type && !a.IsFinishing);
+            if (open != null && (intent.Flags & ActivityFlags.ClearTop) != 0)
             {
-                foreach (var a in Stack.Skip(Stack.IndexOf(old) + 1).Reverse().ToArray()) a.Destroy();
-                if ((intent.Flags & ActivityFlags.SingleTop) != 0) { old.NewIntent(intent); return; }
-                old.Destroy();
+                foreach (var a in Stack.Skip(Stack.IndexOf(open) + 1).Reverse().ToArray()) a.Destroy();
+                if ((intent.Flags & ActivityFlags.SingleTop) != 0) { open.NewIntent(intent); return; }
+                open.Destroy();
             }
+            else if (open != null && (intent.Flags & ActivityFlags.ReorderToFront) != 0) { open.ToFront(intent); return; }
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Start(intent, from, requestCode);
         }

@@ -12,22 +12,23 @@ namespace PriteMex.GameServer
         static JObject PayBills(C c, IEnumerable<(JObject e, JObject b)> bills, JObject src)
         {
             var list = bills.ToList(); var r = c.Pay(list.Sum(x => (double)x.b["valor"]), src);
-            foreach (var (e, b) in list) { L(e, "contas_pagas").Add(b.DeepClone()); b.Remove(); }
+            foreach (var (e, b) in list) { L(e, "contas_pagas").Add(G.Merge((JObject)b.DeepClone(), new { rodada_pagto = c.W["rodada"] })); b.Remove(); }
             return r;
         }
 
         static void AddMoney(Dictionary<string, Func<C, object>> H)
         {
             H["getEmpresaFinanceiro"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_pagar = L(e, "contas_a_pagar"), contas_a_receber = L(e, "contas_a_receber"), fluxo_caixa = L(e, "fluxo_caixa") }; };
-            H["getEmpresaContasAPagar"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_pagar = Group(L(e, "contas_a_pagar").Children<JObject>(), "contas_a_pagar"), assistente_financeiro = L(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == 3) }; };
+            H["getEmpresaContasAPagar"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_pagar = Group(L(e, "contas_a_pagar").Concat(L(e, "contas_pagas")).Cast<JObject>(), "contas_a_pagar"), assistente_financeiro = L(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == 3) }; };
             H["getEmpresaContasAPagarAssistente"] = c => new { contas_a_pagar = Group(L(c.E(), "contas_a_pagar").Children<JObject>(), "contas_a_pagar") };
             H["getEmpresaContasAReceber"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_receber = Group(L(e, "contas_a_receber").Children<JObject>(), "contas_a_receber") }; };
             H["pagarContaEmpresa"] = c => { var e = c.E(); var r = PayBills(c, [(e, Find(e["contas_a_pagar"], "id_conta", c["id_conta"], "conta-invalida"))], e); return G.Merge(r, new { empresa = Emp(c, e) }); };
             H["pagarTipoContaEmpresaAssistente"] = c => { var e = c.E(); return PayBills(c, L(e, "contas_a_pagar").Children<JObject>().Where(b => (int)b["rodada_vencto"] == c.I("rodada_vencto") && Sel(c["contas_selecionadas"], b)).Select(b => (e, b)), e); };
             H["transferirDinheiroEmpresa"] = c =>
             {
-                var e = c.E(); var v = c.V("valor"); if (v <= 0) throw new Fail("valor-insuficiente");
-                bool dep = (string)c["tipo_transferencia"] == "D"; c.Pay(v, dep ? c.Pj : e); (dep ? e : c.Pj)["dinheiro"] = (double)(dep ? e : c.Pj)["dinheiro"] + v;
+                var e = c.E(); var v = c.V("valor"); bool dep = (string)c["tipo_transferencia"] == "D";
+                if (v <= 0 || (double)(dep ? c.Pj : e)["dinheiro"] < v) throw new Fail("valor-insuficiente");
+                c.Pay(v, dep ? c.Pj : e); (dep ? e : c.Pj)["dinheiro"] = (double)(dep ? e : c.Pj)["dinheiro"] + v;
                 return new { turnos = c.Pj["turnos"], dinheiro_personagem = c.Pj["dinheiro"], dinheiro_empresa = e["dinheiro"] };
             };
             H["getEmpresaSaqueProgramado"] = c => { var e = c.E(); return new { turnos = c.Pj["turnos"], dinheiro = e["dinheiro"], saque_programado = e["saque_programado"] ?? 0, assistente_financeiro = L(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == 3), acesso_antecipado = c.U["acesso_antecipado"] ?? 0 }; };
