@@ -46,13 +46,13 @@ namespace PriteMex.Tests
             using var g = OpenServices(second: true);
             g.Do("tap services_list 0 card");
             Assert.StartsWith("== MarketingAssistantActivity", g.Screen);
-            Assert.Contains("marketingAssistantTextCostRow  TextView  \"Rounds left: 1. Cash signal: $ 80\"", g.Screen);
-            Assert.Contains("confirmBtn  Button  \"Renew - $ 80\"", g.Screen);
+            Assert.Contains("marketingAssistantTextCostRow  TextView  \"Rounds left: 1. Cash signal: $ 30\"", g.Screen);
+            Assert.Contains("confirmBtn  Button  \"Renew - $ 30\"", g.Screen);
             g.Do("tap confirmBtn", "tap confirm_btn");
             Assert.StartsWith("== ServicesActivity", g.Screen);
             Assert.Contains("roundsText  TextView  \"2 rounds\"", g.Screen);
             g.Do("tap services_list 1 card");
-            Assert.Contains("tvMoneyInHand  TextView  \"$ 2.920\"", g.Screen);
+            Assert.Contains("tvMoneyInHand  TextView  \"$ 2.970\"", g.Screen);
         }
 
         [Fact]
