@@ -159,7 +159,7 @@ namespace PriteMex.Device
                 if (text != "") sb.Append("  ").Append(text);
                 sb.AppendLine();
             }
-            if (v is RecyclerView || v is AdapterView)
+            if (v is RecyclerView || v is AdapterView && !(v is AbsSpinner))
             {
                 var rows = v is RecyclerView r ? r.Holders.Select(h => h.ItemView).ToList() : ((AdapterView)v).Rows;
                 for (int i = 0; i < rows.Count; i++)

@@ -443,7 +443,7 @@ namespace Android.Widget
         public Java.Lang.Object SelectedItem => selected >= 0 && RawAdapter != null && selected < RawAdapter.Count ? RawAdapter.GetItem(selected) : null;
         public override ISpinnerAdapter Adapter { get => base.Adapter; set { selected = notified = -1; laidOut = false; base.Adapter = value; if (Count > 0) selected = 0; } }
         /// The listener hears of a selection once the spinner is laid out, as on Android.
-        public void SetSelection(int position) { if (position < 0 || position >= Count) return; selected = position; if (laidOut) Notify(); }
+        public void SetSelection(int position) { if (position < 0 || position >= Count) return; selected = position; if (laidOut) Host.Ui.Post(_ => Notify(), null); }
         void Notify() { if (selected >= 0 && selected != notified) { notified = selected; Selected(selected); } }
         protected override void Render() { base.Render(); laidOut = true; if (selected < 0 && Count > 0) selected = 0; Notify(); }
         public void SetSelection(int position, bool animate) => SetSelection(position);
