@@ -18,11 +18,13 @@ namespace Android.App
         public override SynchronizationContext CreateCopy() => this;
         /// async void methods started on the UI thread and not yet finished: background work the device waits for.
         public int Running;
+        internal long LastWork;
         public override void OperationStarted() => Interlocked.Increment(ref Running);
         public override void OperationCompleted() => Interlocked.Decrement(ref Running);
         public bool RunOne(int timeoutMs)
         {
             if (!queue.TryTake(out var item, timeoutMs)) return false;
+            LastWork = Environment.TickCount64;
             Host.Run(() => item.Item1(item.Item2));
             return true;
         }
@@ -56,14 +58,16 @@ namespace Android.App
             finally { SynchronizationContext.SetSynchronizationContext(old); }
         }
 
-        /// Runs the UI queue until it is empty and no background request is left.
+        /// Runs the UI queue until it is empty and no background request is left. An async method that only waits
+        /// (a screen that polls on a timer) counts as work for two seconds after the UI thread last ran something.
         public static void RunUntilIdle(int quietMs = 150, int maxMs = 20000)
         {
             var start = Environment.TickCount64;
             while (Environment.TickCount64 - start < maxMs)
             {
                 if (Ui.RunOne(quietMs)) continue;
-                if (Volatile.Read(ref Pending) > 0 || Volatile.Read(ref Ui.Running) > 0) continue;
+                if (Volatile.Read(ref Pending) > 0) continue;
+                if (Volatile.Read(ref Ui.Running) > 0 && Environment.TickCount64 - Ui.LastWork < 2000) continue;
                 if (Ui.RunOne(quietMs)) continue;
                 break;
             }

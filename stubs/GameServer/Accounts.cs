@@ -170,8 +170,9 @@ namespace PriteMex.GameServer
             {
                 var ad = Find(c.U["ads"], "id", c["admob_ad_id"], "recompensa-invalida"); ad.Remove();
                 var p = c.Pj;
-                if (((string)ad["recompensa"] ?? "").Contains("dinheiro")) p["dinheiro"] = (double)p["dinheiro"] + 1000; else p["turnos"] = (int)p["turnos"] + 5;
-                p["ad_visto_dia"] = ((int?)p["ad_visto_dia"] ?? 0) + 1;
+                var cash = ((string)ad["recompensa"] ?? "") is "Cash" or "dinheiro";
+                if (cash) p["dinheiro"] = (double)p["dinheiro"] + 1000; else p["turnos"] = (int)p["turnos"] + 5;
+                p[cash ? "ad_visto_dia_ii" : "ad_visto_dia"] = ((int?)p[cash ? "ad_visto_dia_ii" : "ad_visto_dia"] ?? 0) + 1;
                 return c.T();
             };
         }

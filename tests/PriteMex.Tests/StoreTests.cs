@@ -67,7 +67,7 @@ namespace PriteMex.Tests
         }
 
         [Fact]
-        public void RewardedAdForTurnsRunsTheIronSourceListenerAndHomeReadsTheCharacterAgain()
+        public void RewardedAdGrantsTurnsOnceAndHomeShowsThem()
         {
             using var g = new Game();
             g.SignIn();
@@ -76,6 +76,9 @@ namespace PriteMex.Tests
             g.Do("tap confirm");
             Assert.Contains("success_view", g.Screen);
             Assert.DoesNotContain("default_view", g.Screen);
+            Assert.Contains("home_turns_text  TextView  \"45\"", g.Screen);
+            g.Do("back", "tap home_turns_add_btn");
+            Assert.Contains("ads_count  TextView  \"Watch 2 of", g.Screen);
         }
     }
 }

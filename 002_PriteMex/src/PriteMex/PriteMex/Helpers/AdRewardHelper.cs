@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -6,6 +7,7 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using PriteMex.Activities;
+using PriteMex.Api;
 using Com.Ironsource.Mediationsdk;
 using Com.Ironsource.Mediationsdk.Logger;
 using Com.Ironsource.Mediationsdk.Model;
@@ -27,6 +29,7 @@ namespace PriteMex.Helpers
         private Button confirmBtn;
 
         public bool isRewardedVideoAdLoaded = false;
+        private string adId, adReward;
 
         private readonly String IRONSOURCE_APP_ID = "YOUR_IRONSOURCE_APP_KEY";
 
@@ -44,6 +47,10 @@ namespace PriteMex.Helpers
         {
             if (isRewardedVideoAdLoaded)
             {
+                // Abre a requisicao da recompensa no servidor antes de exibir o anuncio
+                adId = Guid.NewGuid().ToString();
+                adReward = placementName;
+                Task.Run(() => new GameApi().CriaRequestAdMob(mLoginHelper.GetUsuario(), mLoginHelper, adId, adReward)).Wait();
                 IronSource.ShowRewardedVideo(placementName);
                 return true;
             }
@@ -147,10 +154,11 @@ namespace PriteMex.Helpers
             Toast.MakeText(mContext, "No ads available at the moment.", ToastLength.Short).Show();
         }
 
-        public void OnRewardEarned()
+        public async void OnRewardEarned()
         {
             defaultView.Visibility = ViewStates.Gone;
             successView.Visibility = ViewStates.Visible;
+            await Task.Run(() => new GameApi().VerificaRecompensaAdMob(mLoginHelper.GetUsuario(), mLoginHelper, adId, adReward).Result);
             (mContext as HomeActivity).UpdateUserData();
         }
 
