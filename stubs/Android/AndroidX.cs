@@ -344,10 +344,18 @@ namespace AndroidX.RecyclerView.Widget
         public void SetLayoutManager(LayoutManager manager) => layoutManager = manager;
         public void SetAdapter(Adapter value)
         {
-            if (adapter != null) adapter.Changed -= Render;
+            if (adapter != null) adapter.Changed -= LayoutLater;
             adapter = value;
-            if (adapter != null) adapter.Changed += Render;
-            Render();
+            if (adapter != null) adapter.Changed += LayoutLater;
+            LayoutLater();
+        }
+        // As on Android, the holders are made at the next layout pass, after the code that set the adapter has run.
+        bool layoutPending;
+        void LayoutLater()
+        {
+            if (layoutPending) return;
+            layoutPending = true;
+            Android.App.Host.Ui.Post(_ => { layoutPending = false; Render(); }, null);
         }
         public void SwapAdapter(Adapter value, bool remove) => SetAdapter(value);
         public void SetHasFixedSize(bool b) => HasFixedSize = b;

@@ -11,7 +11,7 @@ namespace PriteMex.GameServer
         static JObject ImobAssets(JObject e) => JObject.FromObject(new { qtde_imoveis = L(e, "imoveis").Count(a => (string)a["tipo"] == "I"), qtde_lotes = L(e, "imoveis").Count(a => (string)a["tipo"] == "L"), vr_patrimonio = L(e, "imoveis").Sum(a => (double)a["vr_compra"]) });
         static IEnumerable<JToken> OnSale(JObject e) => L(e, "imoveis").Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer);
         static IEnumerable<JObject> Auctions(C c, JObject e, bool mine) => c.W["leiloes"].Children<JObject>().Where(l => !mine || L(l, "lances").Any(b => (int)b["id_empresa"] == (int)e["id_empresa"])).Select(l => Auction(l, e));
-        static JObject Auction(JObject l, JObject e) => G.Merge((JObject)l.DeepClone(), new { vr_ultimo_lance = L(l, "lances").Select(b => (double?)b["vr_lance"]).LastOrDefault(), vr_seu_lance = L(l, "lances").Where(b => (int)b["id_empresa"] == (int)e["id_empresa"]).Select(b => (double?)b["vr_lance"]).LastOrDefault() });
+        static JObject Auction(JObject l, JObject e) => G.Merge(new JObject(((JObject)l.DeepClone()).Properties().Where(p => p.Name != "lances")) { ["lances"] = new JArray(L(l, "lances").Reverse().Select(b => b.DeepClone())) }, new { vr_ultimo_lance = L(l, "lances").Select(b => (double?)b["vr_lance"]).LastOrDefault(), vr_seu_lance = L(l, "lances").Where(b => (int)b["id_empresa"] == (int)e["id_empresa"]).Select(b => (double?)b["vr_lance"]).LastOrDefault() });
         static IEnumerable<JObject> Search(JArray a, C c) => a.Children<JObject>().Where(x => (c.N(1) == 0 || (int?)x["rodada"] == c.N(1)) && (string.IsNullOrEmpty((string)c["search"]) || x.ToString().Contains((string)c["search"], StringComparison.OrdinalIgnoreCase)));
 
         static void AddBankImob(Dictionary<string, Func<C, object>> H)
@@ -72,6 +72,7 @@ namespace PriteMex.GameServer
             {
                 var a = Find(c.Pj["propriedades"], "id_ativo", c["id_ativo"], "imovel-invalido"); c.Pay(0);
                 a["vr_venda"] = on ? (double?)c["vr_venda"] ?? Math.Max((double?)a["vr_base"] ?? 0, (double)a["vr_compra"]) : null;
+                a["dt_venda"] = on ? DateTime.UtcNow.ToString("s") : null;
                 return new { turnos = c.Pj["turnos"], ativo = a };
             };
             H["setOfertaVendaPropriedadePersonagem"] = sale(true); H["removerOfertaVendaPropriedadePersonagem"] = sale(false);
@@ -82,7 +83,7 @@ namespace PriteMex.GameServer
             H["getImobOfertasVenda"] = c => new { ofertas = OnSale(c.E()) };
             H["getImobOfertasCaptacao"] = c => new { ofertas = L(c.E(), "captacao") };
             H["getImobOfertasCorretagem"] = c => new { ofertas = L(c.E(), "corretagem").Select(x => Strip((JObject)x)) };
-            H["getImobOfertasCompra"] = c => new { leiloes = Auctions(c, c.E(), false).Where(l => (int)l["finalizado"] == 0) };
+            H["getImobOfertasCompra"] = c => new { leiloes = c.I("propriedades_personagem") == 1 ? c.Chars.SelectMany(p => L(p, "propriedades").Children<JObject>().Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer).Select(a => G.Merge((JObject)a.DeepClone(), new { dvendedor = p["nome"] + " " + p["sobrenome"] }))) : Auctions(c, c.E(), false).Where(l => (int)l["finalizado"] == 0) };
             H["getImobOfertasDisputando"] = c => new { leiloes = Auctions(c, c.E(), true) };
             H["getImobLeilao"] = c =>
             {
@@ -116,9 +117,8 @@ namespace PriteMex.GameServer
             H["setImobOfertaVenda"] = c =>
             {
                 var e = c.E(); var a = Find(e["imoveis"], "id_ativo", c["id_ativo"], "imovel-invalido"); var v = (double?)(c["vr_venda"] ?? c["preco_venda"]) ?? 0; double b = (double?)a["vr_base"] ?? (double)a["vr_compra"];
-                var lim = new JObject { ["erro_vr_min"] = b * 0.5, ["erro_vr_max"] = b * 2 };
-                if (v != 0 && (v < b * 0.5 || v > b * 2)) throw new Fail("valor-invalido", lim);
-                c.Pay(0, e); a["vr_venda"] = v == 0 ? null : v; return G.Merge(lim, new { turnos = c.Pj["turnos"], erro_aposentado = false });
+                if (v != 0 && (v < b * 0.5 || v > b * 2)) return new { turnos = c.Pj["turnos"], erro_vr_min = v < b * 0.5 ? b * 0.5 : 0, erro_vr_max = v > b * 2 ? b * 2 : 0 };
+                c.Pay(0, e); a["vr_venda"] = v == 0 ? null : v; return new { turnos = c.Pj["turnos"], erro_aposentado = false };
             };
         }
     }
