@@ -40,6 +40,7 @@ namespace PriteMex.Device
             var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0] == "screen") return Screen();
             Host.Toasts.Clear();
+            Host.Outside.Clear();
             Host.Run(() => Act(words));
             Host.RunUntilIdle();
             return Screen();
@@ -50,12 +51,12 @@ namespace PriteMex.Device
             switch (w[0])
             {
                 case "tap" when w.Length == 2:
-                    Find(w[1]).PerformClick();
+                    Tap(Find(w[1]));
                     break;
                 case "tap":
                     var rest = w[2].Split(' ');
                     var row = Row(Find(w[1]), int.Parse(rest[0]));
-                    if (rest.Length > 1) Find(rest[1], row).PerformClick();
+                    if (rest.Length > 1) Tap(Find(rest[1], row));
                     else if (Find(w[1]) is AdapterView list) list.ClickRow(int.Parse(rest[0]));
                     else row.PerformClick();
                     break;
@@ -82,10 +83,10 @@ namespace PriteMex.Device
                     break;
                 case "button":
                     var text = string.Join(" ", w.Skip(1));
-                    Host.Dialogs.OfType<AlertDialog>().Last(d => d.HasButton(text)).Press(text);
+                    Host.Shown.OfType<AlertDialog>().Last(d => d.HasButton(text)).Press(text);
                     break;
                 case "back":
-                    var top = Host.Dialogs.LastOrDefault();
+                    var top = Host.Shown.LastOrDefault();
                     if (top != null) { if (top.Fragment != null) top.Fragment.Dismiss(); else top.Dismiss(); }
                     else Host.Top?.OnBackPressed();
                     break;
@@ -94,9 +95,17 @@ namespace PriteMex.Device
             }
         }
 
+        /// A finger's tap: the view itself, else the nearest parent that handles clicks.
+        static void Tap(View v)
+        {
+            var target = v;
+            while (target != null && !target.HasOnClickListeners && !(target is CompoundButton)) target = target.Parent as View;
+            (target ?? v).PerformClick();
+        }
+
         static IEnumerable<View> Layers()
         {
-            foreach (var d in Enumerable.Reverse(Host.Dialogs)) if (d.ContentView != null) yield return d.ContentView;
+            foreach (var d in Enumerable.Reverse(Host.Shown)) if (d.ContentView != null) yield return d.ContentView;
             if (Host.Top?.ContentView != null) yield return Host.Top.ContentView;
         }
 
@@ -127,12 +136,13 @@ namespace PriteMex.Device
             var top = Host.Top;
             sb.AppendLine("== " + (top?.GetType().Name ?? "(no activity)") + "   back stack: " + string.Join(" > ", Host.Stack.Select(a => a.GetType().Name)));
             if (top?.ContentView != null) Print(sb, top.ContentView, "");
-            foreach (var d in Host.Dialogs)
+            foreach (var d in Host.Shown)
             {
                 sb.AppendLine("-- " + (d.Fragment != null ? d.Fragment.GetType().Name + ": " : "dialog: ") + d.Describe());
                 if (d.ContentView != null) Print(sb, d.ContentView, "  ");
             }
             foreach (var t in Host.Toasts) sb.AppendLine("-- toast: " + t);
+            foreach (var o in Host.Outside) sb.AppendLine("-- outside the app: " + o);
             foreach (var e in Errors) { sb.AppendLine("!! " + e.Split('\n')[0]); Console.Error.WriteLine(e); }
             Errors.Clear();
             return sb.ToString();
@@ -174,6 +184,7 @@ namespace PriteMex.Device
             if (v is BaseSlider sl) parts.Add("value " + sl.Label);
             if (v is ProgressBar pb && !(v is SeekBar) && pb.Progress != 0) parts.Add("progress " + pb.Progress);
             if (!v.Enabled) parts.Add("(disabled)");
+            if (v.Activated) parts.Add("(active)");
             var chart = v.GetType().Namespace?.StartsWith("MikePhil") == true ? v.ToString() : null;
             if (chart != null && chart != v.GetType().FullName) parts.Add("chart " + chart);
             return string.Join("  ", parts);

@@ -344,18 +344,18 @@ namespace AndroidX.RecyclerView.Widget
         public void SetLayoutManager(LayoutManager manager) => layoutManager = manager;
         public void SetAdapter(Adapter value)
         {
-            if (adapter != null) adapter.Changed -= LayoutLater;
+            if (adapter != null) adapter.Changed -= RequestRender;
             adapter = value;
-            if (adapter != null) adapter.Changed += LayoutLater;
-            LayoutLater();
+            if (adapter != null) adapter.Changed += RequestRender;
+            RequestRender();
         }
-        // As on Android, the holders are made at the next layout pass, after the code that set the adapter has run.
-        bool layoutPending;
-        void LayoutLater()
+        bool renderPending;
+        /// View holders are made and bound in the next layout pass on the UI thread, as on Android.
+        void RequestRender()
         {
-            if (layoutPending) return;
-            layoutPending = true;
-            Android.App.Host.Ui.Post(_ => { layoutPending = false; Render(); }, null);
+            if (renderPending) return;
+            renderPending = true;
+            Host.Ui.Post(_ => { renderPending = false; Render(); }, null);
         }
         public void SwapAdapter(Adapter value, bool remove) => SetAdapter(value);
         public void SetHasFixedSize(bool b) => HasFixedSize = b;
