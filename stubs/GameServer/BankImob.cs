@@ -66,7 +66,7 @@ namespace PriteMex.GameServer
                 var a = seller != null ? Find(seller["propriedades"], "id_ativo", c["id_ativo"]) : Find(c.W["imoveis"], "id_ativo", c["id_ativo"], "imovel-invalido");
                 double price = (double?)a["vr_venda"] ?? (double)a["vr_compra"]; var r = c.Pay(price);
                 if (seller != null) { a.Remove(); seller["dinheiro"] = (double)seller["dinheiro"] + price; } else { a = (JObject)a.DeepClone(); a["id_ativo"] = c.Id(); }
-                a["vr_compra"] = price; a["vr_venda"] = null; a["dt_venda"] = null; L(c.Pj, "propriedades").Add(a); return r;
+                a["vr_compra"] = price; a["vr_venda"] = null; a["dt_venda"] = null; a["estruturas"] ??= c.W["estruturas"].DeepClone(); L(c.Pj, "propriedades").Add(a); return r;
             };
             Func<bool, Func<C, object>> sale = on => c =>
             {

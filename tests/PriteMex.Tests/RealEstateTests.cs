@@ -1,0 +1,96 @@
+using Xunit;
+
+namespace PriteMex.Tests
+{
+    public class RealEstateTests
+    {
+        static Game Realty()
+        {
+            var g = new Game();
+            g.SignIn();
+            g.Do("tap home_list 4 card");
+            Assert.Contains("nameText  TextView  \"Demo Realty\"", g.Screen);
+            return g;
+        }
+
+        [Fact]
+        public void RealtySeesItsOffersAndBuysAPlayersPropertyForTheBusiness()
+        {
+            using var g = Realty();
+            g.Do("tap recyclerView 1 card", "tap recyclerview 0 card", "tap recyclerView 1 card");
+            Assert.StartsWith("== RealestateCaptationDetailActivity", g.Screen);
+            Assert.Contains("MainTxt  TextView  \"Residence #01901\"", g.Screen);
+            Assert.Contains("ReviewStatusTxt  TextView  \"Evaluation completed\"", g.Screen);
+            g.Do("back", "back", "tap recyclerview 1 card", "tap recyclerView 1 card");
+            Assert.StartsWith("== RealestateBrokerageDetailActivity", g.Screen);
+            Assert.Contains("feedback  TextView  \"The visitor liked the balcony\"", g.Screen);
+            g.Do("back", "back", "tap recyclerview 3 card");
+            Assert.StartsWith("== RealestateSellOffersActivity", g.Screen);
+            Assert.Contains("sellPriceText  TextView  \"$ 26.000\"", g.Screen);
+
+            g.Do("back", "tap recyclerview 2 card");
+            Assert.Contains("buildingNameText  TextView  \"Lot #02402\"", g.Screen);
+            g.Do("tap recyclerView 0 propertiesBtn");
+            Assert.Contains("sellerNameText  TextView  \"Bruno Broker\"", g.Screen);
+            g.Do("tap recyclerView 2 card", "tap popRealEstate_confirmBtn", "tap confirm_btn");
+            Assert.StartsWith("== RealestateBuyOffersActivity", g.Screen);
+            Assert.Contains("Operation performed successfully!", g.Screen);
+            Assert.Contains("money  TextView  \"$ 11.000\"", g.Screen);
+            Assert.DoesNotContain("Bruno Broker", g.Screen);
+            g.Do("back", "back", "tap recyclerView 2 card", "tap recyclerview 0 card");
+            Assert.Contains("buildingNameText  TextView  \"Property #02202\"", g.Screen);
+        }
+
+        [Fact]
+        public void RealtyPutsABuildingOnSaleWithinItsPriceRangeAndReadsItBack()
+        {
+            using var g = Realty();
+            g.Do("tap recyclerView 2 card", "tap recyclerview 0 card", "tap itemList 2 card",
+                 "type sellPrice 50000", "tap confirmBtn", "tap confirm_btn");
+            Assert.Contains("The maximum sale value allowed for this building is $ 36K", g.Screen);
+            g.Do("button Cancel", "type sellPrice 24000", "tap confirmBtn", "tap confirm_btn");
+            Assert.StartsWith("== RealestateBuildingsActivity", g.Screen);
+            Assert.Contains("sellPriceText  TextView  \"$ 24.000\"", g.Screen);
+            g.Do("back", "back", "tap recyclerView 1 card", "tap recyclerview 3 card");
+            Assert.Contains("buildingNameText  TextView  \"Lot #01802\"", g.Screen);
+        }
+
+        // The auction screen polls every second, so each command there waits out the device's idle limit.
+        [Fact]
+        public void AuctionRefusesABidNotAboveTheLastThenTakesOneAndListsItAsDisputed()
+        {
+            using var g = Realty();
+            g.Do("tap recyclerView 1 card", "tap recyclerview 2 card", "tap recyclerView 1 card", "tap realestate_auction_place_bid_btn", "tap confirm_btn");
+            Assert.Contains("Enter a bid greater than $ 21.000.", g.Screen);
+            g.Do("button OK", "type bid_value_edt 22000", "tap confirm_btn");
+            Assert.Contains("Operation performed successfully!", g.Screen);
+            Assert.Contains("bidNumberText  TextView  \"Bid 2\"\n        bidValueText  TextView  \"$ 22.000\"\n        realstateNameText  TextView  \"Demo Realty\"", g.Screen);
+            g.Do("back", "back");
+            Assert.Contains("offersText  TextView  \"1 auction\"", g.Screen);
+            g.Do("tap recyclerview 0 card");
+            Assert.StartsWith("== RealestateDisputingOffersActivity", g.Screen);
+            Assert.Contains("yourBidText  TextView  \"$ 22.000\"", g.Screen);
+        }
+
+        [Fact]
+        public void CharacterBuysTwoPropertiesPutsOneOnSaleAndRemovesTheSale()
+        {
+            using var g = new Game();
+            g.SignIn();
+            g.Do("tap home_business_types_btn", "tap card_properties",
+                 "tap recyclerView 0 addBtn", "tap recyclerView 1 card", "tap confirm_btn",
+                 "tap recyclerView 0 addBtn", "tap recyclerView 2 card", "tap confirm_btn");
+            Assert.StartsWith("== PropertiesListActivity", g.Screen);
+            Assert.Contains("moneyTextView  TextView  \"$ 5.000\"", g.Screen);
+            g.Do("tap recyclerView 1 notInUseBtn");
+            Assert.Contains("buildingNameText  TextView  \"Property #005002\"", g.Screen);
+            g.Do("tap recyclerView 3 card", "tap confirmBtn", "tap confirm_btn");
+            Assert.Contains("sellPriceText  TextView  \"$ 30.000\"", g.Screen);
+            Assert.Contains("removeOfferBtn", g.Screen);
+            g.Do("tap removeOfferBtn", "tap confirm_btn");
+            Assert.Contains("Operation performed successfully!", g.Screen);
+            Assert.DoesNotContain("sellPriceText", g.Screen);
+            Assert.Contains("confirmBtn", g.Screen);
+        }
+    }
+}
