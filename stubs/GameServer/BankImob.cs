@@ -101,6 +101,17 @@ namespace PriteMex.GameServer
                 c.Pay(0, e); L(l, "lances").Add(JObject.FromObject(new { vr_lance = v, dt_lance = DateTime.UtcNow.ToString("s"), id_empresa = e["id_empresa"], empresa = e["nome_fantasia"] }));
                 return new { turnos = c.Pj["turnos"], erro_mesmo_usuario = 0, erro_max_lance = 0 };
             };
+            H["setImobOfertaCaptacao"] = c =>
+            {
+                var e = c.E(); var x = Find(e["captacao"], "id_residencia", c["id_residencia"]); var r = c.Pay(0, e);
+                if ((bool?)c["avaliar"] != true) x.Remove();
+                return G.Merge(r, new { pontuacao = x["pontuacao"], preco_m2 = x["preco_m2"], preco_sugerido = x["preco_sugerido"] });
+            };
+            H["setImobAceitarCaptacao"] = c =>
+            {
+                var e = c.E(); var x = Find(e["captacao"], "id_residencia", c["id_residencia"]); var r = c.Pay(0, e); x.Remove();
+                L(e, "corretagem").Add(G.Merge((JObject)x.DeepClone(), new { id_corretagem = c.Id(), vr_venda = x["preco_sugerido"], visitacoes = new JArray() })); return r;
+            };
             H["getImobOfertasCorretagemVisitacoes"] = c => new { visitacoes = L(Find(c.E()["corretagem"], "id_corretagem", c["id_corretagem"], "corretagem-invalida"), "visitacoes") };
             H["setImobCorretagemRealizarVisitacao"] = c =>
             {
