@@ -81,6 +81,9 @@ namespace PriteMex.Device
                     view.DispatchTouchEvent(new MotionEvent { Action = MotionEventActions.Down });
                     view.DispatchTouchEvent(new MotionEvent { Action = MotionEventActions.Up });
                     break;
+                case "key":
+                    ((TextView)Find(w[1])).PerformEditorAction(Enum.Parse<Android.Views.InputMethods.ImeAction>(w[2]));
+                    break;
                 case "button":
                     var text = string.Join(" ", w.Skip(1));
                     Host.Shown.OfType<AlertDialog>().Last(d => d.HasButton(text)).Press(text);

@@ -14,6 +14,8 @@ namespace PriteMex.GameServer
         static JObject Auction(JObject l, JObject e) => G.Merge((JObject)l.DeepClone(), new { vr_ultimo_lance = L(l, "lances").Select(b => (double?)b["vr_lance"]).LastOrDefault(), vr_seu_lance = L(l, "lances").Where(b => (int)b["id_empresa"] == (int)e["id_empresa"]).Select(b => (double?)b["vr_lance"]).LastOrDefault() });
         static IEnumerable<JObject> Search(JArray a, C c) => a.Children<JObject>().Where(x => (c.N(1) == 0 || (int?)x["rodada"] == c.N(1)) && (string.IsNullOrEmpty((string)c["search"]) || x.ToString().Contains((string)c["search"], StringComparison.OrdinalIgnoreCase)));
 
+        static double Perc(IEnumerable<JObject> g, string k) => 100.0 * g.Sum(x => (int)x[k]) / Math.Max(1, g.Sum(x => (int)x["qtde_parcelas"]));
+
         static void AddBankImob(Dictionary<string, Func<C, object>> H)
         {
             H["getBankEmprestimos"] = c => new { ofertas = BankSummary(c.E()) };
@@ -56,7 +58,7 @@ namespace PriteMex.GameServer
                 return r;
             };
             H["getBankContratos"] = c => new { contratos = Search(L(c.E(), "contratos"), c) };
-            H["getBankContratosPorRodada"] = c => new { contratos = L(c.E(), "contratos").Children<JObject>().GroupBy(p => (int)p["rodada"]).Select(g => new { rodada = g.Key, qtde_contratos = g.Count(), vr_credito_solicitado = g.Sum(p => (double)p["vr_credito"]), vr_lucro_esperado = g.Sum(p => (double)p["vr_total_taxa"]), perc_pago = 0.0, perc_pendente = 100.0, perc_inadimplente = 0.0 }) };
+            H["getBankContratosPorRodada"] = c => new { contratos = L(c.E(), "contratos").Children<JObject>().GroupBy(p => (int)p["rodada"]).Select(g => new { rodada = g.Key, qtde_contratos = g.Count(), vr_credito_solicitado = g.Sum(p => (double)p["vr_credito"]), vr_lucro_esperado = g.Sum(p => (double)p["vr_total_taxa"]), perc_pago = Perc(g, "qtde_parcelas_pagas"), perc_pendente = Perc(g, "qtde_parcelas_pendentes"), perc_inadimplente = Perc(g, "qtde_parcelas_atraso") }) };
             H["cancelarContratoEmprestimo"] = c => { var e = c.E(); var k = Find(e["contratos"], "id_contrato", c["id_contrato"], "contrato-invalido"); var r = c.Pay(0, e); k.Remove(); return r; };
 
             H["getPersonagemPropriedades"] = c => new { propriedades = L(c.Pj, "propriedades") };
