@@ -62,7 +62,7 @@ namespace Android.App
         /// (a screen that polls on a timer) counts as work for two seconds after the UI thread last ran something.
         public static void RunUntilIdle(int quietMs = 150, int maxMs = 20000)
         {
-            var start = Environment.TickCount64;
+            var start = Ui.LastWork = Environment.TickCount64;
             while (Environment.TickCount64 - start < maxMs)
             {
                 if (Ui.RunOne(quietMs)) continue;

@@ -110,11 +110,11 @@ namespace Android.BillingClient.Api
 
     public class Purchase : Java.Lang.Object
     {
-        public Purchase(string sku, string purchaseToken, string type) { Skus = new List<string> { sku }; PurchaseToken = purchaseToken; Type = type; }
+        public Purchase(string sku, string purchaseToken, string type, PurchaseState state = PurchaseState.Purchased) { Skus = new List<string> { sku }; PurchaseToken = purchaseToken; Type = type; PurchaseState = state; }
         public IList<string> Skus { get; }
         public string PurchaseToken { get; }
         public string Type { get; }
-        public PurchaseState PurchaseState => PurchaseState.Purchased;
+        public PurchaseState PurchaseState { get; }
         public bool IsAcknowledged { get; internal set; }
 
         public class PurchasesResult : Java.Lang.Object
@@ -168,7 +168,8 @@ namespace Android.BillingClient.Api
     }
 
     /// The Google Play billing client: connects, knows the SKUs it is asked about, and every purchase flow ends
-    /// unpaid (the user cancels). No purchase exists unless a test sets one with SetTestPurchase.
+    /// unpaid: it hands back a pending purchase that is never paid. No paid purchase exists unless a test sets one
+    /// with SetTestPurchase.
     public class BillingClient : Java.Lang.Object
     {
         public static class SkuType { public const string Inapp = "inapp", Subs = "subs"; }
@@ -216,9 +217,9 @@ namespace Android.BillingClient.Api
         public BillingResult LaunchBillingFlow(Activity activity, BillingFlowParams p)
         {
             var sku = p?.SkuDetails?.Sku;
-            var bought = sku != null && testPurchase != null && testPurchase.Skus.Contains(sku) ? testPurchase : null;
-            var result = sku == null ? Result(BillingResponseCode.ItemUnavailable, "No SKU details")
-                : bought != null ? Result(BillingResponseCode.Ok) : Result(BillingResponseCode.UserCancelled, "User cancelled the purchase");
+            var bought = sku == null ? null : testPurchase != null && testPurchase.Skus.Contains(sku) ? testPurchase
+                : new Purchase(sku, "unpaid-" + Guid.NewGuid().ToString("N"), p.SkuDetails.Type, PurchaseState.Pending);
+            var result = sku == null ? Result(BillingResponseCode.ItemUnavailable, "No SKU details") : Result(BillingResponseCode.Ok);
             var l = listener;
             Post(() => l?.OnPurchasesUpdated(result, bought == null ? null : new List<Purchase> { bought }));
             return result;
