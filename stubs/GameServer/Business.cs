@@ -210,7 +210,7 @@ namespace PriteMex.GameServer
                 var s = Area(e, a); return new { qtde_produtos = s["qtde_produtos"], max_produtos = s["max_produtos"], turnos = c.Pj["turnos"] };
             };
 
-            H["getEmpresaUltimasAtividades"] = c => new { itens = L(c.E(), "atividades"), boosts = new JArray() };
+            H["getEmpresaUltimasAtividades"] = c => new { itens = L(c.E(), "atividades"), boosts = L(c.W, "boosts") };
             H["getEmpresaFeedbacksVisita"] = c => new { feedbacks = L(c.E(), "feedbacks").Where(f => (int)f["id_visita"] == c.N(1)) };
             H["getEmpresaUltimosRelatoriosVenda"] = c => new { relatorios = L(c.E(), "relatorios") };
             H["getEmpresaRelatorioVenda"] = c => new { relatorio = L(c.Pj, "empresas").SelectMany(e => L(e, "relatorios")).FirstOrDefault(r => (int)r["id_relatorio"] == c.N(0)) ?? throw new Fail("relatorio-invalido") };
