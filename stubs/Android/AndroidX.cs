@@ -369,14 +369,18 @@ namespace AndroidX.RecyclerView.Widget
         public event EventHandler<ScrollEventArgs> ScrollChange;
         public class ScrollEventArgs : EventArgs { }
 
+        /// A change of the same adapter binds the holders it made again (recycled by view type), as on Android.
         void Render()
         {
+            var old = Holders.Where(h => h.owner == adapter).ToList();
             foreach (var h in Holders) h.ItemView.Parent = null;
             Holders.Clear();
             if (adapter == null) return;
             for (int i = 0; i < adapter.ItemCount; i++)
             {
-                var vh = adapter.OnCreateViewHolder(this, adapter.GetItemViewType(i));
+                var type = adapter.GetItemViewType(i);
+                var vh = old.FirstOrDefault(h => h.type == type) ?? adapter.OnCreateViewHolder(this, type);
+                old.Remove(vh); vh.owner = adapter; vh.type = type;
                 vh.position = i;
                 vh.ItemView.Parent = this;
                 Holders.Add(vh);
@@ -410,7 +414,8 @@ namespace AndroidX.RecyclerView.Widget
 
         public abstract class ViewHolder : Java.Lang.Object
         {
-            internal int position = -1;
+            internal int position = -1, type;
+            internal Adapter owner;
             protected ViewHolder(View itemView) { ItemView = itemView; }
             public View ItemView { get; }
             public int AdapterPosition => position;
