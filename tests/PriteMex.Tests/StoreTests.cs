@@ -39,11 +39,11 @@ namespace PriteMex.Tests
             Assert.Contains("product_name  TextView  \"100 diamonds\"", g.Screen);
             g.Do("tap credit_card_btn");
             Assert.Contains("Could not get data (Cod 02)", g.Screen);
-            g.Do("button Cancel", "back", "tap store_list 0 card", "tap creditCardBtn");
-            Assert.Contains("-- dialog", g.Screen);
+            g.Do("button Cancel", "tap home_store_btn", "tap store_list 0 card", "tap creditCardBtn");
+            Assert.Contains("There was an error on processing (Cod 02)", g.Screen);
             Assert.DoesNotContain("activeSubscriptionBtn", g.Screen);
 
-            g.Do("back", "back", "back", "tap home_vip_pix_btn");
+            g.Do("button Cancel", "back", "tap home_vip_pix_btn");
             Assert.Matches("-- outside the app: android.intent.action.VIEW 00020126PIX\\S+", g.Screen);
             g.Do("back", "tap home_store_btn");
             Assert.Contains("diamondsBalanceText  TextView  \"0 diamonds\"", g.Screen);
