@@ -16,10 +16,7 @@ namespace AndroidX.AppCompat.App
 {
     public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
     {
-        public ActionBar SupportActionBar => null;
-        public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar) { }
     }
-    public class ActionBar : Java.Lang.Object { public void Hide() { } public void SetDisplayHomeAsUpEnabled(bool b) { } }
 
     public class AlertDialog : Android.App.AlertDialog
     {
@@ -33,19 +30,12 @@ namespace AndroidX.AppCompat.App
 
     public class AppCompatDialog : Dialog { public AppCompatDialog(Context c) : base(c) { } }
     public class AppCompatDialogFragment : AndroidX.Fragment.App.DialogFragment { }
-    public static class AppCompatDelegate { public const int ModeNightNo = 1; public static int DefaultNightMode { get; set; } }
 }
 
 namespace AndroidX.AppCompat.Widget
 {
-    public class Toolbar : ViewGroup { public Toolbar() { } public Toolbar(Context c) : base(c) { } }
     public class AppCompatCheckBox : CheckBox { public AppCompatCheckBox() { } public AppCompatCheckBox(Context c) : base(c) { } }
     public class AppCompatSpinner : Spinner { public AppCompatSpinner() { } public AppCompatSpinner(Context c) : base(c) { } }
-    public class AppCompatTextView : TextView { public AppCompatTextView() { } public AppCompatTextView(Context c) : base(c) { } }
-    public class AppCompatEditText : EditText { public AppCompatEditText() { } public AppCompatEditText(Context c) : base(c) { } public AppCompatEditText(Context c, Android.Util.IAttributeSet a) : base(c) { } public AppCompatEditText(Context c, Android.Util.IAttributeSet a, int s) : base(c) { } }
-    public class AppCompatImageView : ImageView { public AppCompatImageView() { } public AppCompatImageView(Context c) : base(c) { } }
-    public class AppCompatButton : Button { public AppCompatButton() { } public AppCompatButton(Context c) : base(c) { } }
-    public class SwitchCompat : CompoundButton { public SwitchCompat() { } public SwitchCompat(Context c) : base(c) { } }
 }
 
 namespace AndroidX.Core.Content
@@ -58,7 +48,6 @@ namespace AndroidX.Core.Content
     }
 }
 
-namespace AndroidX.Core.Content.Resources { public static class ResourcesCompat { public static Typeface GetFont(Context c, int id) => Typeface.Default; } }
 
 namespace AndroidX.Core.Widget
 {
@@ -71,7 +60,6 @@ namespace AndroidX.Core.Widget
         public event EventHandler<ScrollChangeEventArgs> ScrollChange;
         public class ScrollChangeEventArgs : EventArgs { public int ScrollY { get; set; } }
     }
-    public static class TextViewCompat { public static void SetAutoSizeTextTypeWithDefaults(TextView tv, int type) { } }
 }
 
 namespace AndroidX.CardView.Widget
@@ -436,7 +424,6 @@ namespace AndroidX.RecyclerView.Widget
         public class ItemAnimator : Java.Lang.Object { }
         public class ItemDecoration : Java.Lang.Object { }
         public abstract class OnScrollListener : Java.Lang.Object { public virtual void OnScrolled(RecyclerView rv, int dx, int dy) { } }
-        public class RecycledViewPool : Java.Lang.Object { }
     }
 
     public class LinearLayoutManager : RecyclerView.LayoutManager
@@ -457,14 +444,9 @@ namespace AndroidX.RecyclerView.Widget
         public GridLayoutManager(Context context, int spanCount) : base(context) { SpanCount = spanCount; }
         public GridLayoutManager(Context context, int spanCount, int orientation, bool reverse) : base(context, orientation, reverse) { SpanCount = spanCount; }
         public int SpanCount { get; set; }
-        public SpanSizeLookup SpanLookup { get; set; }
-        public void SetSpanSizeLookup(SpanSizeLookup l) => SpanLookup = l;
-        public abstract class SpanSizeLookup : Java.Lang.Object { public abstract int GetSpanSize(int position); }
     }
 
-    public class StaggeredGridLayoutManager : RecyclerView.LayoutManager { public StaggeredGridLayoutManager(int span, int orientation) { } }
     public class DividerItemDecoration : RecyclerView.ItemDecoration { public DividerItemDecoration(Context c, int orientation) { } }
-    public class DefaultItemAnimator : RecyclerView.ItemAnimator { }
 }
 
 namespace AndroidX.RecyclerView.Widget.Helper { public class ItemTouchHelper : Java.Lang.Object { } }

@@ -218,14 +218,4 @@ namespace Android.App
         public TDialog Create() => dialog;
         public TDialog Show() { dialog.Show(); return dialog; }
     }
-
-    public class ProgressDialog : AlertDialog
-    {
-        public ProgressDialog(Context context) : base(context) { }
-        public void SetMessage(string message) => this.message = message;
-        public void SetProgressStyle(ProgressDialogStyle style) { }
-        public bool Indeterminate { get; set; }
-    }
-
-    public enum ProgressDialogStyle { Spinner, Horizontal }
 }

@@ -222,23 +222,6 @@ namespace Android.OS
         public bool ContainsKey(string key) => values.ContainsKey(key);
     }
 
-    public class Looper : Java.Lang.Object
-    {
-        public static Looper MainLooper { get; } = new Looper();
-        public static Looper MyLooper() => MainLooper;
-    }
-
-    public class Handler : Java.Lang.Object
-    {
-        public Handler() { }
-        public Handler(Looper looper) { }
-        public bool Post(Action action) { Host.Ui.Post(_ => action(), null); return true; }
-        public bool Post(Java.Lang.IRunnable r) => Post(r.Run);
-        public bool PostDelayed(Action action, long delayMillis) => Post(action);
-        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => Post(r.Run);
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token) { }
-    }
-
     public static class Build
     {
         public static string Serial => "device";

@@ -55,7 +55,6 @@ namespace Android.Graphics
     public class Canvas : Java.Lang.Object { }
     public class Bitmap : Java.Lang.Object { }
     public class Rect : Java.Lang.Object { public int Left, Top, Right, Bottom; public Rect() { } public Rect(int l, int t, int r, int b) { Left = l; Top = t; Right = r; Bottom = b; } }
-    public class RectF : Java.Lang.Object { }
     public class ColorFilter : Java.Lang.Object { }
     public class ColorMatrixColorFilter : ColorFilter { public ColorMatrixColorFilter() { } public ColorMatrixColorFilter(ColorMatrix matrix) { } }
     public class ColorMatrix : Java.Lang.Object { public float Saturation { get; private set; } = 1; public void SetSaturation(float sat) => Saturation = sat; }
@@ -81,12 +80,6 @@ namespace Android.Graphics.Drawables
         public Drawable Mutate() => this;
     }
     public class ColorDrawable : Drawable { public Color Color { get; set; } public ColorDrawable() { } public ColorDrawable(Color color) { Color = color; } }
-    public class GradientDrawable : Drawable
-    {
-        public void SetColor(int color) { }
-        public void SetCornerRadius(float r) { }
-        public void SetStroke(int width, Color color) { }
-    }
 }
 
 namespace Android.Util
@@ -165,16 +158,12 @@ namespace Android.Text
         class Spanned : Java.Lang.String, ISpanned { public Spanned(string s) : base(s) { } }
     }
 
-    public static class TextUtils { public static bool IsEmpty(string s) => string.IsNullOrEmpty(s); }
 }
 
 namespace Android.Text.Method
 {
     public interface IMovementMethod { }
     public interface ITransformationMethod { }
-    public class LinkMovementMethod : Java.Lang.Object, IMovementMethod { public static IMovementMethod Instance { get; } = new LinkMovementMethod(); }
-    public class PasswordTransformationMethod : Java.Lang.Object, ITransformationMethod { public static PasswordTransformationMethod Instance { get; } = new PasswordTransformationMethod(); }
-    public class HideReturnsTransformationMethod : Java.Lang.Object, ITransformationMethod { public static HideReturnsTransformationMethod Instance { get; } = new HideReturnsTransformationMethod(); }
 }
 
 namespace Android.Views.Animations
@@ -200,13 +189,6 @@ namespace Android.Views.Animations
         public class AnimationStartEventArgs : EventArgs { }
     }
     public class AlphaAnimation : Animation { public AlphaAnimation(float from, float to) { } }
-    public class TranslateAnimation : Animation { public TranslateAnimation(float fx, float tx, float fy, float ty) { } }
-    public class ScaleAnimation : Animation { public ScaleAnimation(float fx, float tx, float fy, float ty) { } }
-    public class RotateAnimation : Animation { public RotateAnimation(float from, float to) { } }
-    public static class AnimationUtils { public static Animation LoadAnimation(Android.Content.Context c, int id) => new Animation(); }
-    public class DecelerateInterpolator : Java.Lang.Object { }
-    public class AccelerateDecelerateInterpolator : Java.Lang.Object { }
-    public class LinearInterpolator : Java.Lang.Object { }
 }
 
 namespace Android.Animation

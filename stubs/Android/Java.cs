@@ -55,13 +55,6 @@ namespace Java.Lang
 
     public interface IRunnable { void Run(); }
 
-    public class Runnable : Object, IRunnable
-    {
-        readonly Action action;
-        public Runnable(Action action) { this.action = action; }
-        public void Run() => action?.Invoke();
-    }
-
     public class Thread : Object
     {
         public static void Sleep(long ms) => System.Threading.Thread.Sleep((int)ms);
@@ -73,10 +66,6 @@ namespace Java.Lang
         public Exception(string message) : base(message) { }
     }
 
-    public static class CharSequence
-    {
-        public static ICharSequence ArrayFromStringArray(string[] values) => null;
-    }
 }
 
 namespace Java.Util

@@ -264,7 +264,7 @@ namespace Google.Android.Material.Card
 
 namespace Google.Android.Material.Button
 {
-    public class MaterialButton : AndroidX.AppCompat.Widget.AppCompatButton
+    public class MaterialButton : global::Android.Widget.Button
     {
         public MaterialButton() { }
         public MaterialButton(Context context) : base(context) { }
@@ -292,7 +292,7 @@ namespace Google.Android.Material.TextField
         public EditText EditText => Children.OfType<EditText>().FirstOrDefault();
     }
 
-    public class TextInputEditText : AndroidX.AppCompat.Widget.AppCompatEditText
+    public class TextInputEditText : EditText
     {
         public TextInputEditText() { }
         public TextInputEditText(Context context) : base(context) { }
@@ -348,5 +348,5 @@ namespace Google.Android.Material.AppBar
         public void SetExpanded(bool expanded) => Expanded = expanded;
         public bool Expanded { get; private set; } = true;
     }
-    public class MaterialToolbar : AndroidX.AppCompat.Widget.Toolbar { public MaterialToolbar() { } public MaterialToolbar(Context context) : base(context) { } }
+    public class MaterialToolbar : ViewGroup { public MaterialToolbar() { } public MaterialToolbar(Context context) : base(context) { } }
 }

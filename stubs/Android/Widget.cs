@@ -64,8 +64,6 @@ namespace Android.Widget
         public GravityFlags Gravity { get; set; }
         public InputTypes InputType { get; set; }
         public PaintFlags PaintFlags { get; set; }
-        public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
-        public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
         public IEditable EditableText => new Editable(Text);
         public int LineCount => Text.Split('\n').Length;
         public event EventHandler<TextChangedEventArgs> TextChanged;
@@ -138,7 +136,6 @@ namespace Android.Widget
         public string Error { get; set; }
     }
 
-    public class AutoCompleteTextView : EditText { public AutoCompleteTextView(Context c) : base(c) { } public AutoCompleteTextView() { } }
 
     public class Button : TextView
     {
@@ -167,9 +164,6 @@ namespace Android.Widget
     }
 
     public class CheckBox : CompoundButton { public CheckBox() { } public CheckBox(Context context) : base(context) { } }
-    public class RadioButton : CompoundButton { public RadioButton() { } public RadioButton(Context context) : base(context) { } }
-    public class Switch : CompoundButton { public Switch() { } public Switch(Context context) : base(context) { } }
-    public class ToggleButton : CompoundButton { public ToggleButton() { } public ToggleButton(Context context) : base(context) { } }
 
     public class ImageView : View
     {
@@ -255,10 +249,6 @@ namespace Android.Widget
 
     public enum FocusSearchDirection { Down = 130, Up = 33 }
     public class HorizontalScrollView : FrameLayout { public HorizontalScrollView() { } public HorizontalScrollView(Context context) : base(context) { } }
-    public class GridLayout : ViewGroup { public GridLayout() { } public GridLayout(Context context) : base(context) { } public int ColumnCount { get; set; } }
-    public class TableLayout : LinearLayout { public TableLayout() { } public TableLayout(Context context) : base(context) { } }
-    public class TableRow : LinearLayout { public TableRow() { } public TableRow(Context context) : base(context) { } }
-    public class RadioGroup : LinearLayout { public RadioGroup() { } public RadioGroup(Context context) : base(context) { } }
 
     public class ProgressBar : View
     {
@@ -431,7 +421,6 @@ namespace Android.Widget
         public void AddFooterView(View v) => AddView(v);
     }
 
-    public class GridView : AbsListView { public GridView() { } public GridView(Context context) : base(context) { } public int NumColumns { get; set; } }
 
     public class AbsSpinner : AdapterView<ISpinnerAdapter>
     {
@@ -459,6 +448,4 @@ namespace Android.Widget
         public Android.Content.Res.ColorStateList BackgroundTintList2 { get; set; }
     }
 
-    public class NumberPicker : LinearLayout { public NumberPicker() { } public NumberPicker(Context c) : base(c) { } public int Value { get; set; } public int MinValue { get; set; } public int MaxValue { get; set; } }
-    public class PopupWindow : Java.Lang.Object { }
 }
