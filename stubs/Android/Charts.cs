@@ -365,7 +365,6 @@ namespace Microcharts
 
     public class BarChart : PointChart { public byte BarAreaAlpha { get; set; } = 32; }
     public class LineChart : PointChart { public float LineSize { get; set; } = 3; }
-    public class DonutChart : Chart { public float HoleRadius { get; set; } = 0.5f; }
 }
 
 namespace Microcharts.Droid

@@ -291,12 +291,6 @@ namespace Google.Android.Material.TextField
         public int EndIconMode { get; set; }
         public EditText EditText => Children.OfType<EditText>().FirstOrDefault();
     }
-
-    public class TextInputEditText : EditText
-    {
-        public TextInputEditText() { }
-        public TextInputEditText(Context context) : base(context) { }
-    }
 }
 
 namespace Google.Android.Material.Snackbar
@@ -348,5 +342,4 @@ namespace Google.Android.Material.AppBar
         public void SetExpanded(bool expanded) => Expanded = expanded;
         public bool Expanded { get; private set; } = true;
     }
-    public class MaterialToolbar : ViewGroup { public MaterialToolbar() { } public MaterialToolbar(Context context) : base(context) { } }
 }
