@@ -26,7 +26,14 @@ namespace PriteMex.GameServer
 
         // a restructuring pays each level bought (niveis_reestruturacao above 0); capacities go between base (level 1) and current by the levels
         static double Reestr(JToken l) => l?.Sum(s => ((double?)s["upgrade_custo"] ?? 0) * Math.Max((int?)s["niveis_reestruturacao"] ?? 0, 0)) ?? 0;
-        static JArray Niveis(JToken l, int sign) => new(l.Select(s => G.Merge((JObject)s.DeepClone(), new { capacidade = (int)s["capacidade"] + sign * ((int?)s["upgrade_capacidade"] ?? 0) * ((int)s["nivel"] - 1), niveis_reestruturacao = 0 })).Select(s => G.Merge(s, new { proxima_capacidade = (int)s["capacidade"] + ((int?)s["upgrade_capacidade"] ?? 0) })));
+        static JArray Niveis(JToken l, int sign) => new(l.Select(s => { int da = (int)s["proxima_area"] - (int)s["area"], a = (int)s["area"] + sign * da * ((int)s["nivel"] - 1); return G.Merge((JObject)s.DeepClone(), new { capacidade = (int)s["capacidade"] + sign * ((int?)s["upgrade_capacidade"] ?? 0) * ((int)s["nivel"] - 1), area = a, proxima_area = a + da, niveis_reestruturacao = 0 }); }).Select(s => G.Merge(s, new { proxima_capacidade = (int)s["capacidade"] + ((int?)s["upgrade_capacidade"] ?? 0) })));
+
+        // where a business can go: the character's free properties (nothing to pay), the market and other players' listings; no structures means the base ones
+        static IEnumerable<JObject> Livres(C c) => L(c.Pj, "propriedades").Children<JObject>().Where(a => a["id_empresa"] == null || a["id_empresa"].Type == JTokenType.Null);
+        static IEnumerable<JObject> Anuncios(C c) => c.Chars.Where(p => p != c.P).SelectMany(p => L(p, "propriedades").Children<JObject>()).Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer);
+        static JObject Imovel(C c, int id) => Livres(c).Concat(c.W["imoveis"].Children<JObject>()).Concat(Anuncios(c)).FirstOrDefault(a => (int)a["id_ativo"] == id);
+        static double Preco(C c, JObject im) => im == null || im.Parent == c.Pj["propriedades"] ? 0 : (double?)im["vr_venda"] ?? 0;
+        static JToken Estr(C c, JToken im) => im?["estruturas"] is JArray { Count: > 0 } l ? l : c.W["estruturas"];
 
         // what closing settles: the business's cash (C), its bills and the services' cancellation fees (D), and the total (T) the character receives
         static List<JObject> Contas(JObject e)
@@ -61,9 +68,8 @@ namespace PriteMex.GameServer
             };
             H["searchOfertasImoveis"] = c => new
             {
-                ofertas = (c.I("propriedades_personagem") == 1 ? L(c.Pj, "propriedades").Where(a => a["id_empresa"] == null || a["id_empresa"].Type == JTokenType.Null)
-                    : Padrao(c).Concat(c.W["imoveis"].Concat(c.Chars.Where(p => p != c.P).SelectMany(p => L(p, "propriedades")).Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer))))
-                    .Select(a => G.Merge((JObject)a.DeepClone(), new { estruturas = a["estruturas"] ?? c.W["estruturas"], dimobiliaria = (string)a["dimobiliaria"] ?? "Market" }))
+                ofertas = (c.I("propriedades_personagem") == 1 ? Livres(c) : Padrao(c).Concat(c.W["imoveis"].Concat(Anuncios(c))))
+                    .Select(a => G.Merge((JObject)a.DeepClone(), new { estruturas = Estr(c, a), dimobiliaria = (string)a["dimobiliaria"] ?? "Market" }))
             };
             H["fundarEmpresa"] = c =>
             {
@@ -83,8 +89,8 @@ namespace PriteMex.GameServer
                 var e = new JObject
                 {
                     ["id_empresa"] = c.Id(), ["nome_fantasia"] = nome, ["id_ativo"] = im["id_ativo"], ["area_util_total"] = im["area_util_total"], ["area_util_construida"] = im["area_util_construida"], ["id_regiao"] = im["id_regiao"], ["dregiao"] = im["dregiao"],
-                    ["id_ramo_atividade"] = of["id_ramo_atividade"], ["dramo_atividade"] = of["dramo_atividade"], ["id_segmento"] = of["id_segmento"], ["dsegmento"] = of["dsegmento"] ?? of["dramo_atividade"],
-                    ["dinheiro"] = 0.0, ["valuation"] = of["valor"], ["status_type"] = "ok", ["status_msg"] = "Open", ["avaliacao_geral"] = null, ["estruturas"] = (im["estruturas"] ?? c.W["estruturas"]).DeepClone(),
+                    ["id_ramo_atividade"] = of["id_ramo_atividade"], ["dramo_atividade"] = of["dramo_atividade"], ["id_segmento"] = of["id_segmento"], ["dsegmento"] = of["dsegmento"],
+                    ["dinheiro"] = 0.0, ["valuation"] = of["valor"], ["status_type"] = "ok", ["status_msg"] = "Open", ["avaliacao_geral"] = null, ["estruturas"] = Estr(c, im).DeepClone(),
                     ["areas_venda"] = (int)of["id_segmento"] == 1 ? c.W["areas_venda"].DeepClone() : new JArray(), ["formas_pagto"] = c.W["tipos_pagto"].DeepClone()
                 };
                 if (own != null) own["id_empresa"] = e["id_empresa"];
@@ -113,6 +119,7 @@ namespace PriteMex.GameServer
             H["upgradeEstruturaEmpresa"] = c =>
             {
                 var e = c.E(); var s = Find(e["estruturas"], "cod_estrutura", c["cod_estrutura"], "estrutura-invalida");
+                if (L(e, "estruturas").Sum(x => (int)x["area"]) + (int)s["proxima_area"] - (int)s["area"] > (int)e["area_util_total"]) throw new Fail("area-insuficiente");
                 var r = c.Pay((double?)s["upgrade_custo"] ?? 0, e);
                 s["nivel"] = (int)s["nivel"] + 1; s["capacidade"] = (int)s["capacidade"] + ((int?)s["upgrade_capacidade"] ?? 0);
                 s["proxima_capacidade"] = (int)s["capacidade"] + ((int?)s["upgrade_capacidade"] ?? 0); var da = (int)s["proxima_area"] - (int)s["area"]; s["area"] = s["proxima_area"]; s["proxima_area"] = (int)s["area"] + da;
@@ -120,17 +127,20 @@ namespace PriteMex.GameServer
             };
             H["trocarImovelEmpresa"] = c =>
             {
-                var e = c.E(); var im = Find(c.W["imoveis"], "id_ativo", c["id_ativo"], "imovel-invalido"); var r = c.Pay(((double?)im["vr_base"] ?? 0) + Reestr(c["reestruturacao"]), e);
+                var e = c.E(); var im = Imovel(c, c.I("id_ativo")) ?? throw new Fail("imovel-invalido"); var preco = Preco(c, im); var r = c.Pay(preco + Reestr(c["reestruturacao"]), e);
                 foreach (var k in new[] { "id_ativo", "area_util_total", "area_util_construida", "id_regiao", "dregiao" }) e[k] = im[k];
-                e["estruturas"] = Niveis(c["reestruturacao"] is JArray a && a.Count > 0 ? a : im["estruturas"] ?? c.W["estruturas"], 1);
+                e["estruturas"] = Niveis(c["reestruturacao"] is JArray a && a.Count > 0 ? a : Estr(c, im), 1);
+                if (im.Parent != c.Pj["propriedades"]) { var seller = c.Chars.FirstOrDefault(p => p["propriedades"] == im.Parent); if (seller != null) seller["dinheiro"] = (double)seller["dinheiro"] + preco; im.Remove(); im["vr_compra"] = preco; im["vr_venda"] = null; im["dt_venda"] = null; L(c.Pj, "propriedades").Add(im); }
+                foreach (var o in L(c.Pj, "propriedades").Where(o => (int?)o["id_empresa"] == (int)e["id_empresa"])) o["id_empresa"] = null;
+                im["id_empresa"] = e["id_empresa"];
                 return G.Merge(r, new { empresa = Emp(c, e) });
             };
             H["getReestruturacaoImovel"] = c =>
             {
-                var im = c.W["imoveis"].Children<JObject>().FirstOrDefault(i => (int)i["id_ativo"] == c.N(0));
+                var im = Imovel(c, c.N(0));
                 var e = c.A.Length > 1 ? L(c.Pj, "empresas").Children<JObject>().FirstOrDefault(x => (int)x["id_empresa"] == c.N(1)) : null;
                 var own = e != null && (int?)e["id_ativo"] == c.N(0); // the business's own building: its structures at base capacity, nothing to pay for the building
-                return new { estruturas = own ? Niveis(e["estruturas"], -1) : im?["estruturas"] ?? c.W["estruturas"], vr_base = own ? 0 : (double?)im?["vr_base"] ?? 0 };
+                return new { estruturas = own ? Niveis(e["estruturas"], -1) : Estr(c, im), vr_base = own ? 0 : Preco(c, im) };
             };
             H["reestruturarImovelEmpresa"] = c => { var e = c.E(); var r = c.Pay(Reestr(c["reestruturacao"]), e); e["estruturas"] = Niveis(c["reestruturacao"], 1); return r; };
             H["getEmpresaContasParaFechar"] = c => new { contas = Contas(c.E()) };

@@ -27,6 +27,7 @@ namespace PriteMex.Tests
 
             g.Restart();
             Assert.Contains("name_text  TextView  \"Dora Drinks\"", g.Screen);
+            Assert.Contains("segment_text  TextView  \"Retail / Liquor Store\"", g.Screen);
             Assert.Contains("home_balance_text  TextView  \"$ 38.000\"", g.Screen);
             Assert.Contains("home_turns_text  TextView  \"39\"", g.Screen);
             g.Do("tap home_business_types_btn", "tap card_companies");
@@ -65,6 +66,10 @@ namespace PriteMex.Tests
             Assert.DoesNotContain("Dora Tools", g.Screen);
             Assert.Contains("home_balance_text  TextView  \"$ 3.000\"", g.Screen);
             Assert.Contains("home_turns_text  TextView  \"37\"", g.Screen);
+            // the own property's structures come with the business
+            g.Do("tap home_list 5 card");
+            Assert.Contains("nameText  TextView  \"Dora Clothes\"", g.Screen);
+            Assert.Contains("productCountText  TextView  \"0/500\"", g.Screen);
         }
     }
 }

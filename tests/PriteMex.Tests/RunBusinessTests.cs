@@ -58,8 +58,10 @@ namespace PriteMex.Tests
             Assert.StartsWith("== StructuresActivity", g.Screen);
             Assert.Contains("totalAreaText  TextView  \"Useful Area: 200 m²\"", g.Screen);
             Assert.Contains("usuarioDinheiro  TextView  \"$ 30K\"", g.Screen);
+            g.Do("tap stuctursList 0 changeBuildingBtn");
+            Assert.DoesNotContain("Property #000502", g.Screen);
 
-            g.Do("tap stuctursList 1 structureUpgradeBtn", "tap confirm_btn", "tap stuctursList 3 structureUpgradeBtn", "tap confirm_btn");
+            g.Do("back", "tap stuctursList 1 structureUpgradeBtn", "tap confirm_btn", "tap stuctursList 3 structureUpgradeBtn", "tap confirm_btn");
             Assert.Contains("structureCapText  TextView  \"Capacity: 800 items\"", g.Screen);
             Assert.Contains("structureCapText  TextView  \"Capacity: 2 checkouts\"", g.Screen);
 
@@ -71,19 +73,48 @@ namespace PriteMex.Tests
             Assert.StartsWith("== StructuresActivity", g.Screen);
             Assert.Contains("structureCapText  TextView  \"Capacity: 500 items\"", g.Screen);
             Assert.Contains("structureCapText  TextView  \"Capacity: 300 items\"", g.Screen);
+            Assert.Contains("structureAreaText  TextView  \"Area: 60m²\"", g.Screen);
+            Assert.DoesNotContain("110m²", g.Screen);
             Assert.Contains("usuarioDinheiro  TextView  \"$ 25.5K\"", g.Screen);
             Assert.Contains("usuarioTurnos  TextView  \"36\"", g.Screen);
         }
 
         [Fact]
-        public void AnUpgradeTheBusinessCannotPayIsRefused()
+        public void MovingIntoAnOwnPropertyIsFreeAndIntoAListingPaysIt()
         {
             using var g = new Game();
             g.SignIn();
-            g.Do("tap home_list 2 card", "tap recyclerView 5 card", "tap stuctursList 1 structureUpgradeBtn", "tap confirm_btn",
-                 "tap stuctursList 2 structureUpgradeBtn", "tap confirm_btn", "tap stuctursList 3 structureUpgradeBtn");
+            g.Do("tap home_list 3 card", "tap recyclerView 4 card", "tap stuctursList 0 changeBuildingBtn", "tap recyclerView 0 properties_btn", "tap recyclerView 0 card");
+            Assert.Contains("base_price  TextView  \"Paid\"", g.Screen);
+            Assert.Contains("structure_capacity_textView  TextView  \"0/500\"", g.Screen);
+            g.Do("tap restructureBuilding_structuresList 4 restructure_btn", "tap confirm_btn");
+            Assert.Contains("totalAreaText  TextView  \"Useful Area: 100 m²\"", g.Screen);
+            Assert.Contains("usuarioDinheiro  TextView  \"$ 60K\"", g.Screen);
+
+            g.Do("tap stuctursList 0 changeBuildingBtn", "tap recyclerView 3 card");
+            Assert.Contains("base_price  TextView  \"$ 25K\"", g.Screen);
+            g.Do("tap restructureBuilding_structuresList 4 restructure_btn", "tap confirm_btn");
+            Assert.Contains("totalAreaText  TextView  \"Useful Area: 130 m²\"", g.Screen);
+            Assert.Contains("usuarioDinheiro  TextView  \"$ 35K\"", g.Screen);
+            g.Do("tap stuctursList 0 changeBuildingBtn");
+            Assert.DoesNotContain("Property #002201", g.Screen);
+            g.Do("tap recyclerView 0 properties_btn");
+            Assert.Contains("Property #002101", g.Screen);
+        }
+
+        [Fact]
+        public void AnUpgradeTheBusinessCannotPayOrTheBuildingCannotHoldIsRefused()
+        {
+            using var g = new Game();
+            g.SignIn();
+            g.Do("tap chain_list 1 chainBusinessItem", "tap home_list 1 card", "tap recyclerView 5 card", "tap stuctursList 2 structureUpgradeBtn", "tap confirm_btn",
+                 "tap stuctursList 1 structureUpgradeBtn");
             Assert.Contains("Your business does not have enough cash balance.", g.Screen);
-            Assert.Contains("usuarioDinheiro  TextView  \"$ 500\"", g.Screen);
+            Assert.Contains("usuarioDinheiro  TextView  \"$ 1.5K\"", g.Screen);
+            // 50 + 60 + 15 m² would not fit the 120 m² building
+            g.Do("button OK", "tap stuctursList 3 structureUpgradeBtn", "tap confirm_btn");
+            Assert.Contains("Your business does not have a avalaible area for this expansion.", g.Screen);
+            Assert.Contains("usuarioDinheiro  TextView  \"$ 1.5K\"", g.Screen);
         }
 
         [Fact]
