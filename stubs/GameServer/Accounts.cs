@@ -144,7 +144,10 @@ namespace PriteMex.GameServer
             {
                 var e = c.Biz.FirstOrDefault(e => (int)e["id_empresa"] == c.N(0)) ?? throw new Fail("empresa-invalida");
                 var u = c.Users.First(u => u["personagens"].Children().Any(p => L(p, "empresas").Contains(e)));
-                return new { metricas = new { tempo_atividade = (int?)e["tempo_atividade"] ?? 1, receita_media = (double?)e["receita_media"] ?? 0, lucro_medio = (double?)e["lucro_medio"] ?? 0, score_credito = (int?)e["score_credito"] ?? 500 }, inventario = Inv(c, u, "e" + e["id_empresa"]) };
+                // from the business's own state: rounds since founding, sales reports and receivables less bills; an overdue bill lowers the score
+                int rodada = (int)c.W["rodada"], n = rodada - ((int?)e["rodada_fundacao"] ?? rodada) + 1;
+                double receita = L(e, "relatorios").Sum(r => (double)r["vr_total_venda"]) + L(e, "contas_a_receber").Sum(x => (double)x["valor"]), contas = L(e, "contas_a_pagar").Concat(L(e, "contas_pagas")).Sum(x => (double)x["valor"]);
+                return new { metricas = new { tempo_atividade = n, receita_media = receita / n, lucro_medio = (receita - contas) / n, score_credito = 500 + 15 * (n - 1) - 50 * L(e, "contas_a_pagar").Count(x => (int)x["rodada_vencto"] < rodada) }, inventario = Inv(c, u, "e" + e["id_empresa"]) };
             };
 
             H["getDadosLoja"] = c => G.Merge((JObject)c.W["loja"].DeepClone(), new { saldo = c.U["diamantes"] });

@@ -46,7 +46,7 @@ namespace PriteMex.GameServer
             H["getPersonagemRedesEmpresas"] = c => new { redes = L(c.Pj, "redes").Children<JObject>().Select(r => Rede(c, r)).Concat(c.N(0) == 1 ? Unchained(c).Select(e => new JObject { ["id_rede"] = 0, ["drede"] = e["nome_fantasia"], ["id_ramo_atividade"] = e["id_ramo_atividade"], ["dramo_atividade"] = e["dramo_atividade"], ["dinheiro"] = e["dinheiro"], ["empresa_ativa_idx"] = 0, ["empresas"] = new JArray(Emp(c, e)) }) : []) };
             H["getPersonagemEmpresasSemRede"] = c => new { empresas = Unchained(c).Select(e => Emp(c, e)) };
             H["getRegioes"] = c => new { regioes = c.W["regioes"] };
-            H["getRegiao"] = c => new { regiao = Find(c.W["regioes"], "id_regiao", c.N(0), "regiao-invalida"), faixas_renda = c.W["faixas_renda"], faixas_etarias = c.W["faixas_etarias"] };
+            H["getRegiao"] = c => { var r = Find(c.W["regioes"], "id_regiao", c.N(0), "regiao-invalida"); return new { regiao = Strip(r), faixas_renda = r["faixas_renda"], faixas_etarias = r["faixas_etarias"] }; };
             H["searchOfertasEmpresa"] = c =>
             {
                 var lic = c.W["licencas"][(int?)c.Pj["licenca"] ?? 0];
@@ -145,21 +145,22 @@ namespace PriteMex.GameServer
 
             H["getEmpresaFuncionarios"] = c => new { funcionarios = L(c.E(), "funcionarios") };
             H["getEmpresaCargos"] = c => new { cargos = c.W["cargos"].Where(o => o["id_segmento"] == null || (int)o["id_segmento"] == (int)c.E()["id_segmento"]) };
-            H["searchOfertasFuncionarios"] = c => new { ofertas = c.W["ofertas_funcionario"] };
+            H["searchOfertasFuncionarios"] = c => { var e = c.E(); return new { ofertas = c.W["ofertas_funcionario"].Where(o => c.W["cargos"].Any(k => (int)k["id_cargo"] == (int)o["cargo"]["id_cargo"] && (k["id_segmento"] == null || (int)k["id_segmento"] == (int)e["id_segmento"]))) }; };
             H["contratarFuncionario"] = c =>
             {
                 var e = c.E(); var of = Find(c.W["ofertas_funcionario"], "id_oferta", c["id_oferta"]);
                 if (L(e, "funcionarios").Count >= ((int?)e["max_funcionarios"] ?? 10)) throw new Fail("qtde-excedente");
                 var r = c.Pay((double)of["salario"] + (double)of["vr_previdencia"] + (double)of["vr_fgts"] + (double)of["vr_beneficios"], e);
                 var f = (JObject)of.DeepClone(); f.Remove("id_oferta"); f.AddFirst(new JProperty("id_funcionario", c.Id()));
-                L(e, "funcionarios").Add(f); return r;
+                L(e, "funcionarios").Add(f); of.Remove(); return r;
             };
             H["demitirFuncionario"] = c => { var e = c.E(); var r = c.Pay(0, e); Find(e["funcionarios"], "id_funcionario", c["id_funcionario"], "funcionario-invalido").Remove(); return r; };
-            JArray withRole(JObject e, int cargo) => new(L(e, "funcionarios").Where(f => (int?)f["cargo"]?["id_cargo"] == cargo));
+            // the staff of a role as they are now, each with the items last saved for them
+            JArray withRole(JObject e, int cargo, string k, JToken saved) => new(L(e, "funcionarios").Where(f => (int?)f["cargo"]?["id_cargo"] == cargo).Select(f => new JObject { [k] = f, ["itens"] = saved?.FirstOrDefault(x => (int?)x[k]?["id_funcionario"] == (int)f["id_funcionario"])?["itens"] ?? new JArray() }));
             H["getEmpresaFuncaoComprador"] = c =>
             {
                 var e = c.E(); var s = (JObject)(e["comprador"] ??= new JObject { ["id_estrategia"] = 1, ["vr_caixa_minimo"] = 0.0 });
-                var itens = s["compradores_itens"] ?? new JArray(withRole(e, 2).Select(f => new JObject { ["comprador"] = f, ["itens"] = new JArray() }));
+                var itens = withRole(e, 2, "comprador", s["compradores_itens"]);
                 return new { vr_caixa_minimo = s["vr_caixa_minimo"], id_estrategia = s["id_estrategia"], estrategias = c.W["estrategias"], compradores_itens = itens };
             };
             H["atuEmpresaFuncaoComprador"] = c => { var e = c.E(); var r = c.Pay(0, e); c.B.Remove("email"); e["comprador"] = c.B; return r; };
@@ -167,7 +168,7 @@ namespace PriteMex.GameServer
             {
                 var e = c.E(); var s = (JObject)(e["repositor"] ??= new JObject { ["estrategia_base"] = 1, ["id_estrategia_1"] = 1, ["id_estrategia_2"] = 2, ["id_estrategia_3"] = 3, ["id_estrategia_4"] = 4 });
                 var o = (JObject)s.DeepClone(); o["estrategias"] = c.W["estrategias"];
-                o["repositores_itens"] = s["repositores_itens"] ?? new JArray(withRole(e, 1).Select(f => new JObject { ["repositor"] = f, ["itens"] = new JArray() }));
+                o["repositores_itens"] = withRole(e, 1, "repositor", s["repositores_itens"]);
                 return o;
             };
             H["atuEmpresaFuncaoRepositorEstrategias"] = c => { var e = c.E(); var r = c.Pay(0, e); c.B.Remove("email"); e["repositor"] = c.B; return r; };
@@ -191,7 +192,7 @@ namespace PriteMex.GameServer
                 var tp = c.W["tipos_produto"].First(t => (int)t["id_tipo_produto"] == (int)of["id_tipo_produto"]);
                 var p = L(e, "produtos").Children<JObject>().FirstOrDefault(p => (int)p["id_produto"] == (int)of["id_produto"]);
                 if (p == null) L(e, "produtos").Add(p = new JObject { ["id_produto"] = of["id_produto"], ["id_tipo_produto"] = of["id_tipo_produto"], ["dproduto"] = of["dproduto"], ["nome_foto"] = of["nome_foto"], ["qualidade"] = of["qualidade"], ["qtde_estoque"] = 0, ["qtde_mostruario"] = 0, ["qtde_area_venda"] = 0, ["vr_un_venda"] = (double)of["valor"] * 1.5, ["margem_min"] = tp["margem_min"], ["margem_max"] = tp["margem_max"], ["margem_produto"] = 50 });
-                p["qtde_estoque"] = (double)p["qtde_estoque"] + q; p["vr_un_custo"] = of["valor"];
+                p["qtde_estoque"] = (double)p["qtde_estoque"] + q; p["vr_un_custo"] = of["valor"]; of["qtde_estoque"] = (int)of["qtde_estoque"] - q;
                 return G.Merge(r, new { qtde_disponivel = (int)p["qtde_estoque"], produtoLista = p });
             };
             H["getEmpresaCategoriasEstoque"] = c => { var e = c.E(); return new { categorias = L(e, "produtos").GroupBy(p => (int)p["id_tipo_produto"]).Select(g => G.Merge(Estoque(e, g), new { id_tipo_produto = g.Key, dtipo_produto = c.W["tipos_produto"].First(t => (int)t["id_tipo_produto"] == g.Key)["dtipo_produto"] })) }; };

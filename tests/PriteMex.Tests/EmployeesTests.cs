@@ -30,6 +30,9 @@ namespace PriteMex.Tests
             g.Do("tap fireEmployeeBtn", "tap confirm_btn");
             Assert.StartsWith("== EmployeesActivity", g.Screen);
             Assert.DoesNotContain("Diego Lima", g.Screen);
+            g.Do("tap employeesList 0 employeesHeaderHireBtn");
+            Assert.Contains("\"Elisa Rocha\"", g.Screen);
+            Assert.DoesNotContain("Carla Souza", g.Screen);
         }
 
         [Fact]
@@ -71,6 +74,9 @@ namespace PriteMex.Tests
             g.Do("tap employeesList 0 card", "tap ButtonEmployeesBuyerFunctionSelectItems");
             Assert.Contains("max_qty_edt  EditText  \"40\"", g.Screen);
             Assert.Contains("product_name  TextView  \"Shorts\"", g.Screen);
+            g.Do("back", "back", "back", "tap employeesListBtn", "tap employeesList 2", "tap fireEmployeeBtn", "tap confirm_btn", "tap rolesListBtn", "tap roles_list 1");
+            Assert.Contains("buyStrategySpinner  Spinner  selected \"Custom\"", g.Screen);
+            Assert.DoesNotContain("Igor Melo", g.Screen);
         }
 
         [Fact]

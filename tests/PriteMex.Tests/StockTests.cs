@@ -21,7 +21,9 @@ namespace PriteMex.Tests
             Assert.Contains("Enter the number of units you want to buy.", g.Screen);
             g.Do("button OK", "type quantityEdt 5", "tap confirmBtn");
             Assert.Contains("operation_cost_money_text  TextView  \"$ 60\"", g.Screen);
-            g.Do("tap confirm_btn", "tap products_list 1 card", "type quantityEdt 2", "tap confirmBtn", "tap confirm_btn");
+            g.Do("tap confirm_btn");
+            Assert.Contains("quantity_storage_text  TextView  \"995\"", g.Screen);
+            g.Do("tap products_list 1 card", "type quantityEdt 2", "tap confirmBtn", "tap confirm_btn");
             Assert.Contains("tvDinheiro  TextView  \"$ 3.820\"", g.Screen);
             Assert.Contains("tvTurnos  TextView  \"38\"", g.Screen);
 
