@@ -16,7 +16,7 @@ namespace PriteMex.GameServer
 
         static JArray Inv(C c, JObject owner, string key) => new(L(owner, "inventario").Children<JObject>().Select(i => { var x = (JObject)i.DeepClone(); x["equipped"] = (string)i["em"] == key ? 1 : 0; x.Remove("em"); return x; }));
 
-        static double Patrimonio(JObject p) => (double)p["dinheiro"] + L(p, "empresas").Sum(e => (double)e["dinheiro"] + ((double?)e["valuation"] ?? 0)) + L(p, "propriedades").Sum(a => (double?)a["vr_compra"] ?? 0);
+        static double Patrimonio(JObject p) => (double)p["dinheiro"] + L(p, "empresas").Sum(e => (double)e["dinheiro"] + ((double?)e["valuation"] ?? 0)) + L(p, "redes").Sum(r => (double)r["dinheiro"]) + L(p, "propriedades").Sum(a => (double?)a["vr_compra"] ?? 0);
 
         static JObject Pers(C c, JObject p)
         {
@@ -91,7 +91,7 @@ namespace PriteMex.GameServer
             H["aposentarPersonagem"] = c =>
             {
                 var p = c.Pj; var m = new { tempo_atividade = (int)c.W["rodada"], receita_media = L(p, "empresas").Sum(e => (double)e["dinheiro"]), lucro_medio = 0.0, score_credito = 500 };
-                if (c.I("aceite") == 1) { p.Remove(); c.U["atual"] = c.U["personagens"].FirstOrDefault()?["id_personagem"]; }
+                if (c.I("aceite") == 1) { p.Remove(); c.U["atual"] = c.U["personagens"].FirstOrDefault()?["id_personagem"]; c.U["diamantes"] = (int)c.U["diamantes"] + ((int?)p["aposentadoria"]?["valor_premio"] ?? 0); }
                 else if (p["aposentadoria"] is JObject a) a["aceite"] = 0;
                 return new { metricas = m };
             };

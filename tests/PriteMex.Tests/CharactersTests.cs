@@ -33,9 +33,13 @@ namespace PriteMex.Tests
             g.SignIn("vera@pritemex.test", "vera123");
             Assert.Contains("CharacterRetirementFragment", g.Screen);
             Assert.Contains("Vera Veteran can retire now", g.Screen);
+            g.Do("tap home_store_btn", "back");
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(g.Screen, "-- CharacterRetirementFragment"));
             g.Do("tap cardAcceptRetirement");
             Assert.StartsWith("== ChooseCharacterActivity", g.Screen);
             Assert.DoesNotContain("Vera", g.Screen);
+            g.Do("tap characters_list 0 addBtn", "type firstName Valeria", "type lastName Nova", "tap confirmBtn", "tap home_store_btn");
+            Assert.Contains("diamondsBalanceText  TextView  \"50 diamonds\"", g.Screen);
         }
 
         [Fact]
@@ -45,7 +49,11 @@ namespace PriteMex.Tests
             g.SignIn();
             g.Do("tap home_menu_btn", "tap inventoryBtn", "tap recyclerView 2", "tap equipItemBtn");
             Assert.Contains("equipItemBtn  Button  \"Unequip\"", g.Screen);
-            g.Do("back", "tap inventoryBtn");
+            Assert.Contains("playerAvatarBorderImg  ImageView  image https://uploads.cdn.example/cosmeticos/border_silver.png", g.Screen);
+            g.Do("back", "back", "tap home_menu_btn");
+            Assert.Contains("avatarBorderImg  ImageView  image https://assets.example/items/border_silver.png", g.Screen);
+            Assert.Contains("avatarImg  ImageView  image https://assets.example/items/avatar_classic.png", g.Screen);
+            g.Do("tap inventoryBtn");
             Assert.Matches("#2503\"\\s+itemImg[^\\n]*\\n\\s+itemNameText  TextView  \"Silver border\"", g.Screen);
             g.Do("back", "back", "tap home_alerts_btn");
             Assert.Contains("alert_title_text  TextView  \"Bill due\"", g.Screen);

@@ -73,6 +73,8 @@ namespace PriteMex.Tests
             g.Do("tap home_menu_btn", "tap rankingsBtn");
             Assert.StartsWith("== RankingsActivity", g.Screen);
             Assert.Matches("\\[1\\]\\s+character_name  TextView  \"Ana Rival\"", g.Screen);
+            Assert.Matches("\"Dora Demo\"\\s+rank_border_image  ImageView  image \\S+border_gold.png\\s+rank_image  ImageView  image \\S+avatar_classic.png", g.Screen);
+            Assert.Contains("rank_value  TextView  \"$ 382K\"", g.Screen);
             g.Do("tap cashBtn");
             Assert.Matches("\\[1\\]\\s+character_name  TextView  \"Vera Veteran\"", g.Screen);
             g.Do("tap itemsList 1");

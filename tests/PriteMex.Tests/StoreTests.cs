@@ -11,11 +11,11 @@ namespace PriteMex.Tests
             using var g = new Game();
             g.SignIn();
             g.Do("tap home_store_btn");
-            foreach (var shown in new[] { "\"100 diamonds\"", "\"20 turns\"", "\"$ 10,000\"", "diamondsBalanceText  TextView  \"0 diamonds\"", "\"Avatar\"", "\"Border\"" })
+            foreach (var shown in new[] { "\"100 diamonds\"", "\"20 turns\"", "\"$ 10,000\"", "diamondsBalanceText  TextView  \"0 diamonds\"", "\"Avatars\"", "\"Borders\"" })
                 Assert.Contains(shown, g.Screen);
 
             g.Do("tap cosmeticsTypesRv 0 cosmetic_type_card");
-            Assert.Contains("cosmeticTypeTitleText  TextView  \"Avatar\"", g.Screen);
+            Assert.Contains("cosmeticTypeTitleText  TextView  \"Avatars\"", g.Screen);
             Assert.Contains("\"Tycoon avatar\"", g.Do("tap recyclerView 0 card"));
             Assert.Contains("Item already purchased.", g.Screen);
             g.Do("tap recyclerView 1 card", "tap buyCosmeticBtn");
@@ -81,6 +81,17 @@ namespace PriteMex.Tests
             Assert.Contains("home_turns_text  TextView  \"45\"", g.Screen);
             g.Do("back", "tap home_turns_add_btn");
             Assert.Contains("ads_count  TextView  \"Watch 2 of", g.Screen);
+        }
+
+        [Fact]
+        public void CashAdOfAnotherPlayerCountsItsAdsAndGrantsMoney()
+        {
+            using var g = new Game();
+            g.SignIn("ana@pritemex.test", "ana123");
+            g.Do("tap home_cash_add_btn");
+            Assert.Contains("ads_count  TextView  \"Watch 1 of 5\"", g.Screen);
+            g.Do("tap confirm");
+            Assert.Contains("home_balance_text  TextView  \"$ 81.000\"", g.Screen);
         }
     }
 }

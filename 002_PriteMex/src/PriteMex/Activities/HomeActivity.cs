@@ -25,6 +25,7 @@ namespace PriteMex.Activities
         LoginHelper loginHelper;
         Usuario usuario;
         AdRewardHelper adRewardHelper;
+        bool retirementShown;
 
         ProgressBar loader;
         RecyclerView recyclerView;
@@ -181,8 +182,9 @@ namespace PriteMex.Activities
                                 UpdateFloatingBar();
 
                                 // Oferta de aposentadoria pendente (0 = recusada)
-                                if (usuario.personagem.aposentadoria != null && usuario.personagem.aposentadoria.aceite != 0)
+                                if (usuario.personagem.aposentadoria != null && usuario.personagem.aposentadoria.aceite != 0 && !retirementShown)
                                 {
+                                    retirementShown = true;
                                     new CharacterRetirementFragment(this, loginHelper).Show(SupportFragmentManager, "characterRetirement");
                                 }
                             }

@@ -30,6 +30,7 @@ namespace PriteMex.Helpers
 
         public bool isRewardedVideoAdLoaded = false;
         private string adId, adReward;
+        private Task adRequest;
 
         private readonly String IRONSOURCE_APP_ID = "YOUR_IRONSOURCE_APP_KEY";
 
@@ -47,10 +48,10 @@ namespace PriteMex.Helpers
         {
             if (isRewardedVideoAdLoaded)
             {
-                // Abre a requisicao da recompensa no servidor antes de exibir o anuncio
+                // Abre a requisicao da recompensa no servidor; a verificacao aguarda por ela
                 adId = Guid.NewGuid().ToString();
                 adReward = placementName;
-                Task.Run(() => new GameApi().CriaRequestAdMob(mLoginHelper.GetUsuario(), mLoginHelper, adId, adReward)).Wait();
+                adRequest = Task.Run(() => new GameApi().CriaRequestAdMob(mLoginHelper.GetUsuario(), mLoginHelper, adId, adReward));
                 IronSource.ShowRewardedVideo(placementName);
                 return true;
             }
@@ -158,6 +159,7 @@ namespace PriteMex.Helpers
         {
             defaultView.Visibility = ViewStates.Gone;
             successView.Visibility = ViewStates.Visible;
+            await adRequest;
             await Task.Run(() => new GameApi().VerificaRecompensaAdMob(mLoginHelper.GetUsuario(), mLoginHelper, adId, adReward).Result);
             (mContext as HomeActivity).UpdateUserData();
         }
