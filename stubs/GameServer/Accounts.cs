@@ -160,7 +160,7 @@ namespace PriteMex.GameServer
             {
                 var item = kind == "c" ? Find(c.W["cosmeticos"], "id_cosmetico", c["id_cosmetico"], "item-invalido") : c.W["loja"].Children<JProperty>().SelectMany(p => p.Value.Children<JObject>()).FirstOrDefault(i => (int?)i["id_item"] == c.I("id_consumivel")) ?? throw new Fail("item-invalido");
                 if ((int?)item["is_real_money"] == 1 || (double)c.U["diamantes"] < (double)item["preco"]) throw new Fail("diamante-insuficiente");
-                c.U["diamantes"] = (double)c.U["diamantes"] - (double)item["preco"];
+                c.U["diamantes"] = (int)c.U["diamantes"] - (int)(double)item["preco"];
                 if (kind == "c") L(c.U, "inventario").Add(new JObject { ["id_inventario_item"] = c.Id(), ["quantity"] = 1, ["item"] = item.DeepClone() });
                 return new { };
             };
