@@ -330,7 +330,7 @@ namespace Android.Views
             }
             if ((string)e.Attribute(A + "checked") == "true" && view is Android.Widget.CompoundButton cb) cb.Checked = true;
             if (view is Google.Android.Material.Slider.BaseSlider sl && e.Attribute(App + "valueTo") is XAttribute to)
-            { sl.ValueFrom = float.Parse((string)e.Attribute(App + "valueFrom") ?? "0", System.Globalization.CultureInfo.InvariantCulture); sl.ValueTo = float.Parse(to.Value, System.Globalization.CultureInfo.InvariantCulture); }
+            { sl.ValueFrom = float.Parse((string)e.Attribute(App + "valueFrom") ?? "0", System.Globalization.CultureInfo.InvariantCulture); sl.ValueTo = float.Parse(to.Value, System.Globalization.CultureInfo.InvariantCulture); sl.StepSize = float.Parse((string)e.Attribute(App + "stepSize") ?? "0", System.Globalization.CultureInfo.InvariantCulture); }
             if (view is ViewGroup g)
                 foreach (var child in e.Elements()) g.AddView(Build(child));
             return view;

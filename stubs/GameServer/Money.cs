@@ -7,7 +7,12 @@ namespace PriteMex.GameServer
     public static partial class GameServer
     {
         static bool Sel(JToken sel, JObject bill) => sel == null || sel.Any(s => s.ToString() == bill["id_tipo_conta"]?.ToString() || s.ToString() == bill["id_conta"]?.ToString());
-        static IEnumerable<JObject> ChainBills(C c, JObject r) => c.Units(r).Select((e, i) => (e, i)).SelectMany(x => L(x.e, "contas_a_pagar").Children<JObject>().Select(b => G.Merge((JObject)b.DeepClone(), new { ordem_rede = x.i, sigla_rede = x.e["sigla_rede"] ?? r["drede"] })));
+        static IEnumerable<JObject> ChainBills(C c, JObject r) => c.Units(r).Select((e, i) => (e, i)).SelectMany(x => L(x.e, "contas_a_pagar").Concat(L(x.e, "contas_pagas")).Cast<JObject>().Select(b => G.Merge((JObject)b.DeepClone(), new { ordem_rede = x.i, sigla_rede = x.e["sigla_rede"] ?? r["drede"] })));
+        // a bill list by round: every round with a bill, paid or not, and the current round; pagas keeps the paid bills in the lists
+        static JArray Rodadas(C c, IEnumerable<JObject> bills, bool pagas) { var l = bills.ToList(); return new(l.Select(b => (int)b["rodada_vencto"]).Append((int)c.W["rodada"]).Distinct().Order().Select(r => new JObject { ["rodada_vencto"] = r, ["contas_a_pagar"] = new JArray(l.Where(b => (int)b["rodada_vencto"] == r && (pagas || b["rodada_pagto"] == null))) })); }
+        static IEnumerable<object> Resumo(IEnumerable<JToken> bills) => bills.Where(b => b["rodada_pagto"] == null).GroupBy(b => (int)b["rodada_vencto"]).OrderBy(g => g.Key).Select(g => new { rodada_vencto = g.Key, qtde_contas = g.Count(), vr_contas = g.Sum(b => (double)b["valor"]) });
+        static bool SemGerente(C c, JObject rd, int cargo) => !Cargos(c, rd).Any(x => (int)x["id_cargo"] == cargo && x["funcionario"]?.Type == JTokenType.Object);
+        static IEnumerable<bool> Assistentes(C c, JObject rd, int cargo) => c.Units(rd).Select(e => L(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == cargo));
         static IEnumerable<JObject> ChainAds(C c, JObject r) => c.Units(r).Select((e, i) => (e, i)).SelectMany(x => L(x.e, "servicos").Children<JObject>().Where(s => (int?)s["id_tipo_servico"] == 2).Select(s => G.Merge((JObject)s.DeepClone(), new { id_empresa = x.e["id_empresa"], ordem_rede = x.i, sigla_rede = x.e["sigla_rede"] ?? r["drede"] })));
         static JObject PayBills(C c, IEnumerable<(JObject e, JObject b)> bills, JObject src)
         {
@@ -18,9 +23,9 @@ namespace PriteMex.GameServer
 
         static void AddMoney(Dictionary<string, Func<C, object>> H)
         {
-            H["getEmpresaFinanceiro"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_pagar = L(e, "contas_a_pagar"), contas_a_receber = L(e, "contas_a_receber"), fluxo_caixa = L(e, "fluxo_caixa") }; };
-            H["getEmpresaContasAPagar"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_pagar = Group(L(e, "contas_a_pagar").Concat(L(e, "contas_pagas")).Cast<JObject>(), "contas_a_pagar"), assistente_financeiro = L(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == 3) }; };
-            H["getEmpresaContasAPagarAssistente"] = c => new { contas_a_pagar = Group(L(c.E(), "contas_a_pagar").Children<JObject>(), "contas_a_pagar") };
+            H["getEmpresaFinanceiro"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_pagar = Resumo(L(e, "contas_a_pagar")), contas_a_receber = Resumo(L(e, "contas_a_receber")), fluxo_caixa = L(e, "fluxo_caixa") }; };
+            H["getEmpresaContasAPagar"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_pagar = Rodadas(c, L(e, "contas_a_pagar").Concat(L(e, "contas_pagas")).Cast<JObject>(), true), assistente_financeiro = L(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == 3) }; };
+            H["getEmpresaContasAPagarAssistente"] = c => { var e = c.E(); return new { contas_a_pagar = Rodadas(c, L(e, "contas_a_pagar").Concat(L(e, "contas_pagas")).Cast<JObject>(), false) }; };
             H["getEmpresaContasAReceber"] = c => { var e = c.E(); return new { dinheiro = e["dinheiro"], contas_a_receber = Group(L(e, "contas_a_receber").Children<JObject>(), "contas_a_receber") }; };
             H["pagarContaEmpresa"] = c => { var e = c.E(); var r = PayBills(c, [(e, Find(e["contas_a_pagar"], "id_conta", c["id_conta"], "conta-invalida"))], e); return G.Merge(r, new { empresa = Emp(c, e) }); };
             H["pagarTipoContaEmpresaAssistente"] = c => { var e = c.E(); return PayBills(c, L(e, "contas_a_pagar").Children<JObject>().Where(b => (int)b["rodada_vencto"] == c.I("rodada_vencto") && Sel(c["contas_selecionadas"], b)).Select(b => (e, b)), e); };
@@ -114,18 +119,18 @@ namespace PriteMex.GameServer
                     new { cmodulo = "financeiro", dmodulo = "Finances", financeiro = new { fluxo_caixa = L(rd, "fluxo_caixa") } } };
                 return new { modulos = mods, dinheiro = rd["dinheiro"], rodada = c.W["rodada"], turnos = c.Pj["turnos"], acesso_antecipado = c.U["acesso_antecipado"] ?? 0 };
             };
-            H["getRedeEmpresasFinanceiro"] = c => { var rd = c.R(); return new { dinheiro = rd["dinheiro"], contas_a_pagar = ChainBills(c, rd) }; };
-            H["getRedeEmpresasContasAPagar"] = c => { var rd = c.R(); return new { dinheiro = rd["dinheiro"], contas_a_pagar = Group(ChainBills(c, rd), "contas_a_pagar"), assistente_financeiro = true }; };
-            H["getRedeEmpresasContasAPagarAssistente"] = c => new { contas_a_pagar = Group(ChainBills(c, c.R()), "contas_a_pagar") };
-            H["getRedeEmpresasContasAPagarGerente"] = c => { var rd = c.R(); return new { contas_a_pagar = Group(ChainBills(c, rd), "contas_a_pagar"), gerente_pg_atrasado = false, assistentes = c.Units(rd).Select(e => true) }; };
-            H["getRedeEmpresasContasAReceberGerente"] = c => { var rd = c.R(); return new { contas_a_receber = Group(c.Units(rd).SelectMany(e => L(e, "contas_a_receber").Children<JObject>()), "contas_a_receber"), gerente_pg_atrasado = false, assistentes = c.Units(rd).Select(e => true) }; };
+            H["getRedeEmpresasFinanceiro"] = c => { var rd = c.R(); return new { dinheiro = rd["dinheiro"], contas_a_pagar = Resumo(ChainBills(c, rd)) }; };
+            H["getRedeEmpresasContasAPagar"] = c => { var rd = c.R(); return new { dinheiro = rd["dinheiro"], contas_a_pagar = Rodadas(c, ChainBills(c, rd), true), assistente_financeiro = !SemGerente(c, rd, 1) }; };
+            H["getRedeEmpresasContasAPagarAssistente"] = c => new { contas_a_pagar = Rodadas(c, ChainBills(c, c.R()), false) };
+            H["getRedeEmpresasContasAPagarGerente"] = c => { var rd = c.R(); return new { contas_a_pagar = Rodadas(c, ChainBills(c, rd), false), gerente_pg_atrasado = SemGerente(c, rd, 1), assistentes = Assistentes(c, rd, 3) }; };
+            H["getRedeEmpresasContasAReceberGerente"] = c => { var rd = c.R(); return new { contas_a_receber = Group(c.Units(rd).SelectMany(e => L(e, "contas_a_receber").Children<JObject>()), "contas_a_receber"), gerente_pg_atrasado = SemGerente(c, rd, 1), assistentes = Assistentes(c, rd, 3) }; };
             H["pagarContaRedeEmpresas"] = c =>
             {
                 var rd = c.R(); var e = c.Units(rd).FirstOrDefault(e => L(e, "contas_a_pagar").Any(b => (int)b["id_conta"] == c.I("conta"))) ?? throw new Fail("conta-invalida");
                 var r = PayBills(c, [(e, Find(e["contas_a_pagar"], "id_conta", c["conta"]))], rd); return G.Merge(r, new { rede = Rede(c, rd) });
             };
             H["pagarTipoContaRedeEmpresasAssistente"] = H["pagarTipoContaRedeEmpresasGerente"] = c => { var rd = c.R(); return PayBills(c, c.Units(rd).SelectMany((e, i) => L(e, "contas_a_pagar").Children<JObject>().Where(b => (int)b["rodada_vencto"] == c.I("rodada_vencto") && (Sel(c["contas_selecionadas"], b) || c["contas_selecionadas"].Any(s => s.ToString() == b["id_tipo_conta"] + "-" + i))).Select(b => (e, b))).ToList(), rd); };
-            H["getRedeEmpresasPublicidadesGerente"] = c => { var rd = c.R(); return new { servicos = ChainAds(c, rd), gerente_pg_atrasado = false, assistentes = c.Units(rd).Select(e => true) }; };
+            H["getRedeEmpresasPublicidadesGerente"] = c => { var rd = c.R(); return new { servicos = ChainAds(c, rd), gerente_pg_atrasado = SemGerente(c, rd, 2), assistentes = Assistentes(c, rd, 4) }; };
             H["pagarPublicidadesRedeEmpresasGerente"] = c =>
             {
                 var rd = c.R(); var sel = L(c.B, "servicos_selecionados").Select(k => (string)(k is JObject ? k["Key"] : k)).ToList();
@@ -157,7 +162,8 @@ namespace PriteMex.GameServer
         }
 
         static double Renewal(JToken s) => (double?)s["vr_sinal"] ?? (double)s["vr_rodada"]; // an ad renews at its down payment, else one round
-        static JArray Caixas(JObject e) => (JArray)(e["caixas"] ??= JArray.FromObject(new[] { new { num_caixa = 1, doperador = "-", dstatus = "Closed", is_operating = false, capacidade = 10 } }));
+        // the checkouts of the structure's level, each run by a cashier in hiring order; a cashier takes 4 payments an hour per point of quality
+        static JArray Caixas(JObject e) { var fs = L(e, "funcionarios").Where(f => (int?)f["cargo"]?["id_cargo"] == 5).ToList(); return JArray.FromObject(Enumerable.Range(0, (int?)L(e, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "caixas")?["capacidade"] ?? 0).Select(i => new { num_caixa = i + 1, doperador = i < fs.Count ? (string)fs[i]["dfuncionario"] : null, dstatus = i < fs.Count ? "Operating" : "Closed", is_operating = i < fs.Count, capacidade = i < fs.Count ? (int)(4 * (double)fs[i]["qualidade"]) : 0 })); }
         static JArray Cargos(C c, JObject rd) => (JArray)(rd["cargos"] ??= c.W["cargos_rede"].DeepClone());
         static void Sigla(JObject rd, C c) { int i = 0; foreach (var e in c.Units(rd)) e["sigla_rede"] = ((string)rd["drede"]).ToUpper()[..Math.Min(3, ((string)rd["drede"]).Length)] + "-" + ++i; }
     }

@@ -38,7 +38,8 @@ namespace PriteMex.Tests
             g.SignIn();
             g.Do("tap home_chain_payments_btn");
             Assert.Contains("description  TextView  \"Card sales\"", g.Screen);
-            g.Do("back");
+            // Demo Fashion (DEM-1) hires a financial assistant; Demo Fashion II (DEM-2) has none
+            g.Do("back", "tap home_list 1 card", "back", "tap recyclerView 3 card", "tap employeesList 0 employeesHeaderHireBtn", "tap recyclerView 2", "tap confirmBtn", "tap confirm_btn", "back", "back");
             g.Do(ToChain);
             g.Do("tap recyclerView 2 card", "tap recyclerView 0 depositBtn", "type transferValueEdt 10000", "tap confirmBtn", "tap confirm_btn");
             Assert.Contains("balanceText  TextView  \"$ 15.000\"", g.Screen);
@@ -48,22 +49,27 @@ namespace PriteMex.Tests
             g.Do("button OK", "type transfer_value_edt 500", "tap confirm_btn", "tap confirm_btn");
             Assert.Contains("balanceText  TextView  \"$ 15.500\"", g.Screen);
 
-            g.Do("tap recyclerView 1 itemCard", "tap payBillBtn", "tap confirm_btn");
+            g.Do("tap recyclerView 1 itemCard");
+            Assert.DoesNotContain("itemCard", g.Screen);
+            g.Do("tap payBillBtn", "tap confirm_btn");
             Assert.Contains("balance_text  TextView  \"$ 14.3K\"", g.Screen);
-            g.Do("tap itemCard", "check financePayableAssistantCheckbox");
-            Assert.Contains("\"Pay - $ 900\"", g.Screen);
-            g.Do("tap empresa_chain_finances_payable_assistant_confirm_btn", "tap confirm_btn");
-            Assert.Contains("balanceText  TextView  \"$ 13.400\"", g.Screen);
-            Assert.Contains("description  TextView  \"Electricity\"", g.Screen);
-            Assert.DoesNotContain("\"Rent\"", g.Screen);
 
-            g.Do("back", "back", "back", "tap recyclerView 1 card", "tap employeesList 0 hire_btn", "tap recyclerView 1",
+            g.Do("back", "back", "tap recyclerView 1 card", "tap employeesList 0 hire_btn", "tap recyclerView 1",
                  "tap contratarFuncionarioBtn", "tap confirm_btn", "tap employeesList 0 employee_fn_btn");
             Assert.Contains("contaText  TextView  \"Electricity\"", g.Screen);
+            Assert.Contains("assistAreaText  TextView  \"DEM-2\"", g.Screen);
+            Assert.Contains("confirmBtn  Button  \"Pay - $ 300\"", g.Screen);
             g.Do("tap confirmBtn", "tap confirm_btn");
-            Assert.Contains("balanceText  TextView  \"$ 10.64K\"", g.Screen);
+            Assert.Contains("balanceText  TextView  \"$ 11.54K\"", g.Screen);
             Assert.DoesNotContain("Electricity", g.Screen);
-            Assert.Contains("contaText  TextView  \"Salaries\"", g.Screen);
+
+            g.Do("back", "back", "tap recyclerView 2 card", "tap recyclerView 1 itemCard", "tap itemCard");
+            Assert.Contains("\"Pay - $ 900\"", g.Screen);
+            g.Do("tap empresa_chain_finances_payable_assistant_confirm_btn", "tap confirm_btn", "pick tabLayout 1");
+            Assert.Contains("description  TextView  \"Salaries\"", g.Screen);
+            g.Do("tap empresa_chain_finances_payable_assistant_confirm_btn", "tap confirm_btn");
+            Assert.Contains("balanceText  TextView  \"$ 7.840\"", g.Screen);
+            Assert.Contains("\"Pay - $ 0\"  (disabled)", g.Screen);
         }
 
         [Fact]
@@ -84,7 +90,9 @@ namespace PriteMex.Tests
 
             g.Do("tap employeesList 1 hire_btn", "tap recyclerView 1", "tap contratarFuncionarioBtn", "tap confirm_btn", "tap employeesList 1 employee_fn_btn");
             Assert.Contains("futureFee  TextView  \"Rounds left: 1. Cash signal: $ 30\"", g.Screen);
-            g.Do("tap confirmBtn", "tap confirm_btn");
+            g.Do("check checkbox");
+            Assert.Contains("confirmBtn  Button  \"Renew - $ 0\"", g.Screen);
+            g.Do("check checkbox", "tap confirmBtn", "tap confirm_btn");
             Assert.Contains("futureFee  TextView  \"Rounds left: 2. Cash signal: $ 30\"", g.Screen);
             Assert.Contains("balanceText  TextView  \"$ 168\"", g.Screen);
         }

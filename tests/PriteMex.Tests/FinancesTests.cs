@@ -17,7 +17,8 @@ namespace PriteMex.Tests
             g.Do("tap recyclerView 6 card");
             Assert.StartsWith("== FinancesActivity", g.Screen);
             Assert.Contains("financesHeaderBalanceText  TextView  \"$ 8.000\"", g.Screen);
-            Assert.Contains("value3  TextView  \"$ 1.2K\"", g.Screen);
+            Assert.Contains("value3  TextView  \"$ 1.5K\"", g.Screen);
+            Assert.Contains("billsCount2  TextView  \"2 bills\"", g.Screen);
 
             g.Do("tap recyclerView 1 card", "tap financePayableBillsPayButton", "tap confirm_btn", "tap financePayableBillsPayButton", "tap confirm_btn");
             Assert.Contains("balanceText  TextView  \"$ 6.500\"", g.Screen);
@@ -27,7 +28,8 @@ namespace PriteMex.Tests
 
             g.Do("back");
             Assert.Contains("financesHeaderBalanceText  TextView  \"$ 6.500\"", g.Screen);
-            Assert.DoesNotContain("\"$ 1.2K\"", g.Screen);
+            Assert.DoesNotContain("rodada2  TextView  \"Round 12\"", g.Screen);
+            Assert.DoesNotContain("\"2 bills\"", g.Screen);
             g.Do("tap recyclerView 2 card");
             Assert.StartsWith("== FinancesReceivableBillsActivity", g.Screen);
             Assert.Contains("description  TextView  \"Card sales\"", g.Screen);
@@ -72,8 +74,10 @@ namespace PriteMex.Tests
             g.Do("tap financesPayableAssistantConfirmBtn", "tap confirm_btn");
             Assert.Contains("financesPayableAssistantBalanceText  TextView  \"$ 59.600\"", g.Screen);
             Assert.DoesNotContain("\"Electricity\"", g.Screen);
+            g.Do("tap financesPayableAssistantConfirmBtn", "tap confirm_btn");
+            Assert.Contains("\"Pay - $ 0\"  (disabled)", g.Screen);
             g.Do("back");
-            Assert.Contains("balanceText  TextView  \"$ 59.600\"", g.Screen);
+            Assert.Contains("balanceText  TextView  \"$ 57.600\"", g.Screen);
         }
 
         [Fact]
@@ -94,10 +98,11 @@ namespace PriteMex.Tests
             g.SignIn();
             OpenDemoFashion(g);
             g.Do("tap recyclerView 0 paymentsCard", "tap activity_payments_recyclerview 0 card",
-                 "tap recyclerView 1 card", "tap recyclerView 0 Card", "slide installmentSlider 6", "slide feePercentSlider 1", "tap confirmBtn", "tap confirm_btn",
+                 "tap recyclerView 1 card", "tap recyclerView 0 Card", "slide installmentSlider 6", "slide feePercentSlider 2,5", "tap confirmBtn", "tap confirm_btn",
                  "tap recyclerView 2 card", "tap recyclerView 0 Card", "tap confirmBtn", "tap confirm_btn");
             Assert.Contains("installmentsText  TextView  \"In installments up to 6 rounds\"", g.Screen);
             Assert.Contains("installmentsText  TextView  \"Cash payment\"", g.Screen);
+            Assert.Contains("interestText  TextView  \"2,50% per round\"", g.Screen);
 
             g.Do("tap recyclerView 1 card", "slide installmentSlider 10", "tap confirmBtn", "tap confirm_btn");
             Assert.Contains("\"In installments up to 10 rounds\"", g.Screen);
@@ -110,6 +115,9 @@ namespace PriteMex.Tests
             g.Do("tap activity_payments_recyclerview 1 card");
             Assert.StartsWith("== PaymentsCheckoutsActivity", g.Screen);
             Assert.Contains("cashier_text  TextView  \"Julia Nunes\"", g.Screen);
+            g.Do("back", "back", "tap chainList 1 chainBusinessItem", "tap recyclerView 0 paymentsCard", "tap activity_payments_recyclerview 1 card");
+            Assert.Contains("cashier_text  TextView  \"None\"", g.Screen);
+            Assert.Contains("capacity_text  TextView  \"0 payments/hour\"", g.Screen);
         }
     }
 }

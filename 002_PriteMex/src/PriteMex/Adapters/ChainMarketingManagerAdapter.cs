@@ -106,11 +106,11 @@ namespace PriteMex.Adapters
                     futureFee.Text = futureFee.Text.Replace("Cash signal: {cost}", "Maximum contract");
                 }
 
+                checkbox.Checked = selected.Any(x => x.Key == item.id_servico && x.Value == item.id_empresa);
                 checkbox.CheckedChange += (s, e) =>
                 {
                     CheckboxChecked(e.IsChecked, item.id_servico, item.id_empresa.Value);
                 };
-                checkbox.Checked = selected.Any(x => x.Key == item.id_servico && x.Value == item.id_empresa);
                 checkbox.Visibility = item.rodadas_restantes < 3 ? ViewStates.Visible : ViewStates.Gone;
             }
 

@@ -59,12 +59,12 @@ namespace PriteMex.Adapters
             else
                 textCost.Text = textCost.Text.Replace("Cash signal: {cost}", "Maximum contract");
 
+            checkbox.Checked = item.rodadas_restantes < 3;
+
             checkbox.CheckedChange += (s, e) =>
             {
                 CheckboxChecked.Invoke(e.IsChecked, item.id_servico);
             };
-
-            checkbox.Checked = item.rodadas_restantes < 3;
 
             checkbox.Visibility = item.rodadas_restantes < 3 ? ViewStates.Visible : ViewStates.Gone;
 
