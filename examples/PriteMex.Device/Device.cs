@@ -75,7 +75,7 @@ namespace PriteMex.Device
                     break;
                 case "slide":
                     var view = Find(w[1]);
-                    var values = w[2].Split(' ').Select(float.Parse).ToArray();
+                    var values = w[2].Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                     if (view is SeekBar seek) seek.Progress = (int)values[0];
                     else ((BaseSlider)view).Slide(values);
                     view.DispatchTouchEvent(new MotionEvent { Action = MotionEventActions.Down });

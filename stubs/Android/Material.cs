@@ -186,11 +186,17 @@ namespace Google.Android.Material.Slider
         public string Label => string.Join(" - ", values.Select(v => LabelFormatter?.GetFormattedValue(v) ?? v.ToString()));
 
         /// The user drags the thumbs to these values (clamped to the range, snapped to the step); change listeners hear fromUser.
-        public void Slide(params float[] to) => Set(true, to.Select(v =>
+        public void Slide(params float[] to)
         {
-            v = Math.Clamp(v, ValueFrom, Math.Max(ValueFrom, ValueTo));
-            return StepSize > 0 ? ValueFrom + (float)Math.Round((v - ValueFrom) / StepSize) * StepSize : v;
-        }).ToArray());
+            var t = to.Select(v =>
+            {
+                v = Math.Clamp(v, ValueFrom, Math.Max(ValueFrom, ValueTo));
+                return StepSize > 0 ? ValueFrom + (float)Math.Round((v - ValueFrom) / StepSize) * StepSize : v;
+            }).ToArray();
+            // One value on a slider of more thumbs moves the thumb nearest to it.
+            if (t.Length == 1 && values.Count > 1) { var n = values.IndexOf(values.OrderBy(x => Math.Abs(x - t[0])).First()); t = values.Select((x, i) => i == n ? t[0] : x).ToArray(); }
+            Set(true, t);
+        }
 
         protected void Set(bool fromUser, float[] to)
         {

@@ -331,10 +331,16 @@ namespace Android.Views
             if ((string)e.Attribute(A + "checked") == "true" && view is Android.Widget.CompoundButton cb) cb.Checked = true;
             if (view is Google.Android.Material.Slider.BaseSlider sl && e.Attribute(App + "valueTo") is XAttribute to)
             { sl.ValueFrom = float.Parse((string)e.Attribute(App + "valueFrom") ?? "0", System.Globalization.CultureInfo.InvariantCulture); sl.ValueTo = float.Parse(to.Value, System.Globalization.CultureInfo.InvariantCulture); }
+            if (view is Google.Android.Material.Slider.BaseSlider th && e.Attribute(App + "values") is XAttribute vs)
+                th.Values = ArrayOf(vs.Value).Select(v => new Java.Lang.Float(float.Parse(v, System.Globalization.CultureInfo.InvariantCulture))).ToList();
             if (view is ViewGroup g)
                 foreach (var child in e.Elements()) g.AddView(Build(child));
             return view;
         }
+
+        /// The items of `@array/name` in the app's values/*.xml.
+        static IEnumerable<string> ArrayOf(string reference) => Host.AppAssembly.GetManifestResourceNames().Where(n => n.StartsWith("values/"))
+            .SelectMany(n => XDocument.Parse(Host.ResourceText(n)).Root.Elements()).First(a => (string)a.Attribute("name") == reference.Substring(reference.IndexOf('/') + 1)).Elements("item").Select(i => i.Value);
 
         static string Resolve(string text)
         {

@@ -19,9 +19,11 @@ namespace PriteMex.Tests
             using var g = Loans();
             g.Do("tap activity_bank_loans_recyclerview 0 card_view", "tap idCreateBtn", "type lineNameEdt ab", "tap confirmBtn");
             Assert.Contains("Enter a name for your credit line with at least 3 characters.", g.Screen);
-            g.Do("button OK", "type lineNameEdt Starter", "slide creditValueSlider 1000 5000", "slide termSlider 2 6", "slide feePercentSlider 3", "tap confirmBtn", "tap confirm_btn",
+            // Starter keeps the range sliders as the screen shows them but for one thumb moved.
+            g.Do("button OK", "type lineNameEdt Starter", "slide termSlider 6", "slide feePercentSlider 2.5", "tap confirmBtn", "tap confirm_btn",
                  "tap idCreateBtn", "type lineNameEdt Growth", "slide creditValueSlider 5000 50000", "slide termSlider 4 12", "slide feePercentSlider 2", "check requireGuaranteeCheck", "tap confirmBtn", "tap confirm_btn");
-            Assert.Contains("creditLine_name_textView  TextView  \"Starter\"", g.Screen);
+            Assert.Contains("creditLine_name_textView  TextView  \"Starter\"\n        credit_value_textView  TextView  \"$ 1.000 to $ 100K\"\n        fee_perc_textView  TextView  \"2,50%\"", g.Screen);
+            Assert.Contains("term_textView  TextView  \"6 to 24 rounds\"", g.Screen);
             Assert.Contains("credit_value_textView  TextView  \"$ 5.000 to $ 50K\"", g.Screen);
 
             g.Do("tap idRecyclerView 0 card_view", "type lineNameEdt Small firms", "slide feePercentSlider 4", "tap confirmBtn", "tap confirm_btn");
