@@ -45,7 +45,7 @@ namespace PriteMex.GameServer
                 var e = c.E(); var p = Find(e["propostas"], "id_proposta", c["id_proposta"], "proposta-invalida");
                 if ((string)p["status"] != "pendente") throw new Fail("proposta-invalida");
                 bool ok = (bool?)c["aprovar"] ?? false; var r = c.Pay(ok ? (double)p["vr_credito"] : 0, e);
-                p["status"] = ok ? "aprovada" : "rejeitada"; p["motivo_rejeitado"] = ok ? null : c["motivo_rejeitado"];
+                p["status"] = ok ? "aprovada" : "R"; p["motivo_rejeitado"] = ok ? null : c["motivo_rejeitado"];
                 var borrower = c.Biz.FirstOrDefault(b => (int)b["id_empresa"] == (int?)p["id_empresa_solicitante"]);
                 var sv = borrower == null ? null : L(borrower, "servicos").FirstOrDefault(s => (int?)s["proposta_emprestimo"]?["id_proposta"] == (int)p["id_proposta"]);
                 if (sv != null) sv["proposta_emprestimo"] = p.DeepClone();
@@ -53,7 +53,7 @@ namespace PriteMex.GameServer
                 {
                     var k = JObject.FromObject(new { id_contrato = c.Id(), qtde_parcelas = p["qtde_parcelas"], perc_taxa_parcela = p["perc_taxa_parcela"], vr_credito = p["vr_credito"], vr_total_taxa = p["vr_total_taxa"], vr_total_contrato = p["vr_total_contrato"], vr_parcela = p["vr_parcela"], qtde_parcelas_pagas = 0, qtde_parcelas_pendentes = p["qtde_parcelas"], qtde_parcelas_atraso = 0, dcliente = p["solicitante"]["nome_fantasia"], dbanco = e["nome_fantasia"], garantia_recebiveis = p["garantia_recebiveis"], qtde_rodadas_atraso = 0, finalizado_at = (string)null, rodada = c.W["rodada"], id_empresa_cliente = p["id_empresa_solicitante"] });
                     L(e, "contratos").Add(k);
-                    if (borrower != null) { borrower["dinheiro"] = (double)borrower["dinheiro"] + (double)p["vr_credito"]; if (sv != null) sv["contrato_emprestimo"] = k.DeepClone(); }
+                    if (borrower != null) { borrower["dinheiro"] = (double)borrower["dinheiro"] + (double)p["vr_credito"]; if (sv is JObject o) { o.Remove("proposta_emprestimo"); G.Merge(o, new { dservico = "Loan", vr_rodada = k["vr_parcela"], rodadas_restantes = k["qtde_parcelas_pendentes"], contrato_emprestimo = k.DeepClone() }); } }
                 }
                 return r;
             };
@@ -73,7 +73,7 @@ namespace PriteMex.GameServer
             Func<bool, Func<C, object>> sale = on => c =>
             {
                 var a = Find(c.Pj["propriedades"], "id_ativo", c["id_ativo"], "imovel-invalido"); c.Pay(0);
-                a["vr_venda"] = on ? (double?)c["vr_venda"] ?? Math.Max((double?)a["vr_base"] ?? 0, (double)a["vr_compra"]) : null;
+                a["vr_venda"] = on ? (double?)c["vr_venda"] ?? (double?)a["vr_base"] ?? 0 : null;
                 a["dt_venda"] = on ? DateTime.UtcNow.ToString("s") : null;
                 return new { turnos = c.Pj["turnos"], ativo = a };
             };
@@ -97,8 +97,8 @@ namespace PriteMex.GameServer
             {
                 var e = c.E(); var l = Find(c.W["leiloes"], "id_leilao", c["id_leilao"], "leilao-invalido"); var v = c.V("vr_lance"); var last = L(l, "lances").LastOrDefault();
                 if ((int)l["finalizado"] == 1) throw new Fail("leilao-invalido");
-                if (last != null && (int)last["id_empresa"] == (int)e["id_empresa"]) throw new Fail("lance-invalido", new JObject { ["erro_mesmo_usuario"] = 1 });
-                if (v > (double)l["vr_max_venda"]) throw new Fail("lance-invalido", new JObject { ["erro_max_lance"] = 1 });
+                if (last != null && (int)last["id_empresa"] == (int)e["id_empresa"]) return new { turnos = c.Pj["turnos"], erro_mesmo_usuario = 1, erro_max_lance = 0 };
+                if (v > 2.5 * ((double?)last?["vr_lance"] ?? (double)l["vr_lance_inicial"])) return new { turnos = c.Pj["turnos"], erro_mesmo_usuario = 0, erro_max_lance = 1 };
                 if (v < Math.Max((double)l["vr_lance_inicial"], (double?)last?["vr_lance"] + 0.01 ?? 0)) throw new Fail("lance-invalido");
                 c.Pay(0, e); L(l, "lances").Add(JObject.FromObject(new { vr_lance = v, dt_lance = DateTime.UtcNow.ToString("s"), id_empresa = e["id_empresa"], empresa = e["nome_fantasia"] }));
                 return new { turnos = c.Pj["turnos"], erro_mesmo_usuario = 0, erro_max_lance = 0 };
@@ -117,9 +117,11 @@ namespace PriteMex.GameServer
             H["getImobOfertasCorretagemVisitacoes"] = c => new { visitacoes = L(Find(c.E()["corretagem"], "id_corretagem", c["id_corretagem"], "corretagem-invalida"), "visitacoes") };
             H["setImobCorretagemRealizarVisitacao"] = c =>
             {
-                var e = c.E(); var v = Find(Find(e["corretagem"], "id_corretagem", c["id_corretagem"], "corretagem-invalida")["visitacoes"], "id_visitacao", c["id_visitacao"], "visitacao-invalida");
-                var r = c.Pay(0, e); v["dt_visitacao"] = DateTime.UtcNow.ToString("s");
-                return G.Merge(r, new { compra_realizada = false, vr_comissao = 0.0, feedback_msg = v["feedback_msg"] });
+                var e = c.E(); var b = Find(e["corretagem"], "id_corretagem", c["id_corretagem"], "corretagem-invalida"); var v = Find(b["visitacoes"], "id_visitacao", c["id_visitacao"], "visitacao-invalida");
+                bool sold = (double)b["vr_venda"] <= (double)v["vr_max_compra"]; double com = sold ? (double)b["vr_venda"] * (double)b["perc_comissao_imo"] / 100 : 0;
+                var r = c.Pay(-com, e); v["dt_visitacao"] = DateTime.UtcNow.ToString("s"); v["feedback_msg"] = v["comentario"];
+                if (sold) b.Remove();
+                return G.Merge(r, new { compra_realizada = sold, vr_comissao = com, feedback_msg = v["feedback_msg"] });
             };
             H["imobComprarPropriedadePersonagem"] = c =>
             {

@@ -83,5 +83,26 @@ namespace PriteMex.Tests
             Assert.Contains("txContratoId  TextView  \"Contract #01702\"", g.Screen);
             Assert.Contains("txInstallmentsPendent  TextView  \"Remaining installments: 4\"", g.Screen);
         }
+
+        [Fact]
+        public void SeesTheBanksRejectionWithItsReasonAndTheLoanOfAnAcceptedProposal()
+        {
+            using var g = OpenServices(second: true);
+            foreach (var (value, term) in new[] { ("3000", "4"), ("2000", "6") })
+                g.Do("tap add_btn", "tap servicos_list 3 card", "tap idRecyclerView 1 card_view", "slide services_loans_proposal_create_credit_value " + value,
+                     "slide services_loans_proposal_create_term " + term, "tap services_loans_proposal_create_confirm", "tap confirm_btn");
+            // Demo Bank rejects the first for risk and accepts the second.
+            g.Do("back", "back", "tap home_list 3 card", "tap recyclerView 1 card", "tap activity_bank_loans_recyclerview 1 card_view", "tap recyclerView 1 card",
+                 "tap activity_bank_loans_proposals_recyclerview 1 card_view", "tap rejectBtn", "tap riskyBtn",
+                 "tap activity_bank_loans_proposals_recyclerview 1 card_view", "tap aproveBtn", "tap confirm_btn",
+                 "back", "back", "back", "back", "tap home_list 1 card", "tap chainList 1 chainBusinessItem", "tap recyclerView 4 card");
+            Assert.Contains("proposalStatusText  TextView  \"Rejected proposal\"", g.Screen);
+            Assert.Contains("roundsText  TextView  \"6 rounds left\"", g.Screen);
+            g.Do("tap services_list 3 card");
+            Assert.Contains("infotv  TextView  \"Risk analysis\"", g.Screen);
+            g.Do("back", "tap services_list 4 card");
+            Assert.StartsWith("== ServicesLoanDetailActivity", g.Screen);
+            Assert.Contains("txCreditValue  TextView  \"$ 2.000\"", g.Screen);
+        }
     }
 }
