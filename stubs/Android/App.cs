@@ -41,6 +41,7 @@ namespace Android.App
         internal View content;
         internal Activity caller;
         internal int requestCode = -1;
+        bool stopped;
         Result resultCode = Result.Canceled;
         Intent resultData;
         internal readonly List<AndroidX.Fragment.App.Fragment> fragments = new List<AndroidX.Fragment.App.Fragment>();
@@ -106,21 +107,19 @@ namespace Android.App
             Destroy();
             if (caller != null && requestCode >= 0 && Host.Stack.Contains(caller))
                 caller.OnActivityResult(requestCode, resultCode, resultData);
-            if (wasTop && Host.Top != null && !Host.Top.IsFinishing)
-            {
-                var top = Host.Top;
-                top.OnRestart();
-                top.OnStart();
-                top.OnResume();
-            }
+            if (wasTop && Host.Top != null && !Host.Top.IsFinishing) Host.Top.Restart();
         }
+
+        /// Another activity comes on top: this one is paused and stopped until it shows again.
+        internal void Stop() { if (stopped || IsFinishing) return; stopped = true; OnPause(); OnStop(); }
+        internal void Restart() { stopped = false; OnRestart(); OnStart(); OnResume(); }
 
         internal void ToFront(Intent intent)
         {
             var wasTop = Host.Top == this;
             Host.Stack.Remove(this); Host.Stack.Add(this);
             OnNewIntent(intent);
-            if (!wasTop) { OnRestart(); OnStart(); OnResume(); }
+            if (!wasTop) Restart();
         }
 
         internal void Destroy()
@@ -128,13 +127,12 @@ namespace Android.App
             IsFinishing = true;
             Host.Stack.Remove(this);
             foreach (var d in Host.Dialogs.Where(d => d.Owner == this).ToList()) Host.Dialogs.Remove(d);
-            OnPause();
-            OnStop();
+            if (!stopped) { OnPause(); OnStop(); }
             OnDestroy();
             IsDestroyed = true;
         }
 
-        internal void NewIntent(Intent intent) { OnNewIntent(intent); OnRestart(); OnStart(); OnResume(); }
+        internal void NewIntent(Intent intent) { OnNewIntent(intent); Restart(); }
         public void FinishAffinity() { foreach (var a in Host.Stack.ToArray()) a.Destroy(); }
         public void FinishAndRemoveTask() => FinishAffinity();
         public void Recreate() { var i = Intent; Finish(); Host.Launch(null, GetType(), i, -1); }

@@ -205,8 +205,8 @@ namespace Android.Animation
         public const int Infinite = -1;
         public int RepeatCount { get; set; }
         public bool IsRunning { get; private set; }
-        public override void Start() => IsRunning = true;
-        public override void Cancel() => IsRunning = false;
+        public override void Start() { if (!IsRunning && RepeatCount == Infinite) System.Threading.Interlocked.Increment(ref Android.App.Host.Animating); IsRunning = true; }
+        public override void Cancel() { if (IsRunning && RepeatCount == Infinite) System.Threading.Interlocked.Decrement(ref Android.App.Host.Animating); IsRunning = false; }
         public ValueAnimatorRepeatMode RepeatMode { get; set; }
         public void SetEvaluator(ITypeEvaluator evaluator) { }
         public void SetInterpolator(Java.Lang.Object i) { }

@@ -42,7 +42,8 @@ namespace Android.App
         public static readonly List<Dialog> Dialogs = new List<Dialog>();
         /// The dialogs on screen: a dialog shows in its activity's window, so only while that activity is on top.
         public static IEnumerable<Dialog> Shown => Dialogs.Where(d => d.Owner == null || d.Owner == Top).ToList();
-        public static int Pending;
+        public static int Pending, Asked, Animating;
+        static long answered;
         public static Action<System.Exception> OnError = e => Console.Error.WriteLine(e);
         static Application application;
 
@@ -58,16 +59,31 @@ namespace Android.App
             finally { SynchronizationContext.SetSynchronizationContext(old); }
         }
 
-        /// Runs the UI queue until it is empty and no background request is left. An async method that only waits
-        /// (a screen that polls on a timer) counts as work for two seconds after the UI thread last ran something.
+        /// A request to the server starts (+1) or is answered (-1).
+        public static void Request(int d)
+        {
+            if (d > 0) Interlocked.Increment(ref Asked);
+            Interlocked.Add(ref Pending, d);
+            Interlocked.Exchange(ref answered, Environment.TickCount64);
+        }
+
+        /// Runs the UI queue until it is empty and no background request is left. An async method that only waits, or an
+        /// animation that repeats until cancelled, counts as work for two seconds after the UI thread last ran something;
+        /// once all has been quiet for a while (a screen that polls on a timer), the next request answered and its work run
+        /// settle the screen.
         public static void RunUntilIdle(int quietMs = 150, int maxMs = 20000)
         {
-            var start = Ui.LastWork = Environment.TickCount64;
+            var start = Ui.LastWork = Environment.TickCount64; int poll = -1;
             while (Environment.TickCount64 - start < maxMs)
             {
                 if (Ui.RunOne(quietMs)) continue;
                 if (Volatile.Read(ref Pending) > 0) continue;
-                if (Volatile.Read(ref Ui.Running) > 0 && Environment.TickCount64 - Ui.LastWork < 2000) continue;
+                long now = Environment.TickCount64, quiet = now - Math.Max(Ui.LastWork, Interlocked.Read(ref answered));
+                if ((Volatile.Read(ref Ui.Running) > 0 || Volatile.Read(ref Animating) > 0) && now - Ui.LastWork < 2000)
+                {
+                    if (poll < 0 && quiet >= 400) poll = Volatile.Read(ref Asked);
+                    if (poll < 0 || Volatile.Read(ref Asked) == poll || quiet < 300) continue;
+                }
                 if (Ui.RunOne(quietMs)) continue;
                 break;
             }
@@ -81,7 +97,7 @@ namespace Android.App
             Toasts.Clear();
             Outside.Clear();
             while (Ui.RunOne(0)) { }
-            strings = null;
+            strings = null; Animating = 0;
         }
 
         public static void Start(Type activity, Intent intent = null)
@@ -105,6 +121,7 @@ namespace Android.App
                 open.Destroy();
             }
             else if (open != null && (intent.Flags & ActivityFlags.ReorderToFront) != 0) { open.ToFront(intent); return; }
+            Top?.Stop();
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Start(intent, from, requestCode);
         }

@@ -60,9 +60,9 @@ namespace Xamarin.Android.Net
     {
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken token)
         {
-            Interlocked.Increment(ref Host.Pending);
+            Host.Request(1);
             try { return await base.SendAsync(request, token).ConfigureAwait(false); }
-            finally { Interlocked.Decrement(ref Host.Pending); }
+            finally { Host.Request(-1); }
         }
     }
 }
@@ -82,9 +82,9 @@ namespace ModernHttpClient
 
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken token)
         {
-            Interlocked.Increment(ref Host.Pending);
+            Host.Request(1);
             try { return await base.SendAsync(request, token).ConfigureAwait(false); }
-            finally { Interlocked.Decrement(ref Host.Pending); }
+            finally { Host.Request(-1); }
         }
     }
 }

@@ -55,21 +55,39 @@ namespace PriteMex.Tests
             Assert.Contains("buildingNameText  TextView  \"Lot #01802\"", g.Screen);
         }
 
-        // The auction screen polls every second, so each command there waits out the device's idle limit.
+        // The auction screen polls every second; a command there answers once the next poll has run.
         [Fact]
         public void AuctionRefusesABidNotAboveTheLastThenTakesOneAndListsItAsDisputed()
         {
             using var g = Realty();
+            g.Do("tap recyclerView 6 card", "tap financesHeaderDepositBtn", "type transfer_value_edt 40000", "tap confirm_btn", "tap confirm_btn", "back");
             g.Do("tap recyclerView 1 card", "tap recyclerview 2 card", "tap recyclerView 1 card", "tap realestate_auction_place_bid_btn", "tap confirm_btn");
             Assert.Contains("Enter a bid greater than $ 21.000.", g.Screen);
-            g.Do("button OK", "type bid_value_edt 22000", "tap confirm_btn");
+            g.Do("button OK", "type bid_value_edt 55000", "tap confirm_btn");
+            Assert.Contains("It's not allowed to place bids above 150% over the last bid or initial bid.", g.Screen);
+            g.Do("button Cancel", "tap realestate_auction_place_bid_btn", "type bid_value_edt 22000", "tap confirm_btn");
             Assert.Contains("Operation performed successfully!", g.Screen);
             Assert.Contains("bidNumberText  TextView  \"Bid 2\"\n        bidValueText  TextView  \"$ 22.000\"\n        realstateNameText  TextView  \"Demo Realty\"", g.Screen);
-            g.Do("back", "back");
+            g.Do("tap realestate_auction_place_bid_btn", "type bid_value_edt 23000", "tap confirm_btn");
+            Assert.Contains("It's not allowed to place consecutive bids by the same user.", g.Screen);
+            g.Do("button Cancel", "back", "back");
             Assert.Contains("offersText  TextView  \"1 auction\"", g.Screen);
             g.Do("tap recyclerview 0 card");
             Assert.StartsWith("== RealestateDisputingOffersActivity", g.Screen);
             Assert.Contains("yourBidText  TextView  \"$ 22.000\"", g.Screen);
+        }
+
+        [Fact]
+        public void BrokerageVisitSellsOnlyToAVisitorWhoPaysThePriceAndPaysTheCommission()
+        {
+            using var g = Realty();
+            g.Do("tap recyclerView 1 card", "tap recyclerview 1 card", "tap recyclerView 1 card", "tap recyclerView 2 confirm_visitation_btn", "tap confirm_btn");
+            Assert.Contains("brokerageResultFeedbackMsg  TextView  \"The visitor found the price too high\"", g.Screen);
+            g.Do("tap brokerageResultCloseButton", "tap recyclerView 1 confirm_visitation_btn", "tap confirm_btn");
+            Assert.Contains("brokerageResultCommissionValue  TextView  \"$ 5.520\"\n  brokerageResultFeedbackMsg  TextView  \"Done Deal!\"", g.Screen);
+            Assert.Contains("balanceText  TextView  \"$ 30.520\"", g.Screen);
+            g.Do("tap brokerageResultCloseButton", "back");
+            Assert.Contains("\"0 offers\"", g.Screen);
         }
 
         [Fact]
@@ -79,13 +97,14 @@ namespace PriteMex.Tests
             g.SignIn();
             g.Do("tap home_business_types_btn", "tap card_properties",
                  "tap recyclerView 0 addBtn", "tap recyclerView 1 card", "tap confirm_btn",
-                 "tap recyclerView 0 addBtn", "tap recyclerView 2 card", "tap confirm_btn");
+                 "tap recyclerView 0 addBtn", "tap recyclerView 4 card", "tap confirm_btn");
             Assert.StartsWith("== PropertiesListActivity", g.Screen);
-            Assert.Contains("moneyTextView  TextView  \"$ 5.000\"", g.Screen);
+            Assert.Contains("moneyTextView  TextView  \"$ 6.000\"", g.Screen);
             g.Do("tap recyclerView 1 notInUseBtn");
-            Assert.Contains("buildingNameText  TextView  \"Property #005002\"", g.Screen);
-            g.Do("tap recyclerView 3 card", "tap confirmBtn", "tap confirm_btn");
-            Assert.Contains("sellPriceText  TextView  \"$ 30.000\"", g.Screen);
+            Assert.Contains("buildingNameText  TextView  \"Property #005001\"", g.Screen);
+            // Bruno's lot, bought for $ 14.000, goes on sale at the base value the screen shows.
+            g.Do("tap recyclerView 4 card", "tap confirmBtn", "tap confirm_btn");
+            Assert.Contains("sellPriceText  TextView  \"$ 12.000\"", g.Screen);
             Assert.Contains("removeOfferBtn", g.Screen);
             g.Do("tap removeOfferBtn", "tap confirm_btn");
             Assert.Contains("Operation performed successfully!", g.Screen);
