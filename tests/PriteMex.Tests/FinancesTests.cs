@@ -98,7 +98,7 @@ namespace PriteMex.Tests
             g.SignIn();
             OpenDemoFashion(g);
             g.Do("tap recyclerView 0 paymentsCard", "tap activity_payments_recyclerview 0 card",
-                 "tap recyclerView 1 card", "tap recyclerView 0 Card", "slide installmentSlider 6", "slide feePercentSlider 2,5", "tap confirmBtn", "tap confirm_btn",
+                 "tap recyclerView 1 card", "tap recyclerView 0 Card", "slide installmentSlider 6", "slide feePercentSlider 2.5", "tap confirmBtn", "tap confirm_btn",
                  "tap recyclerView 2 card", "tap recyclerView 0 Card", "tap confirmBtn", "tap confirm_btn");
             Assert.Contains("installmentsText  TextView  \"In installments up to 6 rounds\"", g.Screen);
             Assert.Contains("installmentsText  TextView  \"Cash payment\"", g.Screen);
