@@ -18,6 +18,13 @@ namespace PriteMex.GameServer
 
         static double Patrimonio(JObject p) => (double)p["dinheiro"] + L(p, "empresas").Sum(e => (double)e["dinheiro"] + ((double?)e["valuation"] ?? 0)) + L(p, "redes").Sum(r => (double)r["dinheiro"]) + L(p, "propriedades").Sum(a => (double?)a["vr_compra"] ?? 0);
 
+        // a business's metrics from its own state: rounds since founding, sales reports and receivables less bills; an overdue bill lowers the score
+        static JObject Metricas(C c, JObject e)
+        {
+            int rodada = (int)c.W["rodada"], n = rodada - ((int?)e["rodada_fundacao"] ?? rodada) + 1;
+            double receita = L(e, "relatorios").Sum(r => (double)r["vr_total_venda"]) + L(e, "contas_a_receber").Sum(x => (double)x["valor"]), contas = L(e, "contas_a_pagar").Concat(L(e, "contas_pagas")).Sum(x => (double)x["valor"]);
+            return JObject.FromObject(new { tempo_atividade = n, receita_media = receita / n, lucro_medio = (receita - contas) / n, score_credito = 500 + 15 * (n - 1) - 50 * L(e, "contas_a_pagar").Count(x => (int)x["rodada_vencto"] < rodada) });
+        }
         static JObject Pers(C c, JObject p)
         {
             var u = c.Users.First(u => u["personagens"].Contains(p));
@@ -144,10 +151,7 @@ namespace PriteMex.GameServer
             {
                 var e = c.Biz.FirstOrDefault(e => (int)e["id_empresa"] == c.N(0)) ?? throw new Fail("empresa-invalida");
                 var u = c.Users.First(u => u["personagens"].Children().Any(p => L(p, "empresas").Contains(e)));
-                // from the business's own state: rounds since founding, sales reports and receivables less bills; an overdue bill lowers the score
-                int rodada = (int)c.W["rodada"], n = rodada - ((int?)e["rodada_fundacao"] ?? rodada) + 1;
-                double receita = L(e, "relatorios").Sum(r => (double)r["vr_total_venda"]) + L(e, "contas_a_receber").Sum(x => (double)x["valor"]), contas = L(e, "contas_a_pagar").Concat(L(e, "contas_pagas")).Sum(x => (double)x["valor"]);
-                return new { metricas = new { tempo_atividade = n, receita_media = receita / n, lucro_medio = (receita - contas) / n, score_credito = 500 + 15 * (n - 1) - 50 * L(e, "contas_a_pagar").Count(x => (int)x["rodada_vencto"] < rodada) }, inventario = Inv(c, u, "e" + e["id_empresa"]) };
+                return new { metricas = Metricas(c, e), inventario = Inv(c, u, "e" + e["id_empresa"]) };
             };
 
             H["getDadosLoja"] = c => G.Merge((JObject)c.W["loja"].DeepClone(), new { saldo = c.U["diamantes"] });

@@ -74,7 +74,7 @@ namespace PriteMex.GameServer
             H["searchOfertasEmprestimo"] = c =>
             {
                 var e = c.E(); var rec = L(e, "contas_a_receber").Sum(x => (double)x["valor"]); var com = L(e, "servicos").Where(s => s["contrato_emprestimo"]?.Type == JTokenType.Object).Sum(s => (double)s["contrato_emprestimo"]["vr_total_contrato"]);
-                return new { ofertas = c.Biz.Where(b => b != e).SelectMany(b => L(b, "linhas_credito").Children<JObject>().Select(l => G.Merge((JObject)l.DeepClone(), new { dbanco = b["nome_fantasia"] }))), score_credito = (int?)e["score_credito"] ?? 500, contas_a_receber = rec, vr_comprometido = com, vr_disponivel = Math.Max(0, rec - com) };
+                return new { ofertas = c.Biz.Where(b => b != e).SelectMany(b => L(b, "linhas_credito").Children<JObject>().Select(l => G.Merge((JObject)l.DeepClone(), new { dbanco = b["nome_fantasia"] }))), score_credito = Metricas(c, e)["score_credito"], contas_a_receber = rec, vr_comprometido = com, vr_disponivel = Math.Max(0, rec - com) };
             };
             H["criarPropostaEmprestimo"] = c =>
             {
@@ -83,8 +83,8 @@ namespace PriteMex.GameServer
                 if (v < (double)l["min_vr_credito"] || v > (double)l["max_vr_credito"]) throw new Fail("valor-insuficiente");
                 if (n < (int)l["min_qtde_parcelas"] || n > (int)l["max_qtde_parcelas"]) throw new Fail("prazo-invalido");
                 if (c.I("garantia_recebiveis") == 1 && L(e, "contas_a_receber").Sum(x => (double)x["valor"]) < v) throw new Fail("recebiveis-insuficientes");
-                var r = c.Pay(0, e); double tx = (double)l["perc_taxa_parcela"], total = v * (1 + tx / 100 * n);
-                var p = JObject.FromObject(new { id_proposta = c.Id(), qtde_parcelas = n, perc_taxa_parcela = tx, vr_credito = v, vr_total_taxa = total - v, vr_total_contrato = total, vr_parcela = total / n, status = "pendente", motivo_rejeitado = (string)null, dbanco = bank["nome_fantasia"], nome_foto = "bank", garantia_recebiveis = c.I("garantia_recebiveis"), rodada = c.W["rodada"], id_empresa_solicitante = e["id_empresa"], solicitante = new { nome_fantasia = e["nome_fantasia"], ramo_atividade = e["dramo_atividade"], qtde_rodadas_atividade = (int?)e["tempo_atividade"] ?? 1, faturamento_rodada = 0.0, score_credito = (int?)e["score_credito"] ?? 500, qtde_contratos_ativos = 0 } });
+                var r = c.Pay(0, e); var m = Metricas(c, e); double tx = (double)l["perc_taxa_parcela"], total = v * (1 + tx / 100 * n);
+                var p = JObject.FromObject(new { id_proposta = c.Id(), qtde_parcelas = n, perc_taxa_parcela = tx, vr_credito = v, vr_total_taxa = total - v, vr_total_contrato = total, vr_parcela = total / n, status = "pendente", motivo_rejeitado = (string)null, dbanco = bank["nome_fantasia"], nome_foto = "bank", garantia_recebiveis = c.I("garantia_recebiveis"), rodada = c.W["rodada"], id_empresa_solicitante = e["id_empresa"], solicitante = new { nome_fantasia = e["nome_fantasia"], ramo_atividade = e["dramo_atividade"], qtde_rodadas_atividade = m["tempo_atividade"], faturamento_rodada = m["receita_media"], score_credito = m["score_credito"], qtde_contratos_ativos = 0 } });
                 L(bank, "propostas").Add(p);
                 L(e, "servicos").Add(JObject.FromObject(new { id_servico = c.Id(), dservico = "Loan proposal", dtipo_servico = "Loans", id_tipo_servico = 3, vr_rodada = 0.0, prazo_indefinido = 0, is_essencial = 0, is_especial = 1, id_empresa = e["id_empresa"], proposta_emprestimo = p }));
                 return r;
