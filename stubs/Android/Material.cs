@@ -170,7 +170,10 @@ namespace Google.Android.Material.Slider
         protected BaseSlider() { }
         protected BaseSlider(Context context) : base(context) { }
         protected List<float> values = new List<float> { 0 };
-        public float ValueFrom { get; set; }
+        bool valuesSet;
+        float valueFrom;
+        /// Thumbs that nothing has set stand at valueFrom.
+        public float ValueFrom { get => valueFrom; set { valueFrom = value; if (!valuesSet) values = values.Select(_ => value).ToList(); } }
         public float ValueTo { get; set; } = 1;
         public float StepSize { get; set; }
         public ILabelFormatter LabelFormatter { get; set; }
@@ -200,7 +203,7 @@ namespace Google.Android.Material.Slider
 
         protected void Set(bool fromUser, float[] to)
         {
-            var old = values;
+            var old = values; valuesSet = true;
             values = to.OrderBy(v => v).ToList();
             for (int i = 0; i < values.Count; i++)
                 if (i >= old.Count || old[i] != values[i]) Changed(values[i], fromUser);

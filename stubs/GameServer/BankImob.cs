@@ -14,6 +14,12 @@ namespace PriteMex.GameServer
         static JObject Auction(JObject l, JObject e) => G.Merge(new JObject(((JObject)l.DeepClone()).Properties().Where(p => p.Name != "lances")) { ["lances"] = new JArray(L(l, "lances").Reverse().Select(b => b.DeepClone())) }, new { vr_ultimo_lance = L(l, "lances").Select(b => (double?)b["vr_lance"]).LastOrDefault(), vr_seu_lance = L(l, "lances").Where(b => (int)b["id_empresa"] == (int)e["id_empresa"]).Select(b => (double?)b["vr_lance"]).LastOrDefault() });
         static IEnumerable<JObject> Search(JArray a, C c) => a.Children<JObject>().Where(x => (c.N(1) == 0 || (int?)x["rodada"] == c.N(1)) && (string.IsNullOrEmpty((string)c["search"]) || x.ToString().Contains((string)c["search"], StringComparison.OrdinalIgnoreCase)));
 
+        // The applicant as its profile shows it now: rounds, revenue and score from the business's metrics.
+        static JObject Solicitante(C c, JObject p)
+        {
+            var b = c.Biz.FirstOrDefault(x => (int)x["id_empresa"] == (int?)p["id_empresa_solicitante"]); if (b == null) return p;
+            var m = Metricas(c, b); return G.Merge((JObject)p.DeepClone(), new { solicitante = new { qtde_rodadas_atividade = m["tempo_atividade"], faturamento_rodada = m["receita_media"], score_credito = m["score_credito"] } });
+        }
         static double Perc(IEnumerable<JObject> g, string k) => 100.0 * g.Sum(x => (int)x[k]) / Math.Max(1, g.Sum(x => (int)x["qtde_parcelas"]));
 
         static void AddBankImob(Dictionary<string, Func<C, object>> H)
@@ -38,7 +44,7 @@ namespace PriteMex.GameServer
                 var e = c.E(); var l = Find(e["linhas_credito"], "id_produto_financeiro", c["id_produto_financeiro"], "linha-invalida"); var r = c.Pay(0, e);
                 l["criterios"] = JObject.FromObject(new { score_min = c.I("score_min"), tempo_atividade_min = c.I("tempo_atividade_min"), faturamento_min = c.V("faturamento_min"), max_contratos_ativos = c.I("max_contratos_ativos") }); return r;
             };
-            H["getBankPropostas"] = c => new { propostas = Search(L(c.E(), "propostas"), c).Where(p => (string)p["status"] == "pendente") };
+            H["getBankPropostas"] = c => new { propostas = Search(L(c.E(), "propostas"), c).Where(p => (string)p["status"] == "pendente").Select(p => Solicitante(c, p)) };
             H["getBankPropostasPorRodada"] = c => new { propostas = L(c.E(), "propostas").Children<JObject>().Where(p => (string)p["status"] == "pendente").GroupBy(p => (int)p["rodada"]).Select(g => new { rodada = g.Key, qtde_propostas = g.Count(), vr_credito_solicitado = g.Sum(p => (double)p["vr_credito"]), vr_lucro_estimado = g.Sum(p => (double)p["vr_total_taxa"]) }) };
             H["setBankPropostaStatus"] = c =>
             {
@@ -61,7 +67,7 @@ namespace PriteMex.GameServer
             H["getBankContratosPorRodada"] = c => new { contratos = L(c.E(), "contratos").Children<JObject>().GroupBy(p => (int)p["rodada"]).Select(g => new { rodada = g.Key, qtde_contratos = g.Count(), vr_credito_solicitado = g.Sum(p => (double)p["vr_credito"]), vr_lucro_esperado = g.Sum(p => (double)p["vr_total_taxa"]), perc_pago = Perc(g, "qtde_parcelas_pagas"), perc_pendente = Perc(g, "qtde_parcelas_pendentes"), perc_inadimplente = Perc(g, "qtde_parcelas_atraso") }) };
             H["cancelarContratoEmprestimo"] = c => { var e = c.E(); var k = Find(e["contratos"], "id_contrato", c["id_contrato"], "contrato-invalido"); var r = c.Pay(0, e); k.Remove(); return r; };
 
-            H["getPersonagemPropriedades"] = c => new { propriedades = L(c.Pj, "propriedades") };
+            H["getPersonagemPropriedades"] = c => new { propriedades = L(c.Pj, "propriedades").Select(a => G.Merge((JObject)a.DeepClone(), new { dempresa = L(c.Pj, "empresas").FirstOrDefault(e => (int)e["id_empresa"] == ((int?)a["id_empresa"] ?? 0))?["nome_fantasia"] })) };
             H["comprarPropriedadePersonagem"] = c =>
             {
                 var seller = c.Chars.FirstOrDefault(p => p != c.P && L(p, "propriedades").Any(a => (int)a["id_ativo"] == c.I("id_ativo") && a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer));
@@ -112,7 +118,9 @@ namespace PriteMex.GameServer
             H["setImobAceitarCaptacao"] = c =>
             {
                 var e = c.E(); var x = Find(e["captacao"], "id_residencia", c["id_residencia"]); var r = c.Pay(0, e); x.Remove();
-                L(e, "corretagem").Add(G.Merge((JObject)x.DeepClone(), new { id_corretagem = c.Id(), vr_venda = x["preco_sugerido"], visitacoes = new JArray() })); return r;
+                // Visitors scheduled for the new brokerage, newest first: one pays the price, the one before finds it too high.
+                double pv = (double)x["preco_sugerido"]; var vis = new JArray(new[] { (pv, "The visitor made an offer at the asking price"), (pv * 0.9, "The visitor found the price too high") }.Select(v => JObject.FromObject(new { id_visitacao = c.Id(), vr_max_compra = v.Item1, comentario = v.Item2, created_at = DateTime.UtcNow.ToString("s") })));
+                L(e, "corretagem").Add(G.Merge((JObject)x.DeepClone(), new { id_corretagem = c.Id(), vr_venda = pv, qtde_agendamentos = vis.Count, visitacoes = vis })); return r;
             };
             H["getImobOfertasCorretagemVisitacoes"] = c => new { visitacoes = L(Find(c.E()["corretagem"], "id_corretagem", c["id_corretagem"], "corretagem-invalida"), "visitacoes") };
             H["setImobCorretagemRealizarVisitacao"] = c =>

@@ -13,7 +13,7 @@ namespace PriteMex.GameServer
             return H;
         }
 
-        static JObject Rede(C c, JObject r) => G.Merge(Strip(r), new { empresa_ativa_idx = 0, empresas = c.Units(r).Select(e => Emp(c, e)) });
+        static JObject Rede(C c, JObject r) => G.Merge(Strip(r), new { empresa_ativa_idx = 0, empresas = c.Units(r).Select(e => G.Merge(Emp(c, e), new { inventario = Inv(c, c.U, "e" + e["id_empresa"]) })) });
         static IEnumerable<JObject> Unchained(C c) => L(c.Pj, "empresas").Children<JObject>().Where(e => !L(c.Pj, "redes").Any(r => r["empresas_ids"].Any(i => (int)i == (int)e["id_empresa"])));
         static IEnumerable<JObject> Offers(C c, string k, JObject e) => c.W[k].Children<JObject>().Where(o => o["id_ramo_atividade"] == null || (int)o["id_ramo_atividade"] == (int)e["id_ramo_atividade"]);
         static JObject Estoque(JObject e, IEnumerable<JToken> ps = null) { ps ??= L(e, "produtos"); return new() { ["qtde_produtos"] = (int)ps.Sum(p => (double)p["qtde_estoque"]), ["max_produtos"] = L(e, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "estoque")?["capacidade"] ?? 1000, ["vr_total_custo"] = ps.Sum(p => (double)p["qtde_estoque"] * (double)p["vr_un_custo"]), ["qualidade_media"] = ps.Select(p => (double)p["qualidade"]).DefaultIfEmpty(0).Average() }; }
@@ -90,7 +90,7 @@ namespace PriteMex.GameServer
                 {
                     ["id_empresa"] = c.Id(), ["nome_fantasia"] = nome, ["id_ativo"] = im["id_ativo"], ["area_util_total"] = im["area_util_total"], ["area_util_construida"] = im["area_util_construida"], ["id_regiao"] = im["id_regiao"], ["dregiao"] = im["dregiao"],
                     ["id_ramo_atividade"] = of["id_ramo_atividade"], ["dramo_atividade"] = of["dramo_atividade"], ["id_segmento"] = of["id_segmento"], ["dsegmento"] = of["dsegmento"],
-                    ["dinheiro"] = 0.0, ["valuation"] = of["valor"], ["status_type"] = "ok", ["status_msg"] = "Open", ["avaliacao_geral"] = null, ["estruturas"] = Estr(c, im).DeepClone(),
+                    ["dinheiro"] = 0.0, ["rodada_fundacao"] = c.W["rodada"], ["valuation"] = of["valor"], ["status_type"] = "ok", ["status_msg"] = "Open", ["avaliacao_geral"] = null, ["estruturas"] = Estr(c, im).DeepClone(),
                     ["areas_venda"] = (int)of["id_segmento"] == 1 ? c.W["areas_venda"].DeepClone() : new JArray(), ["formas_pagto"] = c.W["tipos_pagto"].DeepClone()
                 };
                 if (own != null) own["id_empresa"] = e["id_empresa"];

@@ -50,7 +50,10 @@ namespace PriteMex.Tests
             Assert.Contains("roundText  TextView  \"Round 11\"", g.Screen);
             g.Do("tap recyclerView 1 card");
             Assert.Contains("requester_name_textView  TextView  \"Bruno Hardware\"", g.Screen);
-            g.Do("tap activity_bank_loans_proposals_recyclerview 0 card_view", "tap aproveBtn");
+            g.Do("tap activity_bank_loans_proposals_recyclerview 0 card_view");
+            // The applicant as its own profile shows it: 8 rounds, no revenue, score 605.
+            Assert.Contains("borrowerBusinessPeriodLabel  TextView  \"8 rounds\"\n      borrowerBusinessRevenueLabel  TextView  \"$ 0\"\n      borrowerCreditScoreAmount  TextView  \"605 points\"", g.Screen);
+            g.Do("tap aproveBtn");
             Assert.Contains("operation_cost_money_text  TextView  \"$ 8.000\"", g.Screen);
             g.Do("tap confirm_btn");
             Assert.DoesNotContain("Bruno Hardware", g.Screen);

@@ -77,8 +77,11 @@ namespace PriteMex.Tests
         {
             using var g = new Game();
             g.SignIn();
-            g.Do(ToChain);
-            g.Do("tap recyclerView 1 card", "tap employeesList 0 hire_btn");
+            // Demo Fashion equips the silver border on its profile; its chain row wears it.
+            g.Do("tap home_list 1 card", "tap recyclerView 0 settingsBtn", "tap btnInventory", "tap recyclerViewRanking 1 itemCard", "tap equipItemBtn", "back", "back", "back", "back");
+            g.Do("tap home_business_types_btn", "tap card_chains");
+            Assert.Contains("businessBorderImg  ImageView  image https://cdn.assets.example/cosmeticos/border_silver.png", g.Screen);
+            g.Do("tap recyclerView 1 card", "tap recyclerView 1 card", "tap employeesList 0 hire_btn");
             Assert.Contains("employee_name_text  TextView  \"Laura Pinto\"", g.Screen);
             g.Do("tap recyclerView 1", "tap contratarFuncionarioBtn", "tap confirm_btn");
             Assert.Contains("employee_name_text  TextView  \"Marcos Teles\"", g.Screen);

@@ -88,6 +88,29 @@ namespace PriteMex.Tests
             Assert.Contains("balanceText  TextView  \"$ 30.520\"", g.Screen);
             g.Do("tap brokerageResultCloseButton", "back");
             Assert.Contains("\"0 offers\"", g.Screen);
+
+            // A brokerage begun from a captation gets its own visitors: the first finds $ 135K too high, the next buys.
+            g.Do("tap recyclerview 0 card", "tap recyclerView 1 card", "tap AcceptReviewBtn", "tap confirm_btn", "back", "tap recyclerview 1 card");
+            Assert.Contains("schedulesText  TextView  \"2\"", g.Screen);
+            g.Do("tap recyclerView 1 card", "tap recyclerView 2 confirm_visitation_btn", "tap confirm_btn");
+            Assert.Contains("brokerageResultFeedbackMsg  TextView  \"The visitor found the price too high\"", g.Screen);
+            g.Do("tap brokerageResultCloseButton", "tap recyclerView 1 confirm_visitation_btn", "tap confirm_btn");
+            Assert.Contains("brokerageResultCommissionValue  TextView  \"$ 6.750\"\n  brokerageResultFeedbackMsg  TextView  \"Done Deal!\"", g.Screen);
+            Assert.Contains("balanceText  TextView  \"$ 37.270\"", g.Screen);
+        }
+
+        [Fact]
+        public void APropertyWithABusinessInItIsListedInUseAndCannotBeSold()
+        {
+            using var g = new Game();
+            g.SignIn();
+            g.Do("tap home_list 3 card", "tap recyclerView 4 card", "tap stuctursList 0 changeBuildingBtn", "tap recyclerView 0 properties_btn", "tap recyclerView 0 card",
+                 "tap restructureBuilding_structuresList 4 restructure_btn", "tap confirm_btn", "back", "back", "tap home_business_types_btn", "tap card_properties");
+            Assert.Contains("buildingNameText  TextView  \"Property #002101\"", g.Screen);
+            Assert.Contains("businessNameText  TextView  \"Demo Bank\"", g.Screen);
+            g.Do("tap recyclerView 1 card");
+            Assert.Contains("cannotSellText  TextView  \"This property is in use by a business and cannot be sold.\"", g.Screen);
+            Assert.DoesNotContain("confirmBtn", g.Screen);
         }
 
         [Fact]

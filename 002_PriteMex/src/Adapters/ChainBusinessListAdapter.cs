@@ -50,8 +50,8 @@ namespace PriteMex.Adapters
                 vh.segmentText.Text = item.dramo_atividade;
                 vh.companyBalanceText.Text = MaskHelper.ToMoney(item.dinheiro, 1000, false, "$ ");
 
-                var avatar = item.inventario.FirstOrDefault(x => x.equipped == 1 && x.item.dtipo_cosmetico == "Avatares");
-                var border = item.inventario.FirstOrDefault(x => x.equipped == 1 && x.item.dtipo_cosmetico == "Bordas");
+                var avatar = item.inventario.FirstOrDefault(x => x.equipped == 1 && x.item.dtipo_cosmetico == "Avatars");
+                var border = item.inventario.FirstOrDefault(x => x.equipped == 1 && x.item.dtipo_cosmetico == "Borders");
 
                 // Se não tiver avatar, define o padrão. Caso contrário joga o custom
                 if (avatar == null)
