@@ -28,6 +28,7 @@ namespace PriteMex.Activities
 		private RecyclerView recyclerView;
 		private ServicesLoansOffersAdapter adapter;
 		private List<LinhaCreditoEmprestimo> linhasCredito;
+		private double contasAReceber, vrComprometido, vrDisponivel;
 
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
@@ -98,6 +99,9 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post((e) => {
                                 loader.Visibility = ViewStates.Gone;
                                 linhasCredito = response.ofertas;
+                                contasAReceber = response.contas_a_receber;
+                                vrComprometido = response.vr_comprometido;
+                                vrDisponivel = response.vr_disponivel;
 
                                 if (adapter == null)
                                 {
@@ -112,9 +116,9 @@ namespace PriteMex.Activities
 
                                         Intent intent = new Intent(this, typeof(ServicesLoansProposalCreateActivity));
                                         intent.PutExtra("offerJson", JsonConvert.SerializeObject(linha));
-                                        intent.PutExtra("contas_a_receber", response.contas_a_receber);
-                                        intent.PutExtra("vr_comprometido", response.vr_comprometido);
-                                        intent.PutExtra("vr_disponivel", response.vr_disponivel);
+                                        intent.PutExtra("contas_a_receber", contasAReceber);
+                                        intent.PutExtra("vr_comprometido", vrComprometido);
+                                        intent.PutExtra("vr_disponivel", vrDisponivel);
                                         StartActivityForResult(intent, 2);
                                     };
                                 }
