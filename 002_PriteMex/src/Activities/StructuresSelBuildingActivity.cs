@@ -58,6 +58,7 @@ namespace PriteMex.Activities {
             if(usuario == null) {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             this.loaderLayout = FindViewById<LinearLayout>(Resource.Id.loaderLayout);
