@@ -222,7 +222,7 @@ namespace PriteMex.Adapters
             {
                 view = inflater.Inflate(Resource.Layout.item_newgame_financespayablebills_billempty, parent, false);
             }
-            else if (!hasAssistant[(int)item.ordem_rede])
+            else if (!item.ordem_rede.HasValue || !hasAssistant[(int)item.ordem_rede])
             {
                 view = inflater.Inflate(Resource.Layout.item_newgame_financespayablebills_bill_assistempty, parent, false);
 
