@@ -160,6 +160,7 @@ namespace PriteMex.Activities
                             {
                                 AlertDialog.Builder alert = new AlertDialog.Builder(this);
                                 alert.SetTitle("Warning!");
+                                alert.SetCancelable(false);
                                 alert.SetMessage("Email/Password invalid. Check the data and try again.");
                                 alert.SetPositiveButton("OK", (sender, e) =>
                                 {
@@ -256,6 +257,7 @@ namespace PriteMex.Activities
                             {
                                 AlertDialog.Builder alert = new AlertDialog.Builder(this);
                                 alert.SetTitle("Warning!");
+                                alert.SetCancelable(false);
                                 alert.SetMessage("The email provided is not registered. Check the email provided.");
                                 alert.SetPositiveButton("Try again", (sender, e) =>
                                 {
