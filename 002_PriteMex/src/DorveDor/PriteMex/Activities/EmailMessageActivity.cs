@@ -53,6 +53,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             // Botao de voltar
