@@ -206,7 +206,7 @@ namespace PriteMex.Activities
         private void UpdateVrContas(int position, List<ContasAPagar> contas)
         {
             vr_contas = 0;
-            contas[position].contas_a_pagar.ForEach(y =>
+            contas.ElementAtOrDefault(position)?.contas_a_pagar.ForEach(y =>
             {
                 if (contas_selecionadas.Any(x => new KeyValuePair<int, int>(position, y.id_tipo_conta).Equals(x)))
                 {
