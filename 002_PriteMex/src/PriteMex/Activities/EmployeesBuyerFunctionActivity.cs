@@ -205,7 +205,7 @@ namespace PriteMex.Activities
                                 loader.Visibility = ViewStates.Gone;
                                 divContent.Visibility = ViewStates.Visible;
 
-                                if (response.estrategias[selected].personalizado == 1)
+                                if (selected >= 0 && response.estrategias[selected].personalizado == 1)
                                 {
                                     if (response.compradores_itens.Count == 0)
                                     {
