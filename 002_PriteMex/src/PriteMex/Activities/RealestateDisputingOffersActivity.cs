@@ -63,6 +63,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
 
@@ -124,7 +125,7 @@ namespace PriteMex.Activities
         public async void asyncGetImobOfertasDisputando(int id_empresa, bool delay = false)
         {
             // Cria um novo thread
-            if (delay)
+            if (delay && cts != null)
             {
                 await Task.Delay(1000, cts.Token).ContinueWith(tsk =>
                 {
