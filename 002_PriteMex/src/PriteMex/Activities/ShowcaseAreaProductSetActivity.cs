@@ -126,7 +126,7 @@ namespace PriteMex.Activities
 
             if (margin > 0)
             {
-                markupSlider.Value = float.Parse(margin.ToString("N2"));
+                markupSlider.Value = System.Math.Min(100f, float.Parse(margin.ToString("N2")));
             }
             else
             {
@@ -143,6 +143,7 @@ namespace PriteMex.Activities
                     double value = produto.vr_un_custo + (produto.vr_un_custo * (markupSlider.Value / 100));
 
                     var valueString = value.ToString("N2");
+                    isEditing = true;
 
                     if (valueString.IndexOf('.') > -1)
                     {
@@ -152,7 +153,6 @@ namespace PriteMex.Activities
                     {
                         sellPriceEdt.Text = valueString;
                     }
-                    isEditing = true;
                     sellPriceEdt.AddTextChangedListener(maskListener);
                 }
                 e.Handled = false;
