@@ -64,13 +64,13 @@ namespace PriteMex.Adapters
                 view = convertView;
             }
             LayoutInflater inflater = LayoutInflater.FromContext(context);
-            var item = items[position];
+            var item = items.ElementAtOrDefault(position);
 
             if (isManagerNotPaid && position == 0)
             {
                 view = inflater.Inflate(Resource.Layout.cell_chain_marketing_paid_warning, parent, false);
             }
-            else if (!hasAssistant[item.ordem_rede.Value])
+            else if (item.ordem_rede != null && !hasAssistant[item.ordem_rede.Value])
             {
                 view = inflater.Inflate(Resource.Layout.cell_chain_marketing_without_assistant, parent, false);
                 LinearLayout brandColorView = view.FindViewById<LinearLayout>(Resource.Id.brandColorView);
