@@ -20,6 +20,7 @@ namespace Bumptech.Glide
         public RequestBuilder AsDrawable() => new RequestBuilder();
         public RequestBuilder Load(string url) => new RequestBuilder().Load(url);
         public RequestBuilder Load(int resourceId) => new RequestBuilder().Load(resourceId);
+        public void Clear(ImageView view) => view.Image = null;
     }
 
     public class RequestBuilder : Java.Lang.Object

@@ -68,6 +68,7 @@ namespace PriteMex.Adapters
 
                 if (item.tipo_efeito == "hex")
                 {
+                    Glide.With(context).Clear(vh.itemImg);
                     vh.itemImg.SetBackgroundResource(Resource.Drawable.bg_border2);
                     vh.itemImg.SetBackgroundColor(Color.ParseColor(item.valor_efeito));
                 }
