@@ -38,6 +38,12 @@ namespace PriteMex.Fragments
         {
             View view = inflater.Inflate(Resource.Layout.character_retirement_sheet, container, false);
 
+            if (loginHelper == null)
+            {
+                DismissAllowingStateLoss();
+                return view;
+            }
+
             usuario = loginHelper.GetUsuario();
 
             var txtTitle = view.FindViewById<TextView>(Resource.Id.txt_retirement_title);
