@@ -214,11 +214,13 @@ namespace Android.OS
         public void PutString(string key, string value) => values[key] = value;
         public void PutInt(string key, int value) => values[key] = value;
         public void PutBoolean(string key, bool value) => values[key] = value;
+        public void PutDouble(string key, double value) => values[key] = value;
         public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
         public string GetString(string key, string def) => GetString(key) ?? def;
         public int GetInt(string key) => values.TryGetValue(key, out var v) ? (int)v : 0;
         public int GetInt(string key, int def) => values.TryGetValue(key, out var v) ? (int)v : def;
         public bool GetBoolean(string key) => values.TryGetValue(key, out var v) && (bool)v;
+        public double GetDouble(string key) => values.TryGetValue(key, out var v) ? (double)v : 0;
         public bool ContainsKey(string key) => values.ContainsKey(key);
     }
 

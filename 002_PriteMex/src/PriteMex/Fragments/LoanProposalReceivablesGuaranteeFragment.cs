@@ -26,11 +26,26 @@ namespace PriteMex.Fragments
             this.vr_disponivel = vr_disponivel;
             this.vr_requerido = vr_requerido;
 
+            var args = new Android.OS.Bundle();
+            args.PutDouble("vr_a_receber", vr_a_receber);
+            args.PutDouble("vr_comprometido", vr_comprometido);
+            args.PutDouble("vr_disponivel", vr_disponivel);
+            args.PutDouble("vr_requerido", vr_requerido);
+            Arguments = args;
+
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
             var view = inflater.Inflate(Resource.Layout.fragment_propostas_de_emprestimo_garantia_recebiveis, container, false);
+
+            if (Arguments != null)
+            {
+                vr_a_receber = Arguments.GetDouble("vr_a_receber");
+                vr_comprometido = Arguments.GetDouble("vr_comprometido");
+                vr_disponivel = Arguments.GetDouble("vr_disponivel");
+                vr_requerido = Arguments.GetDouble("vr_requerido");
+            }
 
             // Saldo a receber
             TextView saldoAReceberText = view.FindViewById<TextView>(Resource.Id.saldoAReceberText);
@@ -72,7 +87,7 @@ namespace PriteMex.Fragments
                 confirmBtn.StartAnimation(new Android.Views.Animations.AlphaAnimation(1f, 0.8f));
 
                 // Trigger confirm
-                OnConfirm.Invoke();
+                OnConfirm?.Invoke();
 
             };
 
