@@ -80,7 +80,8 @@ namespace PriteMex.Listeners
             }
             catch (System.ArgumentOutOfRangeException)
             {
-
+                old = str;
+                isUpdating = false;
             }
         }
     }
