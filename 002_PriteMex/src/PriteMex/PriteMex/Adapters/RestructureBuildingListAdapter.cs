@@ -40,6 +40,7 @@ namespace PriteMex.Adapters
             this.items = items;
             this.vr_base = vr_base;
             inflater = LayoutInflater.FromContext(context);
+            ComputeHasErrors();
         }
 
         public void UpdateItems(List<Estrutura> items, double vr_reestruturacao, int niveis_disponiveis)
@@ -47,7 +48,17 @@ namespace PriteMex.Adapters
             this.items = items;
             this.vr_reestruturacao = vr_reestruturacao;
             this.niveis_disponiveis = niveis_disponiveis;
+            ComputeHasErrors();
+        }
+
+        private void ComputeHasErrors()
+        {
             this.HasErrors = false;
+            foreach (var item in this.items)
+            {
+                if (item.uso_atual > item.capacidade + item.upgrade_capacidade * (item.nivel - 1))
+                    this.HasErrors = true;
+            }
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
