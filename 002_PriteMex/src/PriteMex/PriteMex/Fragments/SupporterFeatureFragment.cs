@@ -28,6 +28,12 @@ namespace PriteMex.Fragments
 			TextView descriptionTxt = view.FindViewById<TextView>(Resource.Id.descriptionTxt);
 			Button moreInfoBtn = view.FindViewById<Button>(Resource.Id.moreInfoBtn);
 
+			if (feature == null)
+			{
+				DismissAllowingStateLoss();
+				return view;
+			}
+
 			titleTxt.Text = feature.dfuncao;
 			descriptionTxt.Text = feature.descricao;
 
