@@ -58,7 +58,8 @@ namespace PriteMex.Fragments
 			rolesList = fragmentView.FindViewById<RecyclerView>(Resource.Id.roles_list);
 
 			// async get empresa cargos
-			asyncGetEmpresaCargos(usuario.empresa.id_empresa);
+			if (usuario != null && loginHelper != null)
+				asyncGetEmpresaCargos(usuario.empresa.id_empresa);
 
 			// returns the fragment view
 			return fragmentView;
