@@ -77,7 +77,8 @@ namespace PriteMex.Fragments
 			await Task.Run(() =>
 			{
 				var resultString = new GameApi().GetEmpresaUltimosRelatorios(usuario, loginHelper, id_empresa).Result;
-				if (!Activity.IsFinishing)
+				var activity = Activity;
+				if (activity != null && !activity.IsFinishing)
 				{
 					try
 					{
