@@ -89,12 +89,13 @@ namespace PriteMex.Activities
 
         public async void asyncGetImobLeilao(int id_leilao, bool delay = false)
         {
+            var localCts = cts;
             if (delay && cts != null)
             {
                 await Task.Delay(1000, cts.Token).ContinueWith(tsk => { });
             }
 
-            if (cts != null && !IsFinishing)
+            if (localCts != null && cts == localCts && !IsFinishing)
             {
                 await Task.Run(() =>
                 {
@@ -102,7 +103,7 @@ namespace PriteMex.Activities
                     ImobApi client = new ImobApi(new GameApi());
                     string response = client.GetImobLeilao(cts, usuario, loginHelper, id_leilao).Result;
 
-                    if (cts != null && !IsFinishing)
+                    if (localCts != null && cts == localCts && !IsFinishing)
                     {
                         try
                         {
