@@ -177,7 +177,7 @@ namespace PriteMex.Activities
                                 adapter.CardAssitantClick += delegate
                                 {
                                     Intent intent = new Intent(this, typeof(MarketingAssistantActivity));
-                                    StartActivityForResult(intent, 1);
+                                    StartActivityForResult(intent, 2);
                                 };
 
                                 adapter.OnCardClickListener += delegate (int pos)
