@@ -178,7 +178,7 @@ namespace PriteMex.Activities
         {
             this.vr_contas = 0;
 
-            contas[position].contas_a_pagar.ForEach(y =>
+            contas.ElementAtOrDefault(position)?.contas_a_pagar.ForEach(y =>
             {
                 if (this.contas_selecionadas.Any(x => new KeyValuePair<int, int>(position, y.id_tipo_conta).Equals(x)))
                 {
