@@ -55,6 +55,7 @@ namespace PriteMex.Activities
             if(this.usuario == null) {
                  this.StartActivity(new Intent(this, typeof(MainActivity)));
                  this.Finish();
+                 return;
             }
             ImageView closeBtn = FindViewById<ImageView>(Resource.Id.closeBtn);
             TextView txtContractId = FindViewById<TextView>(Resource.Id.txtContractId);

@@ -72,6 +72,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             ImageView backBtn = FindViewById<ImageView>(Resource.Id.backBtn);

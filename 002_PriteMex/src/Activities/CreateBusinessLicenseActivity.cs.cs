@@ -45,6 +45,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Android.Content.Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             ImageView backBtn = FindViewById<ImageView>(Resource.Id.backBtn);

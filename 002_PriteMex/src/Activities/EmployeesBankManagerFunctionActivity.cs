@@ -42,6 +42,7 @@ namespace PriteMex.Activities
             {
                 this.StartActivity(new Intent(this, typeof(MainActivity)));
                 this.Finish();
+                return;
             }
 
             var closeBtn = this.FindViewById<ImageView>(Resource.Id.CloseBtn);

@@ -38,6 +38,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Android.Content.Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             var closeBtn = FindViewById<ImageView>(Resource.Id.closeBtn);

@@ -75,6 +75,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             oferta = JsonConvert.DeserializeObject<FormaPagto>(Intent.GetStringExtra("json"));

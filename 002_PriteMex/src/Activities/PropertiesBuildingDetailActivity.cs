@@ -75,6 +75,7 @@ namespace PriteMex.Activities
             {
                 this.StartActivity(new Intent(this, typeof(MainActivity)));
                 this.Finish();
+                return;
             }
 
             var closeBtn = this.FindViewById<ImageView>(Resource.Id.closeBtn);

@@ -52,6 +52,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
             loaderLayout = FindViewById<LinearLayout>(Resource.Id.loaderLayout);
             recyclerView = FindViewById<RecyclerView>(Resource.Id.recyclerView);

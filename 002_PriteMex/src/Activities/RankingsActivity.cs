@@ -44,6 +44,7 @@ namespace PriteMex.Activities
                 Intent intent = new Intent(this, typeof(MainActivity));
                 StartActivity(intent);
                 Finish();
+                return;
             }
 
             ImageView closeBtn = FindViewById<ImageView>(Resource.Id.closeBtn);

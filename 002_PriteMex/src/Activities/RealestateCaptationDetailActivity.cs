@@ -69,6 +69,7 @@ namespace PriteMex.Activities
             {
                 this.StartActivity(new Intent(this, typeof(MainActivity)));
                 this.Finish();
+                return;
             }
 
             var closeBtn = FindViewById<ImageView>(Resource.Id.CloseBtn);

@@ -54,6 +54,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             oferta = JsonConvert.DeserializeObject<LinhaCreditoFormaPagto>(Intent.GetStringExtra("offerJson"));

@@ -70,6 +70,7 @@ namespace PriteMex.Activities
                 var intent = new Intent(this, typeof(MainActivity));
                 StartActivity(intent);
                 Finish();
+                return;
             }
 
             billingClient = BillingClient.NewBuilder(this)

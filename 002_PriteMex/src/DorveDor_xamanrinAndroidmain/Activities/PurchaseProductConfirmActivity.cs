@@ -65,6 +65,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             var closeBtn = FindViewById<ImageView>(Resource.Id.closeBtn);

@@ -52,6 +52,7 @@ namespace PriteMex.Activities {
             if ( usuario == null ) {
 				this.StartActivity(new Intent (this, typeof (MainActivity)));
 				Finish();
+				return;
 			}
 
             var closeBtn = FindViewById<ImageView>(Resource.Id.closeBtn);

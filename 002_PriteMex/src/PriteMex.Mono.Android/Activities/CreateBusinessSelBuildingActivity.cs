@@ -59,6 +59,7 @@ namespace PriteMex.Activities
                 this.StartActivity(new Intent(this, typeof(MainActivity)));
 
                 this.Finish();
+                return;
             }
 
             this.loaderLayout = FindViewById<LinearLayout>(Resource.Id.loader_layout);

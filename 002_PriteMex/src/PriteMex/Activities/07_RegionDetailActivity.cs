@@ -74,6 +74,7 @@ namespace PriteMex.Activities
             {
                 this.StartActivity(new Intent(this, typeof(MainActivity)));
                 this.Finish();
+                return;
             }
 
             ImageView closeBtn = FindViewById<ImageView>(Resource.Id.regionDetailCloseBtn);

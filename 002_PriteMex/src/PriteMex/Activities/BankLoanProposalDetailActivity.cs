@@ -57,6 +57,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             // Fecha essa tela

@@ -51,6 +51,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             };
 
             var keyboardHelper = new SoftInputKeyboard(this);

@@ -46,6 +46,7 @@ namespace PriteMex.Activities
 			{
 				StartActivity(new Intent(this, typeof(MainActivity)));
 				Finish();
+				return;
 			}
 
 			loaderLayout = FindViewById<LinearLayout>(Resource.Id.loaderLayout);

@@ -42,6 +42,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
             else
             {

@@ -52,6 +52,7 @@ namespace PriteMex.Activities
             if (usuario == null) {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             var closeBtn = this.FindViewById<ImageView>(Resource.Id.toolbar_back);

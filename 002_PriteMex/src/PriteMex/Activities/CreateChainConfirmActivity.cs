@@ -60,6 +60,7 @@ namespace PriteMex.Activities
                 Intent i = new Intent(this, typeof(MainActivity));
                 StartActivity(i);
                 Finish();
+                return;
             }
 
             ImageView closeBtn = FindViewById<ImageView>(Resource.Id.closeBtn);

@@ -41,6 +41,7 @@ namespace PriteMex.Activities
             {
                 this.StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             ImageView closeBtn = FindViewById<ImageView>(Resource.Id.closeBtn);

@@ -49,6 +49,7 @@ namespace PriteMex.Activities
             {
                 this.StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             loaderLayout = FindViewById<LinearLayout>(Resource.Id.loaderLayout);

@@ -49,6 +49,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             var closeBtn = FindViewById<ImageView>(Resource.Id.close_btn);

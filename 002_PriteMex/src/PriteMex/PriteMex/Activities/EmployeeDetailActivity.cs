@@ -55,6 +55,7 @@ namespace PriteMex.Activities
             {
                 this.StartActivity(new Intent(this, typeof(MainActivity)));
                 this.Finish();
+                return;
             }
 
             // Shared elements

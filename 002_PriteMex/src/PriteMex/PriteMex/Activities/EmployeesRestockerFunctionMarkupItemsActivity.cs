@@ -45,6 +45,7 @@ namespace PriteMex.Activities
             {
                 this.StartActivity(new Intent(this, typeof(MainActivity)));
                 this.Finish();
+                return;
             }
 
             ImageView closeBtn = base.FindViewById<ImageView>(Resource.Id.closeBtn);

@@ -78,6 +78,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             ImageView closeBtn = FindViewById<ImageView>(Resource.Id.CloseBtn);

@@ -55,6 +55,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             // recover state

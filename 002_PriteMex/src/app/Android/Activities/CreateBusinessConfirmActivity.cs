@@ -57,6 +57,7 @@ namespace PriteMex.Activities
             {
                 this.StartActivity(new Intent(this, typeof(MainActivity)));
                 this.Finish();
+                return;
             }
 
             ImageView backBtn = FindViewById<ImageView>(Resource.Id.backButton);

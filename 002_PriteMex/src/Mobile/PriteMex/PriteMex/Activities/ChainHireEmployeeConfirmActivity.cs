@@ -51,6 +51,7 @@ namespace PriteMex.Activities
             {
                 this.StartActivity(new Intent(this, typeof(MainActivity)));
                 this.Finish();
+                return;
             }
 
             // Get controls

@@ -48,6 +48,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             loader = FindViewById<ProgressBar>(Resource.Id.loader);

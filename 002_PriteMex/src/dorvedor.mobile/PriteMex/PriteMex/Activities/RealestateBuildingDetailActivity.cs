@@ -65,6 +65,7 @@ namespace PriteMex.Activities
             {
                 StartActivity(new Intent(this, typeof(MainActivity)));
                 Finish();
+                return;
             }
 
             ImageView closeBtn = FindViewById<ImageView>(Resource.Id.open_games);
