@@ -329,7 +329,6 @@ namespace Android.Provider
 }
 
 // Namespaces the app's files import without using anything from them: one empty type each, so the using lines resolve.
-namespace Android { public sealed class Canvas { Canvas() { } } }
 namespace Android.Text { public sealed class InputMethodRequest { InputMethodRequest() { } } }
 namespace Android.Text.Style { public class StyleSpan : Java.Lang.Object { } }
 namespace Android.Telecom { public sealed class Call { Call() { } } }

@@ -26,7 +26,7 @@ using static Android.Views.InputMethods.EditorInfo;
 using static AndroidX.RecyclerView.Widget.RecyclerView;
 using Activity = Android.App.Activity;
 using Android.Graphics.Drawables.Shapes;
-using static Android.Canvas;
+using static Android.Graphics.Canvas;
 using AndroidX.RecyclerView.Widget;
 using static AndroidX.RecyclerView.Widget.RecyclerView;
 using AndroidX.RecyclerView.Widget.Helper;
