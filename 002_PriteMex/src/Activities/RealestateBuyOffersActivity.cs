@@ -142,6 +142,7 @@ namespace PriteMex.Activities
 
         public async void asyncGetImobOfertasCompra(int id_empresa, bool delay = false)
         {
+            var localCts = cts;
             if (delay && cts != null)
             {
                 await Task.Delay(3000, cts.Token)
@@ -150,14 +151,14 @@ namespace PriteMex.Activities
 
             }
 
-            if (cts != null && !IsFinishing)
+            if (localCts != null && cts == localCts && !IsFinishing)
             {
                 await Task.Run(() =>
                 {
                     var api = new ImobApi(new GameApi());
                     var raw = api.GetImobOfertasCompra(cts, usuario, loginHelper, id_empresa, propriedadesPersonagem).Result;
 
-                    if (cts != null && !IsFinishing)
+                    if (localCts != null && cts == localCts && !IsFinishing)
                     {
                         try
                         {

@@ -125,6 +125,7 @@ namespace PriteMex.Activities
         public async void asyncGetImobOfertasDisputando(int id_empresa, bool delay = false)
         {
             // Cria um novo thread
+            var localCts = cts;
             if (delay && cts != null)
             {
                 await Task.Delay(1000, cts.Token).ContinueWith(tsk =>
@@ -133,7 +134,7 @@ namespace PriteMex.Activities
                 });
             }
 
-            if (cts != null && !IsFinishing)
+            if (localCts != null && cts == localCts && !IsFinishing)
             {
                 await Task.Run(() =>
                 {
@@ -142,7 +143,7 @@ namespace PriteMex.Activities
                     var _response = api.GetImobOfertasDisputando(cts, usuario, loginHelper, id_empresa).Result;
 
                     // Caso a tela tenha sido fechada nada acontece
-                    if (cts != null && !IsFinishing)
+                    if (localCts != null && cts == localCts && !IsFinishing)
                     {
                         try
                         {
