@@ -66,6 +66,12 @@ namespace PriteMex.Fragments
         {
             View view = inflater.Inflate(Resource.Layout.BusinessProfileLayout, container, false);
 
+            if (empresa == null)
+            {
+                DismissAllowingStateLoss();
+                return view;
+            }
+
             avatarImg = view.FindViewById<ImageView>(Resource.Id.avatarImg);
             coverImg = view.FindViewById<ImageView>(Resource.Id.coverImg);
             avatarBorderImg = view.FindViewById<ImageView>(Resource.Id.imageBorder);

@@ -56,6 +56,12 @@ namespace PriteMex.Fragments
 		{
 			var fragmentView = inflater.Inflate(Resource.Layout.fragment_bid_place, container, false);
 
+			if (usuario == null)
+			{
+				DismissAllowingStateLoss();
+				return fragmentView;
+			}
+
 			// setup dialog
 			bidValueEdt = fragmentView.FindViewById<EditText>(Resource.Id.bid_value_edt);
 			var costTurnsText = fragmentView.FindViewById<TextView>(Resource.Id.cost_turns);

@@ -32,6 +32,12 @@ namespace PriteMex.Fragments
 		{
 			var fragmentView = inflater.Inflate(Resource.Layout.fragment_recover_password, container, false);
 
+			if (context == null)
+			{
+				DismissAllowingStateLoss();
+				return fragmentView;
+			}
+
 			// setup dialog
 			var emailEdt = fragmentView.FindViewById<TextView>(Resource.Id.email_edt);
 			var confirmBtn = fragmentView.FindViewById<TextView>(Resource.Id.confirm_btn);

@@ -62,7 +62,8 @@ namespace PriteMex.Fragments
 			reportsList = fragmentView.FindViewById<RecyclerView>(Resource.Id.reports_list);
 
 			// async get empresa últimos relatórios
-			asyncGetEmpresaUltimosRelatorios(usuario.empresa.id_empresa);
+			if (usuario != null && loginHelper != null)
+				asyncGetEmpresaUltimosRelatorios(usuario.empresa.id_empresa);
 
 			// returns the fragment view
 			return fragmentView;

@@ -24,6 +24,12 @@ namespace PriteMex.Fragments
 		{
 			View view = inflater.Inflate(Resource.Layout.confirm_character_deletion_bottomsheet_fragment, container, false);
 
+			if (characterName == null)
+			{
+				DismissAllowingStateLoss();
+				return view;
+			}
+
 			TextView characterNameTxt = view.FindViewById<TextView>(Resource.Id.characterNameTxt);
 			Button confirmBtn = view.FindViewById<Button>(Resource.Id.confirmBtn);
 

@@ -51,7 +51,8 @@ namespace PriteMex.Fragments
 
 			employeesList = view.FindViewById<RecyclerView>(Resource.Id.employeesList);
 
-			asyncGetEmpresaFuncionarios(usuario.empresa.id_empresa);
+			if (usuario != null && loginHelper != null)
+				asyncGetEmpresaFuncionarios(usuario.empresa.id_empresa);
 
 			return view;
 		}

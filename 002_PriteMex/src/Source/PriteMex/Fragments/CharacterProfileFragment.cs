@@ -72,6 +72,12 @@ namespace PriteMex.Fragments
         {
             var view = inflater.Inflate(Resource.Layout.fragment_player_profile, container, false);
 
+            if (loginHelper == null)
+            {
+                DismissAllowingStateLoss();
+                return view;
+            }
+
             // Get avatar image
             avatarImg = view.FindViewById<ImageView>(Resource.Id.playerAvatarImg);
 

@@ -53,6 +53,12 @@ namespace PriteMex.Fragments
         {
             var rootView = inflater.Inflate(Resource.Layout.fragment_perform_operation, container, false);
 
+            if (usuario == null)
+            {
+                DismissAllowingStateLoss();
+                return rootView;
+            }
+
             var operationNameText = rootView.FindViewById<TextView>(Resource.Id.operation_name_text);
             var operationCostTurnsText = rootView.FindViewById<TextView>(Resource.Id.operation_cost_turns_text);
             var operationCostMoneyText = rootView.FindViewById<TextView>(Resource.Id.operation_cost_money_text);

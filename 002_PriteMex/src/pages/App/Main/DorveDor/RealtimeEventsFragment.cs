@@ -51,7 +51,8 @@ namespace PriteMex.Fragments
             emptyListText = view.FindViewById<TextView>(Resource.Id.empty_list_text);
             eventsList = view.FindViewById<RecyclerView>(Resource.Id.events_list);
 
-            asyncGetEmpresaUltimasAtividades(usuario.empresa.id_empresa);
+            if (usuario != null && loginHelper != null)
+                asyncGetEmpresaUltimasAtividades(usuario.empresa.id_empresa);
 
             return view;
         }
