@@ -197,6 +197,7 @@ namespace PriteMex.Activities
                             {
                                 Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
                                 alert.SetTitle("Warning!");
+                                alert.SetCancelable(false);
                                 alert.SetMessage("The email informed is already registered.");
                                 alert.SetPositiveButton("OK", (sender, e) =>
                                 {
@@ -216,6 +217,7 @@ namespace PriteMex.Activities
                             {
                                 Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
                                 alert.SetTitle("Warning!");
+                                alert.SetCancelable(false);
                                 alert.SetMessage("The user entered is already being used. Inform another user.");
                                 alert.SetPositiveButton("OK", (sender, e) =>
                                 {
