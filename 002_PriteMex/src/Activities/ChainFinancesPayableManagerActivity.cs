@@ -134,7 +134,7 @@ namespace PriteMex.Activities
                                 {
                                     differentTypeObj.contas_a_pagar[i].contas_a_pagar.ForEach(y =>
                                     {
-                                        if (differentTypeObj.assistentes[y.ordem_rede.Value])
+                                        if (y.ordem_rede != null && differentTypeObj.assistentes[y.ordem_rede.Value])
                                         {
                                             contas_selecionadas.Add(new KeyValuePair<int, string>(i, y.id_tipo_conta + "-" + y.ordem_rede));
                                         }
@@ -201,7 +201,7 @@ namespace PriteMex.Activities
         private void UpdateVrContas(int position, List<ContasAPagar> contas)
         {
             vr_contas = 0;
-            contas[position].contas_a_pagar.ForEach(y =>
+            contas.ElementAtOrDefault(position)?.contas_a_pagar.ForEach(y =>
             {
                 if (contas_selecionadas.Any(x => new KeyValuePair<int, string>(position, y.id_tipo_conta + "-" + y.ordem_rede).Equals(x)))
                 {

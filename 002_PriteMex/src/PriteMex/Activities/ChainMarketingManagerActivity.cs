@@ -119,7 +119,7 @@ namespace PriteMex.Activities
                                 services = response.servicos;
                                 selectedServices = new List<KeyValuePair<int, int>>();
 
-                                services.Where(x => (x.rodadas_restantes < 3 && response.assistentes[x.ordem_rede.Value])).ToList().ForEach(x =>
+                                services.Where(x => (x.rodadas_restantes < 3 && x.ordem_rede != null && response.assistentes[x.ordem_rede.Value])).ToList().ForEach(x =>
                                 {
                                     selectedServices.Add(new KeyValuePair<int, int>(x.id_servico, x.id_empresa.Value));
                                 });
