@@ -90,7 +90,7 @@ namespace PriteMex.Device
                     break;
                 case "back":
                     var top = Host.Shown.LastOrDefault();
-                    if (top != null) { if (top.Fragment != null) top.Fragment.Dismiss(); else top.Dismiss(); }
+                    if (top != null) { if (top.Fragment != null) { if (top.Fragment.Cancelable) top.Fragment.Dismiss(); } else if (top.Cancelable) top.Dismiss(); }
                     else Host.Top?.OnBackPressed();
                     break;
                 default:

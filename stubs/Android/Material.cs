@@ -203,6 +203,8 @@ namespace Google.Android.Material.Slider
 
         protected void Set(bool fromUser, float[] to)
         {
+            // A value that the app sets outside the range stops the slider, as the first draw does on Android.
+            if (!fromUser && to.Any(v => v < ValueFrom || v > ValueTo)) throw new InvalidOperationException("slider value out of range " + ValueFrom + ".." + ValueTo + ": " + string.Join(", ", to));
             var old = values; valuesSet = true;
             values = to.OrderBy(v => v).ToList();
             for (int i = 0; i < values.Count; i++)
