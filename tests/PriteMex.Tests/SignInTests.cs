@@ -16,7 +16,7 @@ namespace PriteMex.Tests
             Assert.Contains("must be the same as the Password", g.Screen);
             g.Do("button OK", "type usernameEditText joe2player", "type emailEditText demo@pritemex.test", "type repeatpasswordEditText secret1", "tap signUpButton");
             Assert.Contains("already registered", g.Screen);
-            g.Do("button OK", "type usernameEditText joeplayer", "type emailEditText joe@pritemex.test", "tap signUpButton");
+            g.Do("back", "button OK", "type usernameEditText joeplayer", "type emailEditText joe@pritemex.test", "tap signUpButton");
             Assert.StartsWith("== CreateCharacterActivity", g.Screen);
             Assert.StartsWith("== ChooseCharacterActivity", g.Restart());
         }
@@ -26,6 +26,8 @@ namespace PriteMex.Tests
         {
             using var g = new Game();
             g.SignIn(password: "wrong");
+            Assert.Contains("Email/Password invalid", g.Screen);
+            g.Do("back");
             Assert.Contains("Email/Password invalid", g.Screen);
             g.Do("button OK", "type passwordEditText demo123", "tap signInButton");
             Assert.StartsWith("== HomeActivity", g.Screen);

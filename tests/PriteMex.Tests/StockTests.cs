@@ -45,8 +45,10 @@ namespace PriteMex.Tests
         public void PutsAProductOnAShowcaseAreaWithTheMarginSliderThenChangesIt()
         {
             using var g = OpenDemoTools();
-            g.Do("tap recyclerView 1 card", "tap areas_list 0 card", "tap add_btn", "tap categories_list 0 card", "tap products_list 0 card",
-                 "pick quantitySp 10", "slide sliderMarkup 50");
+            g.Do("tap recyclerView 1 card", "tap areas_list 0 card", "tap add_btn", "tap categories_list 0 card", "tap products_list 0 card");
+            Assert.Contains("productMarkup  TextView  \"108,33%\"", g.Screen);
+            Assert.Contains("sliderMarkup  Slider  value 100,00%", g.Screen);
+            g.Do("pick quantitySp 10", "slide sliderMarkup 50");
             Assert.Contains("sellPriceEdt  EditText  \"18,00\"", g.Screen);
             g.Do("tap confirmBtn", "tap confirm_btn");
             Assert.StartsWith("== ShowcaseAreaProductsActivity   back stack: HomeActivity > ManageBusinessActivity > ShowcaseAreasListActivity > ShowcaseAreaProductsActivity\n", g.Screen);
@@ -54,7 +56,9 @@ namespace PriteMex.Tests
             Assert.Contains("sell_price_text  TextView  \"$ 18\"", g.Screen);
             Assert.Contains("markup_text  TextView  \"50,00%\"", g.Screen);
 
-            g.Do("tap products_list 0 card", "pick quantitySp 4", "type sellPriceEdt 30", "tap confirmBtn", "tap confirm_btn");
+            g.Do("tap products_list 0 card", "pick quantitySp 4", "slide sliderMarkup 60", "type sellPriceEdt 30");
+            Assert.Contains("sliderMarkup  Slider  value 100,00%", g.Screen);
+            g.Do("tap confirmBtn", "tap confirm_btn");
             Assert.Contains("quantity_area_text  TextView  \"4\"", g.Screen);
             Assert.Contains("quantity_storage_text  TextView  \"36\"", g.Screen);
             Assert.Contains("sell_price_text  TextView  \"$ 30\"", g.Screen);
