@@ -91,8 +91,8 @@ namespace PriteMex.Fragments
 
             businessName.Text = empresa.nome_fantasia;
             businessSector.Text = empresa.dramo_atividade;
-            string seed = empresa.nome_fantasia.ToLower().Substring(0, 2);
-            Glide.With(this.context).Load("https://i0.wp.com/cdn.auth0.com/avatars/" + seed + ".png?ssl=1").Transform(new RoundedCorners(10)).Into(avatarImg);
+            string avatarInitials = empresa.nome_fantasia.ToLower().Substring(0, 2);
+            Glide.With(this.context).Load("https://i0.wp.com/cdn.auth0.com/avatars/" + avatarInitials + ".png?ssl=1").Transform(new RoundedCorners(10)).Into(avatarImg);
             asyncGetEmpresaInfo();
 
             return view;
@@ -231,8 +231,8 @@ namespace PriteMex.Fragments
                                             }
                                             else if (item.item.dtipo_cosmetico == "Avatars")
                                             {
-                                                string seed = empresa.nome_fantasia.ToLower().Substring(0, 2);
-                                                Glide.With(this.context).Load("https://i0.wp.com/cdn.auth0.com/avatars/" + seed + ".png?ssl=1").Transform(new RoundedCorners(10)).Into(avatarImg);
+                                                string avatarInitials = empresa.nome_fantasia.ToLower().Substring(0, 2);
+                                                Glide.With(this.context).Load("https://i0.wp.com/cdn.auth0.com/avatars/" + avatarInitials + ".png?ssl=1").Transform(new RoundedCorners(10)).Into(avatarImg);
                                             }
                                         }
 

@@ -130,10 +130,10 @@ namespace PriteMex.Fragments
             playerUserNameText.Text = nome_usuario;
 
             // Get avatar initials
-            var random_num = nome_personagem.ToLower().Substring(0, 2);
+            var avatarInitials = nome_personagem.ToLower().Substring(0, 2);
 
             // Load player avatar
-            Glide.With(context).Load("https://i0.wp.com/cdn.auth0.com/avatars/" + random_num + ".png?ssl=1").Transform(new RoundedCorners(10)).Into(avatarImg);
+            Glide.With(context).Load("https://i0.wp.com/cdn.auth0.com/avatars/" + avatarInitials + ".png?ssl=1").Transform(new RoundedCorners(10)).Into(avatarImg);
 
             // Get data
             asyncGetPersonagemInfo();
@@ -650,10 +650,10 @@ namespace PriteMex.Fragments
             {
 
                 // Get avatar initials
-                var random_num = nome_personagem.ToLower().Substring(0, 2);
+                var avatarInitials = nome_personagem.ToLower().Substring(0, 2);
 
                 // Load player avatar
-                Glide.With(context).Load("https://i0.wp.com/cdn.auth0.com/avatars/" + random_num + ".png?ssl=1").Transform(new RoundedCorners(10)).Into(avatarImg);
+                Glide.With(context).Load("https://i0.wp.com/cdn.auth0.com/avatars/" + avatarInitials + ".png?ssl=1").Transform(new RoundedCorners(10)).Into(avatarImg);
 
             }
 
