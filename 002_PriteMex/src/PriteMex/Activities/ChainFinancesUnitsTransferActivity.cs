@@ -99,28 +99,28 @@ namespace PriteMex.Activities
 
                 if(!(float.TryParse(transferValueEdt.Text.Trim(), out transferValue) && transferValue >= 0.01))
                 {
-                        AlertDialog.Builder alert3 = new AlertDialog.Builder(this);
-                        alert3.SetTitle("Warning!");
-                        alert3.SetMessage("Enter the amount to transfer.");
-                        alert3.SetPositiveButton("OK", (s, e) =>
+                        AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                        alert.SetTitle("Warning!");
+                        alert.SetMessage("Enter the amount to transfer.");
+                        alert.SetPositiveButton("OK", (s, e) =>
                         {
                             transferValueEdt.RequestFocus();
                         });
-                        alert3.Show();
+                        alert.Show();
 
                         return;
                 }
                 
                 if (selectedUnits.Count == 0)
                 {
-                    AlertDialog.Builder alert3 = new AlertDialog.Builder(this);
-                    alert3.SetTitle("Warning!");
-                    alert3.SetMessage("Select the units to transfer.");
-                    alert3.SetPositiveButton("OK", (s, e) =>
+                    AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                    alert.SetTitle("Warning!");
+                    alert.SetMessage("Select the units to transfer.");
+                    alert.SetPositiveButton("OK", (s, e) =>
                     {
                         return;
                     });
-                    alert3.Show();
+                    alert.Show();
 
                     return;
                 }
@@ -130,14 +130,14 @@ namespace PriteMex.Activities
                 {
                     if(saldos[ordemRede].dinheiro < transferValue)
                     {
-                        AlertDialog.Builder alert3 = new AlertDialog.Builder(this);
-                        alert3.SetTitle("Warning!");
-                        alert3.SetMessage("Insufficient balance in the unit "+ saldos[ordemRede].sigla_rede +".");
-                        alert3.SetPositiveButton("OK", (s, e) =>
+                        AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                        alert.SetTitle("Warning!");
+                        alert.SetMessage("Insufficient balance in the unit "+ saldos[ordemRede].sigla_rede +".");
+                        alert.SetPositiveButton("OK", (s, e) =>
                         {
                             return;
                         });
-                        alert3.Show();
+                        alert.Show();
 
                         valid = false;
                         break;
@@ -246,13 +246,13 @@ namespace PriteMex.Activities
                     {
                         Application.SynchronizationContext.Post(_ =>
                         {
-                            AlertDialog.Builder alert3 = new AlertDialog.Builder(this);
-                            alert3.SetTitle("Warning!");
-                            alert3.SetCancelable(false);
-                            alert3.SetMessage("Unable to get data. Please check your internet connection and try again. If it persists, get in touch.");
-                            alert3.SetPositiveButton("Try again", (s, e) => { asyncGetRedeEmpresasSaldoUnidades(id_rede); });
-                            alert3.SetNegativeButton("Cancel", (s, e) => { Finish(); });
-                            alert3.Show();
+                            AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                            alert.SetTitle("Warning!");
+                            alert.SetCancelable(false);
+                            alert.SetMessage("Unable to get data. Please check your internet connection and try again. If it persists, get in touch.");
+                            alert.SetPositiveButton("Try again", (s, e) => { asyncGetRedeEmpresasSaldoUnidades(id_rede); });
+                            alert.SetNegativeButton("Cancel", (s, e) => { Finish(); });
+                            alert.Show();
                         }, null);
                     }
                 }
@@ -311,13 +311,13 @@ namespace PriteMex.Activities
                     {
                         Application.SynchronizationContext.Post(_ =>
                         {
-                            AlertDialog.Builder alert3 = new AlertDialog.Builder(this);
-                            alert3.SetTitle("Warning!");
-                            alert3.SetCancelable(false);
-                            alert3.SetMessage("Unable to get data. Please check your internet connection and try again. If it persists, get in touch.");
-                            alert3.SetPositiveButton("Try again", (s, e) => { asyncTransferirValorRedeEmpresasUnidades(id_rede, valor); });
-                            alert3.SetNegativeButton("Cancel", (s, e) => { Finish(); });
-                            alert3.Show();
+                            AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                            alert.SetTitle("Warning!");
+                            alert.SetCancelable(false);
+                            alert.SetMessage("Unable to get data. Please check your internet connection and try again. If it persists, get in touch.");
+                            alert.SetPositiveButton("Try again", (s, e) => { asyncTransferirValorRedeEmpresasUnidades(id_rede, valor); });
+                            alert.SetNegativeButton("Cancel", (s, e) => { Finish(); });
+                            alert.Show();
                         }, null);
                     }
                 }

@@ -108,8 +108,8 @@ namespace PriteMex.Activities
                             loaderLayout.Visibility = ViewStates.Gone;
 
                             var adapter = new ChooseCharacterAdapter(this, json.personagens, showBtns);
-                            adapter.OnBackBtnClick += btn;
-                            adapter.OnAddBtnClick += bto;
+                            adapter.OnBackBtnClick += GoBack;
+                            adapter.OnAddBtnClick += OpenCreateCharacter;
                             adapter.OnDelBtnClick += delegate (int position)
                             {
                                 var personagem = json.personagens[position];
@@ -141,13 +141,13 @@ namespace PriteMex.Activities
                     {
                         Application.SynchronizationContext.Post(_ =>
                         {
-                            AlertDialog.Builder alert3 = new AlertDialog.Builder(this);
-                            alert3.SetTitle("Warning!");
-                            alert3.SetCancelable(false);
-                            alert3.SetMessage("Unable to get data. Please check your internet connection and try again. If it persists, get in touch.");
-                            alert3.SetPositiveButton("Try again", (s, e) => { asyncGetPersonagens(); });
-                            alert3.SetNegativeButton("Cancel", (s, e) => { Finish(); });
-                            alert3.Show();
+                            AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                            alert.SetTitle("Warning!");
+                            alert.SetCancelable(false);
+                            alert.SetMessage("Unable to get data. Please check your internet connection and try again. If it persists, get in touch.");
+                            alert.SetPositiveButton("Try again", (s, e) => { asyncGetPersonagens(); });
+                            alert.SetNegativeButton("Cancel", (s, e) => { Finish(); });
+                            alert.Show();
                         }, null);
                     }
                 }
@@ -200,13 +200,13 @@ namespace PriteMex.Activities
                     {
                         Application.SynchronizationContext.Post(_ =>
                         {
-                            AlertDialog.Builder alert3 = new AlertDialog.Builder(this);
-                            alert3.SetTitle("Warning!");
-                            alert3.SetCancelable(false);
-                            alert3.SetMessage("Unable to get data. Please check your internet connection and try again. If it persists, get in touch.");
-                            alert3.SetPositiveButton("Try again", (s, e) => { asyncDelCharacter(id_personagem); });
-                            alert3.SetNegativeButton("Cancel", (s, e) => { Finish(); });
-                            alert3.Show();
+                            AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                            alert.SetTitle("Warning!");
+                            alert.SetCancelable(false);
+                            alert.SetMessage("Unable to get data. Please check your internet connection and try again. If it persists, get in touch.");
+                            alert.SetPositiveButton("Try again", (s, e) => { asyncDelCharacter(id_personagem); });
+                            alert.SetNegativeButton("Cancel", (s, e) => { Finish(); });
+                            alert.Show();
                         }, null);
                     }
                 }
@@ -225,12 +225,12 @@ namespace PriteMex.Activities
             }
         }
 
-        void btn()
+        void GoBack()
         {
             OnBackPressed();
         }
 
-        void bto()
+        void OpenCreateCharacter()
         {
             Intent intent = new Intent(this, typeof(CreateCharacterActivity));
             StartActivity(intent);
