@@ -38,9 +38,9 @@ namespace PriteMex.Activities
             base.OnCreate (savedInstanceState);
             SetContentView (Resource.Layout.activity_bank_loans_contract_detail);
             NestedScrollView content = FindViewById<NestedScrollView>(Resource.Id.content);
-            View bcd = ((LayoutInflater)GetSystemService(Android.Content.Context.LayoutInflaterService)).Inflate(Resource.Layout.bank_contract_detail, null);
+            View contentView = ((LayoutInflater)GetSystemService(Android.Content.Context.LayoutInflaterService)).Inflate(Resource.Layout.bank_contract_detail, null);
             content.SetBackgroundColor(Color.ParseColor("#fcfcfc"));
-            content.AddView(bcd);
+            content.AddView(contentView);
             loginHelper = new LoginHelper(this);
             if(savedInstanceState != null) {
                 string savedUsuario = savedInstanceState.GetString("savedUsuario");

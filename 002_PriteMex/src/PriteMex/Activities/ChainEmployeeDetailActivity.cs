@@ -57,7 +57,7 @@ namespace PriteMex.Activities
             // Get controls
             ImageView closeBtn = FindViewById<ImageView>(Resource.Id.closeViewFuncionarioBtn);
             ImageView imgRegiao = FindViewById<ImageView>(Resource.Id.imgRegiao);
-            TextView dRegiao = FindViewById<TextView>(Resource.Id.dRegiao);
+            TextView employeeNameText = FindViewById<TextView>(Resource.Id.dRegiao);
             TextView qualidade = FindViewById<TextView>(Resource.Id.qualidade);
             TextView cargo = FindViewById<TextView>(Resource.Id.cargo);
             TextView salario = FindViewById<TextView>(Resource.Id.salario);
@@ -78,7 +78,7 @@ namespace PriteMex.Activities
             var employeeJson = this.Intent.GetStringExtra("employeeJson");
             var funcionario = JsonConvert.DeserializeObject<Funcionario>(employeeJson);
             double monthlyCost = (funcionario.salario + funcionario.vr_previdencia + funcionario.vr_fgts + funcionario.vr_beneficios);
-            dRegiao.Text = funcionario.dfuncionario;
+            employeeNameText.Text = funcionario.dfuncionario;
             qualidade.Text = funcionario.qualidade.ToString("N1");
             cargo.Text = funcionario.cargo.dcargo;
             salario.Text = MaskHelper.ToMoney(funcionario.salario, 99999);

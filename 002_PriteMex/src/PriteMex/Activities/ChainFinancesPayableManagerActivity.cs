@@ -102,9 +102,9 @@ namespace PriteMex.Activities
                     try
                     {
                         var definition = new { retorno = "", contas_a_pagar = new List<ContasAPagar>(), gerente_pg_atrasado = false, assistentes = new List<bool> { } };
-                        var differentTypeObj = JsonConvert.DeserializeAnonymousType(response, definition);
+                        var parsedResponse = JsonConvert.DeserializeAnonymousType(response, definition);
 
-                        if (differentTypeObj.retorno == "unauthorized")
+                        if (parsedResponse.retorno == "unauthorized")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
@@ -112,41 +112,41 @@ namespace PriteMex.Activities
                                 StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
                             }, null);
                         }
-                        else if (differentTypeObj.retorno == "ok")
+                        else if (parsedResponse.retorno == "ok")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
                                 loader.Visibility = ViewStates.Gone;
                                 viewPager.Visibility = ViewStates.Visible;
                                 tabLayout.Visibility = ViewStates.Visible;
-                                confirmBtn.Visibility = differentTypeObj.gerente_pg_atrasado ? ViewStates.Gone : ViewStates.Visible;
+                                confirmBtn.Visibility = parsedResponse.gerente_pg_atrasado ? ViewStates.Gone : ViewStates.Visible;
 
                                 loginHelper.SetUsuario(usuario, true);
 
-                                contas = differentTypeObj.contas_a_pagar;
-                                adapter = new ChainFinancesPayableManagerPageAdapter(this, differentTypeObj.contas_a_pagar, differentTypeObj.gerente_pg_atrasado, differentTypeObj.assistentes);
+                                contas = parsedResponse.contas_a_pagar;
+                                adapter = new ChainFinancesPayableManagerPageAdapter(this, parsedResponse.contas_a_pagar, parsedResponse.gerente_pg_atrasado, parsedResponse.assistentes);
                                 viewPager.Adapter = adapter;
 
                                 tabLayout.SetupWithViewPager(viewPager);
 
                                 contas_selecionadas = new List<KeyValuePair<int, string>>();
-                                for (int i = 0; i < differentTypeObj.contas_a_pagar.Count; i++)
+                                for (int i = 0; i < parsedResponse.contas_a_pagar.Count; i++)
                                 {
-                                    differentTypeObj.contas_a_pagar[i].contas_a_pagar.ForEach(y =>
+                                    parsedResponse.contas_a_pagar[i].contas_a_pagar.ForEach(y =>
                                     {
-                                        if (y.ordem_rede != null && differentTypeObj.assistentes[y.ordem_rede.Value])
+                                        if (y.ordem_rede != null && parsedResponse.assistentes[y.ordem_rede.Value])
                                         {
                                             contas_selecionadas.Add(new KeyValuePair<int, string>(i, y.id_tipo_conta + "-" + y.ordem_rede));
                                         }
                                     });
                                 }
 
-                                UpdateVrContas(0, differentTypeObj.contas_a_pagar);
+                                UpdateVrContas(0, parsedResponse.contas_a_pagar);
 
                                 viewPager.PageSelected += (s, e) =>
                                 {
                                     adapter.UpdateSelected(contas_selecionadas);
-                                    UpdateVrContas(e.Position, differentTypeObj.contas_a_pagar);
+                                    UpdateVrContas(e.Position, parsedResponse.contas_a_pagar);
                                 };
 
                                 adapter.CheckboxChecked += (isChecked, id_tipo_conta, ordem_rede) =>
@@ -160,7 +160,7 @@ namespace PriteMex.Activities
                                         contas_selecionadas.Remove(new KeyValuePair<int, string>(tabLayout.SelectedTabPosition, id_tipo_conta + "-" + ordem_rede));
                                     }
 
-                                    UpdateVrContas(tabLayout.SelectedTabPosition, differentTypeObj.contas_a_pagar);
+                                    UpdateVrContas(tabLayout.SelectedTabPosition, parsedResponse.contas_a_pagar);
                                 };
 
                                 if (reselectTab != null)
@@ -171,7 +171,7 @@ namespace PriteMex.Activities
                         }
                         else
                         {
-                            throw new System.Exception("Invalid return: " + differentTypeObj.retorno);
+                            throw new System.Exception("Invalid return: " + parsedResponse.retorno);
                         }
                     }
                     catch (System.Exception)
@@ -226,9 +226,9 @@ namespace PriteMex.Activities
                     try
                     {
                         var definition = new { retorno = "", dinheiro = 0f, turnos = 0 };
-                        var differentTypeObj = JsonConvert.DeserializeAnonymousType(response, definition);
+                        var parsedResponse = JsonConvert.DeserializeAnonymousType(response, definition);
 
-                        if (differentTypeObj.retorno == "unauthorized")
+                        if (parsedResponse.retorno == "unauthorized")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
@@ -236,7 +236,7 @@ namespace PriteMex.Activities
                                 StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
                             }, null);
                         }
-                        else if (differentTypeObj.retorno == "dinheiro-insuficiente")
+                        else if (parsedResponse.retorno == "dinheiro-insuficiente")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
@@ -249,7 +249,7 @@ namespace PriteMex.Activities
                                 alert.Show();
                             }, null);
                         }
-                        else if (differentTypeObj.retorno == "turno-insuficiente")
+                        else if (parsedResponse.retorno == "turno-insuficiente")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
@@ -262,12 +262,12 @@ namespace PriteMex.Activities
                                 alert.Show();
                             }, null);
                         }
-                        else if (differentTypeObj.retorno == "ok")
+                        else if (parsedResponse.retorno == "ok")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
-                                usuario.rede.dinheiro = differentTypeObj.dinheiro;
-                                usuario.personagem.turnos = differentTypeObj.turnos;
+                                usuario.rede.dinheiro = parsedResponse.dinheiro;
+                                usuario.personagem.turnos = parsedResponse.turnos;
 
                                 loginHelper.SetUsuario(usuario, true);
 
@@ -280,7 +280,7 @@ namespace PriteMex.Activities
                         }
                         else
                         {
-                            throw new System.Exception("Invalid return: " + differentTypeObj.retorno);
+                            throw new System.Exception("Invalid return: " + parsedResponse.retorno);
                         }
                     }
                     catch (System.Exception)

@@ -80,14 +80,14 @@ namespace PriteMex.Activities
                         try
                         {
                             var definition = new { retorno = "", contas_a_receber = new List<ContasAReceber>(), gerente_pg_atrasado = false, assistentes = new List<bool> { } };
-                            var differentTypeObj = JsonConvert.DeserializeAnonymousType(response, definition);
+                            var parsedResponse = JsonConvert.DeserializeAnonymousType(response, definition);
 
-                            if (differentTypeObj.retorno == "unauthorized")
+                            if (parsedResponse.retorno == "unauthorized")
                             {
                                 loginHelper.ClearUsuario();
                                 StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
                             }
-                            else if (differentTypeObj.retorno == "ok")
+                            else if (parsedResponse.retorno == "ok")
                             {
                                 loader.Visibility = ViewStates.Gone;
                                 viewPager.Visibility = ViewStates.Visible;
@@ -95,14 +95,14 @@ namespace PriteMex.Activities
 
                                 loginHelper.SetUsuario(usuario, true);
 
-                                adapter = new ChainFinancesPaymentsViewerPageAdapter(this, differentTypeObj.contas_a_receber);
+                                adapter = new ChainFinancesPaymentsViewerPageAdapter(this, parsedResponse.contas_a_receber);
                                 viewPager.Adapter = adapter;
 
                                 tabLayout.SetupWithViewPager(viewPager);
                             }
                             else
                             {
-                                throw new System.Exception("Invalid return: " + differentTypeObj.retorno);
+                                throw new System.Exception("Invalid return: " + parsedResponse.retorno);
                             }
                         }
                         catch (System.Exception ex)

@@ -57,7 +57,7 @@ namespace PriteMex.Activities
             // Get controls
             ImageView closeBtn = FindViewById<ImageView>(Resource.Id.closeViewFuncionarioBtn);
             ImageView imgRegiao = FindViewById<ImageView>(Resource.Id.imgRegiao);
-            TextView dRegiao = FindViewById<TextView>(Resource.Id.dRegiao);
+            TextView employeeNameText = FindViewById<TextView>(Resource.Id.dRegiao);
             TextView qualidade = FindViewById<TextView>(Resource.Id.qualidade);
             TextView cargo = FindViewById<TextView>(Resource.Id.cargo);
             TextView salario = FindViewById<TextView>(Resource.Id.salario);
@@ -78,7 +78,7 @@ namespace PriteMex.Activities
             var offerJson = this.Intent.GetStringExtra("offerJson");
             var oferta = JsonConvert.DeserializeObject<OfertaFuncionario>(offerJson);
             double monthlyCost = (oferta.salario + oferta.vr_previdencia + oferta.vr_fgts + oferta.vr_beneficios);
-            dRegiao.Text = oferta.dfuncionario;
+            employeeNameText.Text = oferta.dfuncionario;
             qualidade.Text = oferta.qualidade.ToString("N1");
             cargo.Text = oferta.cargo.dcargo;
             salario.Text = MaskHelper.ToMoney(oferta.salario, 99999);

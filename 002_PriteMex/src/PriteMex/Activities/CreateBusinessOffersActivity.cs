@@ -149,9 +149,9 @@ namespace PriteMex.Activities
                                         return;
                                     }
 
-                                    Intent intent2 = new Intent(this, typeof(CreateBusinessSelBuildingActivity));
-                                    intent2.PutExtra("offerJson", JsonConvert.SerializeObject(oferta));
-                                    StartActivity(intent2);
+                                    Intent selBuildingIntent = new Intent(this, typeof(CreateBusinessSelBuildingActivity));
+                                    selBuildingIntent.PutExtra("offerJson", JsonConvert.SerializeObject(oferta));
+                                    StartActivity(selBuildingIntent);
                                 };
 
                                 recyclerView.SetLayoutManager(new LinearLayoutManager(this, LinearLayoutManager.Vertical, false));

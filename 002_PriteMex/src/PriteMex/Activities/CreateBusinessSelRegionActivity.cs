@@ -68,13 +68,13 @@ namespace PriteMex.Activities
         {
             await Task.Run(()=>{
                 GameApi api = new GameApi();
-                String hobbiesResult = api.GetRegioes(usuario, loginHelper).Result;
+                String regioesJson = api.GetRegioes(usuario, loginHelper).Result;
                 if (!this.IsFinishing) // as vezes o usuario fecha a activity antes da operacao terminar
                 {
                     try
                     {
                         var response = new { retorno = "", regioes = new List<Regiao>() };
-                        response = JsonConvert.DeserializeAnonymousType(hobbiesResult, response);
+                        response = JsonConvert.DeserializeAnonymousType(regioesJson, response);
 
                         if (response.retorno == "unauthorized")
                         {

@@ -133,27 +133,27 @@ namespace PriteMex.Activities
 
                 if (chainNameEdt.Text.Trim().Length < 4)
                 {
-                    AlertDialog.Builder ad = new AlertDialog.Builder(this);
-                    ad.SetTitle("Warning!");
-                    ad.SetMessage("Enter a chain name with at least 4 characters.");
-                    ad.SetPositiveButton("OK", (s, x) =>
+                    AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                    alert.SetTitle("Warning!");
+                    alert.SetMessage("Enter a chain name with at least 4 characters.");
+                    alert.SetPositiveButton("OK", (s, x) =>
                     {
                         chainNameEdt.RequestFocus();
                     });
-                    ad.Show();
+                    alert.Show();
 
                     return;
                 }
                 else if (chainNameEdt.Text.Trim().Length > 50)
                 {
-                    AlertDialog.Builder ad = new AlertDialog.Builder(this);
-                    ad.SetTitle("Warning!");
-                    ad.SetMessage("Enter a chain name up to 50 characters.");
-                    ad.SetPositiveButton("OK", (s, x) =>
+                    AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                    alert.SetTitle("Warning!");
+                    alert.SetMessage("Enter a chain name up to 50 characters.");
+                    alert.SetPositiveButton("OK", (s, x) =>
                     {
                         chainNameEdt.RequestFocus();
                     });
-                    ad.Show();
+                    alert.Show();
 
                     return;
                 }
@@ -210,47 +210,47 @@ namespace PriteMex.Activities
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
-                                AlertDialog.Builder ad = new AlertDialog.Builder(this);
-                                ad.SetTitle("Warning!");
-                                ad.SetCancelable(false);
-                                ad.SetMessage("The Chain you tried to create isn't valid. Try again.");
-                                ad.SetNegativeButton("Cancel", (sender, i) =>
+                                AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                                alert.SetTitle("Warning!");
+                                alert.SetCancelable(false);
+                                alert.SetMessage("The Chain you tried to create isn't valid. Try again.");
+                                alert.SetNegativeButton("Cancel", (sender, i) =>
                                 {
                                     Finish();
                                 });
-                                ad.Show();
+                                alert.Show();
                             }, null);
                         }
                         else if (jsonRet.retorno == "turno-insuficiente")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
-                                AlertDialog.Builder ad = new AlertDialog.Builder(this);
-                                ad.SetTitle("Warning!");
-                                ad.SetCancelable(false);
-                                ad.SetMessage("You don't have enough turns.");
-                                ad.SetNegativeButton("Cancel", (sender, i) =>
+                                AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                                alert.SetTitle("Warning!");
+                                alert.SetCancelable(false);
+                                alert.SetMessage("You don't have enough turns.");
+                                alert.SetNegativeButton("Cancel", (sender, i) =>
                                 {
                                     Finish();
                                 });
-                                ad.Show();
+                                alert.Show();
                             }, null);
                         }
                        else if (jsonRet.retorno == "nome-rede-existe")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
-                                AlertDialog.Builder ad = new AlertDialog.Builder(this);
-                                ad.SetTitle("Warning!");
-                                ad.SetCancelable(false);
-                                ad.SetMessage("The name entered for the chain is already being used by another business.");
-                                ad.SetNegativeButton("OK", (sender, i) =>
+                                AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                                alert.SetTitle("Warning!");
+                                alert.SetCancelable(false);
+                                alert.SetMessage("The name entered for the chain is already being used by another business.");
+                                alert.SetNegativeButton("OK", (sender, i) =>
                                 {
                                     confirmBtn.Visibility = ViewStates.Visible;
                                     loader.Visibility = ViewStates.Gone;
                                     chainNameEdt.RequestFocus();
                                 });
-                                ad.Show();
+                                alert.Show();
                             }, null);
                         }
                         else if (jsonRet.retorno == "ok")
@@ -273,19 +273,19 @@ namespace PriteMex.Activities
                     {
                         Application.SynchronizationContext.Post(_ =>
                         {
-                            AlertDialog.Builder ad = new AlertDialog.Builder(this);
-                            ad.SetTitle("Warning!");
-                            ad.SetCancelable(false);
-                            ad.SetMessage("Unable to get data. Please check your internet connection and try again. If it persists, get in touch.");
-                            ad.SetPositiveButton("Try Again", (sender, i) =>
+                            AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                            alert.SetTitle("Warning!");
+                            alert.SetCancelable(false);
+                            alert.SetMessage("Unable to get data. Please check your internet connection and try again. If it persists, get in touch.");
+                            alert.SetPositiveButton("Try Again", (sender, i) =>
                             {
                                 asyncCriarRedeEmpresas(nome_rede);
                             });
-                            ad.SetNegativeButton("Cancel", (sender, x) =>
+                            alert.SetNegativeButton("Cancel", (sender, x) =>
                             {
                                 Finish();
                             });
-                            ad.Show();
+                            alert.Show();
                         }, null);
                     }
                 }

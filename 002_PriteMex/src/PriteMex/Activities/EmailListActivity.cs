@@ -234,19 +234,19 @@ namespace PriteMex.Activities
                 return;
             }
 
-            var builder2 = new Android.App.AlertDialog.Builder(this);
-            builder2.SetTitle("Warning!");
-            builder2.SetCancelable(false);
-            builder2.SetMessage("Are you sure you want to remove selected emails?");
-            builder2.SetPositiveButton("Remove", (sender, e) => {
+            var confirmBuilder = new Android.App.AlertDialog.Builder(this);
+            confirmBuilder.SetTitle("Warning!");
+            confirmBuilder.SetCancelable(false);
+            confirmBuilder.SetMessage("Are you sure you want to remove selected emails?");
+            confirmBuilder.SetPositiveButton("Remove", (sender, e) => {
                 Application.SynchronizationContext.Post(_ => {
                     loaderLayout.Visibility = ViewStates.Visible;
                 }, null);
 
                 asyncRemoverPersonagemEmails();
             });
-            builder2.SetNegativeButton("Cancel", (sender, e) => { });
-            builder2.Show();
+            confirmBuilder.SetNegativeButton("Cancel", (sender, e) => { });
+            confirmBuilder.Show();
         }
 
         private void onClickSelectBtn()

@@ -286,8 +286,8 @@ namespace PriteMex.Activities
             if (requestCode == 1 && resultCode == Result.Ok)
             {
                 // Atualiza o Activity
-                TipoProduto aux_tipo_produto = JsonConvert.DeserializeObject<TipoProduto>(data.GetStringExtra("json"));
-                tipos_produtos.Where(x => x.id_tipo_produto == aux_tipo_produto.id_tipo_produto).FirstOrDefault().produtos = aux_tipo_produto.produtos;
+                TipoProduto tipo_produto_editado = JsonConvert.DeserializeObject<TipoProduto>(data.GetStringExtra("json"));
+                tipos_produtos.Where(x => x.id_tipo_produto == tipo_produto_editado.id_tipo_produto).FirstOrDefault().produtos = tipo_produto_editado.produtos;
 
                 confirmBtn.Enabled = true;
                 isPending = true;

@@ -209,7 +209,7 @@ namespace PriteMex.Activities
         }
 
         public async void asyncTransferirValorEmpresa(int id_empresa, float valor, string tipo_transferencia) {
-            var af = Task.Run(() => {
+            var task = Task.Run(() => {
                 var gameApi = new GameApi();
                 var responseJson = gameApi.TransferirValorEmpresa(usuario, loginHelper, id_empresa, valor, tipo_transferencia).Result;
 
@@ -282,7 +282,7 @@ namespace PriteMex.Activities
                 }
             });
 
-            await af;
+            await task;
         }
 
         public override void OnBackPressed()

@@ -121,8 +121,8 @@ namespace PriteMex.Activities
                                             filtersListAdapter.UpdateSelected(this.selected);
                                             filtersListAdapter.NotifyDataSetChanged();
 
-                                            var aux = pos - 1 > -1 ? pos - 1 : pos;
-                                            this.filterList.SmoothScrollToPosition(aux);
+                                            var scrollPos = pos - 1 > -1 ? pos - 1 : pos;
+                                            this.filterList.SmoothScrollToPosition(scrollPos);
 
                                             this.items = new List<OfertaFuncionario>();
                                             if (this.selected.id_filtro > 0)

@@ -166,17 +166,17 @@ namespace PriteMex.Activities
                         try
                         {
                             var definition = new { retorno = "", rodada = 0, acesso_antecipado = 0, personagem = new Personagem() };
-                            var differentTypeObj = JsonConvert.DeserializeAnonymousType(response, definition);
+                            var parsedResponse = JsonConvert.DeserializeAnonymousType(response, definition);
 
-                            if (differentTypeObj.retorno == "unauthorized")
+                            if (parsedResponse.retorno == "unauthorized")
                             {
                                 OnUnauthorized();
                             }
-                            else if (differentTypeObj.retorno == "ok")
+                            else if (parsedResponse.retorno == "ok")
                             {
-                                usuario.rodada = differentTypeObj.rodada;
-                                usuario.acesso_antecipado = differentTypeObj.acesso_antecipado;
-                                usuario.personagem = differentTypeObj.personagem;
+                                usuario.rodada = parsedResponse.rodada;
+                                usuario.acesso_antecipado = parsedResponse.acesso_antecipado;
+                                usuario.personagem = parsedResponse.personagem;
                                 loginHelper.SetUsuario(usuario, true);
 
                                 UpdateFloatingBar();
@@ -190,7 +190,7 @@ namespace PriteMex.Activities
                             }
                             else
                             {
-                                throw new Exception("Invalid return: " + differentTypeObj.retorno);
+                                throw new Exception("Invalid return: " + parsedResponse.retorno);
                             }
                         }
                         catch (Exception ex)
@@ -228,17 +228,17 @@ namespace PriteMex.Activities
                         try
                         {
                             var definition = new { retorno = "", redes = new List<RedeEmpresa>() };
-                            var differentTypeObj = JsonConvert.DeserializeAnonymousType(response, definition);
+                            var parsedResponse = JsonConvert.DeserializeAnonymousType(response, definition);
 
-                            if (differentTypeObj.retorno == "unauthorized")
+                            if (parsedResponse.retorno == "unauthorized")
                             {
                                 OnUnauthorized();
                             }
-                            else if (differentTypeObj.retorno == "ok")
+                            else if (parsedResponse.retorno == "ok")
                             {
                                 loader.Visibility = ViewStates.Gone;
 
-                                redes = differentTypeObj.redes;
+                                redes = parsedResponse.redes;
 
                                 if (adapter == null)
                                 {
@@ -265,7 +265,7 @@ namespace PriteMex.Activities
                             }
                             else
                             {
-                                throw new Exception("Invalid return: " + differentTypeObj.retorno);
+                                throw new Exception("Invalid return: " + parsedResponse.retorno);
                             }
                         }
                         catch (Exception ex)

@@ -83,18 +83,18 @@ namespace PriteMex.Activities {
                                 PaymentsMethodsAdapter adapterCaixas = new PaymentsMethodsAdapter(this, response.formas_pagto);
                                 adapterCaixas.OnCardClick += (viewType, pos) => {
 
-                                    var ftp = response.formas_pagto[pos];
+                                    var tipoPagto = response.formas_pagto[pos];
                                     if (viewType == PaymentsMethodsAdapter.EMPTY_PAYMENT_ROW) {
                                         // go to create payment
                                         Intent intent = new Intent(this, typeof(PaymentsMethodsOffersActivity));
-                                        intent.PutExtra("id_tipo_produto", ftp.id_tipo_produto);
-                                        intent.PutExtra("dtipo_produto", ftp.dtipo_produto);
+                                        intent.PutExtra("id_tipo_produto", tipoPagto.id_tipo_produto);
+                                        intent.PutExtra("dtipo_produto", tipoPagto.dtipo_produto);
                                         StartActivityForResult(intent, ACT_RELOAD);
 
                                     } else if (viewType == PaymentsMethodsAdapter.PAYMENT_ROW) {
                                         // go to payment edit
                                         var intent = new Intent(this, typeof(PaymentsMethodsUpdateActivity));
-                                        intent.PutExtra("json", JsonConvert.SerializeObject(ftp.forma_pagto));
+                                        intent.PutExtra("json", JsonConvert.SerializeObject(tipoPagto.forma_pagto));
                                         StartActivityForResult(intent, ACT_RELOAD);
                                     }
                                 };

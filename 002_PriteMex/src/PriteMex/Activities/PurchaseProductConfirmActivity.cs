@@ -197,10 +197,10 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var result = new { retorno = "", turnos = 0, dinheiro = 0f, qtde_disponivel = 0, produtoLista = new Produto() };
-                        var response2 = JsonConvert.DeserializeAnonymousType(response, result);
+                        var definition = new { retorno = "", turnos = 0, dinheiro = 0f, qtde_disponivel = 0, produtoLista = new Produto() };
+                        var parsedResponse = JsonConvert.DeserializeAnonymousType(response, definition);
 
-                        if (response2.retorno == "unauthorized")
+                        if (parsedResponse.retorno == "unauthorized")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
@@ -208,7 +208,7 @@ namespace PriteMex.Activities
                                 StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
                             }, null);
                         }
-                        else if (response2.retorno == "oferta-invalida")
+                        else if (parsedResponse.retorno == "oferta-invalida")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
@@ -221,7 +221,7 @@ namespace PriteMex.Activities
 
                             }, null);
                         }
-                        else if (response2.retorno == "dinheiro-insuficiente")
+                        else if (parsedResponse.retorno == "dinheiro-insuficiente")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
@@ -234,7 +234,7 @@ namespace PriteMex.Activities
 
                             }, null);
                         }
-                        else if (response2.retorno == "turno-insuficiente")
+                        else if (parsedResponse.retorno == "turno-insuficiente")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
@@ -247,26 +247,26 @@ namespace PriteMex.Activities
 
                             }, null);
                         }
-                        else if (response2.retorno == "qtde-insuficiente")
+                        else if (parsedResponse.retorno == "qtde-insuficiente")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
                                 var dialog = new AlertDialog.Builder(this);
                                 dialog.SetTitle("Warning!");
                                 dialog.SetCancelable(false);
-                                dialog.SetMessage("You don't have enough stocking capacity. Your ability is to stock " + response2.qtde_disponivel + " products at the moment.");
+                                dialog.SetMessage("You don't have enough stocking capacity. Your ability is to stock " + parsedResponse.qtde_disponivel + " products at the moment.");
                                 dialog.SetNegativeButton("Cancel", (sender, e) => { Finish(); });
                                 dialog.Show();
 
                             }, null);
                         }
-                        else if (response2.retorno == "ok")
+                        else if (parsedResponse.retorno == "ok")
                         {
                             Application.SynchronizationContext.Post(_ =>
                             {
                                 //atualiza os dados do usuario atual com as informações do retorno
-                                usuario.personagem.turnos = response2.turnos;
-                                usuario.empresa.dinheiro = response2.dinheiro;
+                                usuario.personagem.turnos = parsedResponse.turnos;
+                                usuario.empresa.dinheiro = parsedResponse.dinheiro;
                                 loginHelper.SetUsuario(usuario, true);
 
                                 Toast.MakeText(this, "Operation performed successfully!", ToastLength.Short).Show();
@@ -279,7 +279,7 @@ namespace PriteMex.Activities
                         }
                         else
                         {
-                            throw new Exception("Invalid return: " + response2.retorno);
+                            throw new Exception("Invalid return: " + parsedResponse.retorno);
                         }
                     }
                     catch (Exception)

@@ -90,15 +90,15 @@ namespace PriteMex.Activities
         {
             base.OnStart();
 
-            TextView newsText2 = FindViewById<TextView>(Resource.Id.roundText);
+            TextView roundText = FindViewById<TextView>(Resource.Id.roundText);
             turnsText = FindViewById<TextView>(Resource.Id.turnsText);
             balanceText = FindViewById<TextView>(Resource.Id.balanceText);
-            TextView businessText2 = FindViewById<TextView>(Resource.Id.businessText2);
+            TextView moneyLabelText = FindViewById<TextView>(Resource.Id.businessText2);
 
-            newsText2.Text = usuario.rodada.ToString();
+            roundText.Text = usuario.rodada.ToString();
             turnsText.Text = usuario.personagem.turnos.ToString();
             balanceText.Text = MaskHelper.ToMoney(usuario.empresa.dinheiro, minValueToFormat: 99999);
-            businessText2.Text = "$ Business";
+            moneyLabelText.Text = "$ Business";
         }
 
         public void toggleBrokerageStatus(bool isSuccess, double vr_comissao, string feedback_msg)

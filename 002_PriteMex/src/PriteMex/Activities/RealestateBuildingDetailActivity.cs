@@ -44,10 +44,10 @@ namespace PriteMex.Activities
             SetContentView(Resource.Layout.activity_realestate_building_detail);
 
             NestedScrollView nestedScrollView = FindViewById<NestedScrollView>(Resource.Id.layoutScroll);
-            View inflatable = ((LayoutInflater)GetSystemService(Context.LayoutInflaterService)).Inflate(Resource.Layout.scroll_content_realestate_building_detail, null);
+            View contentView = ((LayoutInflater)GetSystemService(Context.LayoutInflaterService)).Inflate(Resource.Layout.scroll_content_realestate_building_detail, null);
 
             nestedScrollView.SetBackgroundColor(Android.Graphics.Color.ParseColor("#fcfcfc"));
-            nestedScrollView.AddView(inflatable);
+            nestedScrollView.AddView(contentView);
 
             loginHelper = new LoginHelper(this);
 
@@ -252,15 +252,15 @@ namespace PriteMex.Activities
         {
             await System.Threading.Tasks.Task.Run(() =>
             {
-                ImobApi scm = new ImobApi(new GameApi());
-                var x = scm.SetImobOfertaVenda(usuario, loginHelper, id_empresa, imovel.id_ativo, preco_venda).Result;
+                ImobApi imobApi = new ImobApi(new GameApi());
+                var json = imobApi.SetImobOfertaVenda(usuario, loginHelper, id_empresa, imovel.id_ativo, preco_venda).Result;
 
                 if (!IsFinishing)
                 {
                     try
                     {
-                        var comparison = new { retorno = "", turnos = 0, erro_aposentado = false, erro_vr_min = 0.0, erro_vr_max = 0.0 };
-                        var response = JsonConvert.DeserializeAnonymousType(x, comparison);
+                        var definition = new { retorno = "", turnos = 0, erro_aposentado = false, erro_vr_min = 0.0, erro_vr_max = 0.0 };
+                        var response = JsonConvert.DeserializeAnonymousType(json, definition);
 
                         if (response.retorno == "unauthorized")
                         {

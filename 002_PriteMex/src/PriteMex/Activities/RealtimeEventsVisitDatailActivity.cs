@@ -84,7 +84,7 @@ namespace PriteMex.Activities
         }
 
         public async void asyncGetFeedbacksVisita(int id_empresa, int id_visita) {
-            var af = Task.Run(() => {
+            var task = Task.Run(() => {
                 var gameApi = new GameApi();
                 var responseJson = gameApi.GetEmpresaFeedbacksVisita(usuario, loginHelper, id_empresa, id_visita).Result;
 
@@ -138,7 +138,7 @@ namespace PriteMex.Activities
                 }
             });
 
-            await af;
+            await task;
         }
 
         protected override void OnSaveInstanceState(Bundle outState)

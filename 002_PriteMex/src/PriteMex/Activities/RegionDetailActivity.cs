@@ -127,13 +127,13 @@ namespace PriteMex.Activities
         {
             await Task.Run(()=>{
                 GameApi api = new GameApi();
-                String hobbiesResult = api.GetRegiao(usuario, loginHelper, regiao.id_regiao).Result;
+                String regiaoJson = api.GetRegiao(usuario, loginHelper, regiao.id_regiao).Result;
                 if (!this.IsFinishing) // as vezes o usuario fecha a activity antes da operacao terminar
                 {
                     try
                     {
                         var response = new { retorno = "", regiao = new Regiao(), faixas_renda = new List<FaixaRendaItem>(), faixas_etarias = new List<FaixaEtariaItem>() };
-                        response = JsonConvert.DeserializeAnonymousType(hobbiesResult, response);
+                        response = JsonConvert.DeserializeAnonymousType(regiaoJson, response);
 
                         if (response.retorno == "unauthorized")
                         {

@@ -266,9 +266,9 @@ namespace PriteMex.Activities
                                 LoginHelper.SetUsuario(newUser, true);
 
                                 // Login do usuário e ir para a criação de personagem!
-                                Intent i2 = new Intent(this, typeof(CreateCharacterActivity));
-                                i2.SetFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
-                                StartActivity(i2);
+                                Intent intent = new Intent(this, typeof(CreateCharacterActivity));
+                                intent.SetFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
+                                StartActivity(intent);
                             }, null);
                         }
 

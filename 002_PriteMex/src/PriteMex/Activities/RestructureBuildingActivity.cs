@@ -280,15 +280,15 @@ namespace PriteMex.Activities
         {
             base.OnStart();
 
-            var val1 = FindViewById<TextView>(Resource.Id.header_txtRound);
-            var val2 = FindViewById<TextView>(Resource.Id.header_txtTurns);
-            var val3 = FindViewById<TextView>(Resource.Id.header_txtMoneyValue);
-            var val4 = FindViewById<TextView>(Resource.Id.header_txtMoneyLabel);
+            var roundText = FindViewById<TextView>(Resource.Id.header_txtRound);
+            var turnsText = FindViewById<TextView>(Resource.Id.header_txtTurns);
+            var moneyText = FindViewById<TextView>(Resource.Id.header_txtMoneyValue);
+            var moneyLabelText = FindViewById<TextView>(Resource.Id.header_txtMoneyLabel);
 
-            val1.Text = usuario.rodada.ToString();
-            val2.Text = usuario.personagem.turnos.ToString();
-            val3.Text = MaskHelper.ToMoney(usuario.empresa.dinheiro, 99999, false, "$ ");
-            val4.Text = "Business $";
+            roundText.Text = usuario.rodada.ToString();
+            turnsText.Text = usuario.personagem.turnos.ToString();
+            moneyText.Text = MaskHelper.ToMoney(usuario.empresa.dinheiro, 99999, false, "$ ");
+            moneyLabelText.Text = "Business $";
         }
 
         protected override void OnSaveInstanceState(Bundle outState)

@@ -97,8 +97,8 @@ namespace PriteMex.Activities
         {
             await Task.Run(() =>
             {
-                GameApi http = new GameApi();
-                var json = http.GetEmpresaServicos(usuario, loginHelper, id_empresa).Result;
+                GameApi gameApi = new GameApi();
+                var json = gameApi.GetEmpresaServicos(usuario, loginHelper, id_empresa).Result;
 
                 if (!this.IsFinishing)
                 {

@@ -119,16 +119,16 @@ namespace PriteMex.Adapters
                         despesas.Add(new BarEntry(index, (float)expense.valor));
                         index += 3;
                     }
-                    var setColor1 = new BarDataSet(receitas, "Revenues");
-                    setColor1.Color = ContextCompat.GetColor(context, Resource.Color.icon_payment_revenue);
-                    setColor1.SetDrawValues(false);
-                    var setColor2 = new BarDataSet(despesas, "Expenses");
-                    setColor2.Color = ContextCompat.GetColor(context, Resource.Color.icon_payment_expense);
-                    setColor2.SetDrawValues(false);
+                    var revenuesDataSet = new BarDataSet(receitas, "Revenues");
+                    revenuesDataSet.Color = ContextCompat.GetColor(context, Resource.Color.icon_payment_revenue);
+                    revenuesDataSet.SetDrawValues(false);
+                    var expensesDataSet = new BarDataSet(despesas, "Expenses");
+                    expensesDataSet.Color = ContextCompat.GetColor(context, Resource.Color.icon_payment_expense);
+                    expensesDataSet.SetDrawValues(false);
 
                     BarData barData = new BarData();
-                    barData.AddDataSet(setColor1);
-                    barData.AddDataSet(setColor2);
+                    barData.AddDataSet(revenuesDataSet);
+                    barData.AddDataSet(expensesDataSet);
 
                     vh.cashFlowChart.AxisRight.Enabled = false;
                     Legend legend = vh.cashFlowChart.Legend;

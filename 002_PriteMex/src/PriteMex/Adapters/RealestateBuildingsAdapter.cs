@@ -60,9 +60,9 @@ namespace PriteMex.Adapters
                 if(selectedFilter.id_filtro > 0)
                 {
                     int selectedIndex = filters.FindIndex(x => x.id_filtro.Equals(selectedFilter.id_filtro));
-                    int position2 = selectedIndex - 1 > -1 ? selectedIndex - 1 : selectedIndex;
+                    int scrollPos = selectedIndex - 1 > -1 ? selectedIndex - 1 : selectedIndex;
 
-                    headerHolder.filterList.ScrollToPosition(position2);
+                    headerHolder.filterList.ScrollToPosition(scrollPos);
                 }
             }
             else

@@ -85,8 +85,8 @@ namespace PriteMex.Adapters
                 if (selectedFilter.id_filtro > 0)
                 {
                     int filterPos = filters.FindIndex(x => x.id_filtro == selectedFilter.id_filtro);
-                    int item2Scroll = filterPos - 1 > -1 ? filterPos - 1 : filterPos;
-                    vh.filterList.ScrollToPosition(item2Scroll);
+                    int scrollPos = filterPos - 1 > -1 ? filterPos - 1 : filterPos;
+                    vh.filterList.ScrollToPosition(scrollPos);
                 }
                 
             }

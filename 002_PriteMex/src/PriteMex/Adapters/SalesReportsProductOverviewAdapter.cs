@@ -41,11 +41,11 @@ namespace PriteMex.Adapters
 
             var view1 = inflater.Inflate(Resource.Layout.day_box, parent, false);
             var layout1 = view1.FindViewById<LinearLayout>(Resource.Id.layout_green);
-            var day1 = view1.FindViewById<TextView>(Resource.Id.day);
-            var txt_value1 = view1.FindViewById<TextView>(Resource.Id.txt_value);
+            var productNameText = view1.FindViewById<TextView>(Resource.Id.day);
+            var quantityText = view1.FindViewById<TextView>(Resource.Id.txt_value);
 
-            day1.Text = resumoProduto.dproduto;
-            txt_value1.Text = resumoProduto.quantidade.ToString();
+            productNameText.Text = resumoProduto.dproduto;
+            quantityText.Text = resumoProduto.quantidade.ToString();
 
             return view1;
         }
