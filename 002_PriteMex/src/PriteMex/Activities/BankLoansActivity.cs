@@ -83,8 +83,8 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var x = new { retorno = "", ofertas = new BancoEmprestimos() };
-                        var _response = (JsonConvert.DeserializeAnonymousType(response, x));
+                        var definition = new { retorno = "", ofertas = new BancoEmprestimos() };
+                        var _response = (JsonConvert.DeserializeAnonymousType(response, definition));
 
                         if(_response.retorno == "unauthorized")
                         {

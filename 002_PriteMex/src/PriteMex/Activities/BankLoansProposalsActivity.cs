@@ -80,8 +80,8 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var x = new { retorno = "", propostas = new List<PropostaEmprestimo>() };
-                        var _response = (JsonConvert.DeserializeAnonymousType(response, x));
+                        var definition = new { retorno = "", propostas = new List<PropostaEmprestimo>() };
+                        var _response = (JsonConvert.DeserializeAnonymousType(response, definition));
 
                         if (_response.retorno == "unauthorized")
                         {

@@ -102,8 +102,8 @@ namespace PriteMex.Activities {
 
                 if (!this.IsFinishing) {
                     try {
-                        var apiResult = new { retorno = "", funcoes_apoiadores = new List<FuncaoApoio>(), preco_apoio = 0.0, acesso_antecipado = 0, dias_exp_acesso_antecipacao = 0, metodo_pagamento = "pix" };
-                        var response = JsonConvert.DeserializeAnonymousType(jsonResult, apiResult);
+                        var definition = new { retorno = "", funcoes_apoiadores = new List<FuncaoApoio>(), preco_apoio = 0.0, acesso_antecipado = 0, dias_exp_acesso_antecipacao = 0, metodo_pagamento = "pix" };
+                        var response = JsonConvert.DeserializeAnonymousType(jsonResult, definition);
 
                         if ( response.retorno == "unauthorized" ) {
                             Android.App.Application.SynchronizationContext.Post(_ => {
@@ -249,8 +249,8 @@ namespace PriteMex.Activities {
 
                 if (!this.IsFinishing) {
                     try {
-                        var apiResult = new { retorno = "" };
-                        var response = JsonConvert.DeserializeAnonymousType(jsonResult, apiResult);
+                        var definition = new { retorno = "" };
+                        var response = JsonConvert.DeserializeAnonymousType(jsonResult, definition);
 
                         if ( response.retorno != "ok" ) {
                             throw new Exception("Invalid return: "+response.retorno);

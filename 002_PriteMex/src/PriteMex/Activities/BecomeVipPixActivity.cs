@@ -76,8 +76,8 @@ namespace PriteMex.Activities {
 
                 if (!this.IsFinishing) {
                     try {
-                        var apiResult = new { retorno = "", payment_url = "" };
-                        var response = JsonConvert.DeserializeAnonymousType(jsonResult, apiResult);
+                        var definition = new { retorno = "", payment_url = "" };
+                        var response = JsonConvert.DeserializeAnonymousType(jsonResult, definition);
 
                         if ( response.retorno == "unauthorized" ) {
                             Android.App.Application.SynchronizationContext.Post(_ => {

@@ -68,8 +68,8 @@ namespace PriteMex.Activities {
 
                 if (IsFinishing == false) {
                     try {
-                        var d = new { retorno = "", alertas = new System.Collections.Generic.List<Alerta>() };
-                        var response = JsonConvert.DeserializeAnonymousType(taskResult, d);
+                        var definition = new { retorno = "", alertas = new System.Collections.Generic.List<Alerta>() };
+                        var response = JsonConvert.DeserializeAnonymousType(taskResult, definition);
                         if (response.retorno == "unauthorized") {
                             Application.SynchronizationContext.Post((object o) => {
                                 loginHelper.ClearUsuario();

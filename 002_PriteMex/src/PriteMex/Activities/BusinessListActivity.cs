@@ -91,8 +91,8 @@ namespace PriteMex.Activities
 				{
 					try
 					{
-						var message = new { retorno = "", redes = new List<RedeEmpresa>() };
-						var response = Newtonsoft.Json.JsonConvert.DeserializeAnonymousType(jsonRetorno, message);
+						var definition = new { retorno = "", redes = new List<RedeEmpresa>() };
+						var response = Newtonsoft.Json.JsonConvert.DeserializeAnonymousType(jsonRetorno, definition);
 
 						if (response.retorno == "unauthorized")
 						{

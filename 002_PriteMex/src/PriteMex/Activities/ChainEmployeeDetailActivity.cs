@@ -142,12 +142,12 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var exampleResponse = new
+                        var definition = new
                         {
                             retorno = "",
                             turnos = 0
                         };
-                        var success = JsonConvert.DeserializeAnonymousType(response, exampleResponse);
+                        var success = JsonConvert.DeserializeAnonymousType(response, definition);
 
                         if (success.retorno == "unauthorized")
                         {

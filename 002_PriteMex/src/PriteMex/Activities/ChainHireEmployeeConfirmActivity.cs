@@ -142,13 +142,13 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var exampleResponse = new
+                        var definition = new
                         {
                             retorno = "",
                             turnos = 0,
                             dinheiro = 0.0
                         };
-                        var success = JsonConvert.DeserializeAnonymousType(response, exampleResponse);
+                        var success = JsonConvert.DeserializeAnonymousType(response, definition);
 
                         if (success.retorno == "unauthorized")
                         {

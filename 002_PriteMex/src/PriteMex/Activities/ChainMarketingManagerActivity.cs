@@ -97,8 +97,8 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var type = new { retorno = "", servicos = new List<Servico>(), gerente_pg_atrasado = false, assistentes = new List<bool>() };
-                        var response = JsonConvert.DeserializeAnonymousType(data, type);
+                        var definition = new { retorno = "", servicos = new List<Servico>(), gerente_pg_atrasado = false, assistentes = new List<bool>() };
+                        var response = JsonConvert.DeserializeAnonymousType(data, definition);
 
                         if (response.retorno == "unauthorized")
                         {
@@ -199,8 +199,8 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var type = new { retorno = "", dinheiro = 0f, turnos = 0 };
-                        var response = JsonConvert.DeserializeAnonymousType(data, type);
+                        var definition = new { retorno = "", dinheiro = 0f, turnos = 0 };
+                        var response = JsonConvert.DeserializeAnonymousType(data, definition);
 
                         if (response.retorno == "unauthorized")
                         {

@@ -90,8 +90,8 @@ namespace PriteMex.Activities
                 try 
                 {
                     // variaveis
-                    var exampleObject = new { retorno = "", empresas = new List<Empresa>() };
-                    var response = JsonConvert.DeserializeAnonymousType(json, exampleObject);
+                    var definition = new { retorno = "", empresas = new List<Empresa>() };
+                    var response = JsonConvert.DeserializeAnonymousType(json, definition);
                     if (response.retorno == "unauthorized") 
                     {
                         Application.SynchronizationContext.Post(_ => {

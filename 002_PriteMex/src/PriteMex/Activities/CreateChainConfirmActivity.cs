@@ -194,8 +194,8 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var schema = new { retorno = "" };
-                        var jsonRet = JsonConvert.DeserializeAnonymousType(ret, schema);
+                        var definition = new { retorno = "" };
+                        var jsonRet = JsonConvert.DeserializeAnonymousType(ret, definition);
 
                         if (jsonRet.retorno == "unauthorized")
                         {

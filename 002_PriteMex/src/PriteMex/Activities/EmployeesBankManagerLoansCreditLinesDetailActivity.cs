@@ -174,8 +174,8 @@ namespace PriteMex.Activities
 
                 try
                 {
-                    var demoOptions = new { retorno = "", turnos = 0 }; ;
-                    var response = JsonConvert.DeserializeAnonymousType(responseRequest, demoOptions);
+                    var definition = new { retorno = "", turnos = 0 }; ;
+                    var response = JsonConvert.DeserializeAnonymousType(responseRequest, definition);
                     if (response.retorno == "unauthorized")
                     {
                         Application.SynchronizationContext.Post((_) => {

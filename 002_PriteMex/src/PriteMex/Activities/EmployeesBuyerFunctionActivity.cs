@@ -89,7 +89,7 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var obj = new
+                        var definition = new
                         {
                             retorno = "",
                             vr_caixa_minimo = 0.0,
@@ -97,7 +97,7 @@ namespace PriteMex.Activities
                             estrategias = new List<EstrategiaCompra>(),
                             compradores_itens = new List<FuncaoCompradorItens>()
                         };
-                        var response = JsonConvert.DeserializeAnonymousType(result, obj);
+                        var response = JsonConvert.DeserializeAnonymousType(result, definition);
 
                         if (response.retorno == "unauthorized")
                         {
@@ -262,12 +262,12 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var obj = new
+                        var definition = new
                         {
                             retorno = "",
                             turnos = 0
                         };
-                        var response = JsonConvert.DeserializeAnonymousType(result, obj);
+                        var response = JsonConvert.DeserializeAnonymousType(result, definition);
 
                         if (response.retorno == "unauthorized")
                         {

@@ -88,13 +88,13 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var class_ = new
+                        var definition = new
                         {
                             retorno = "",
                             ofertas = new List<OfertaProduto>(),
                             tipos_produto = new List<TipoProduto>()
                         };
-                        var deserializedAnonymousType = JsonConvert.DeserializeAnonymousType(response, class_);
+                        var deserializedAnonymousType = JsonConvert.DeserializeAnonymousType(response, definition);
                         if (deserializedAnonymousType.retorno == "unauthorized")
                         {
                             Android.App.Application.SynchronizationContext.Post(_ =>

@@ -132,8 +132,8 @@ namespace PriteMex.Activities
 
                 try
                 {
-                    var empresaContasAPagar = new { retorno = "", contas_a_pagar = new List<ContasAPagar>() };
-                    var jsonResponse = JsonConvert.DeserializeAnonymousType(response, empresaContasAPagar);
+                    var definition = new { retorno = "", contas_a_pagar = new List<ContasAPagar>() };
+                    var jsonResponse = JsonConvert.DeserializeAnonymousType(response, definition);
 
                     if (jsonResponse.retorno == "unauthorized")
                     {
@@ -205,8 +205,8 @@ namespace PriteMex.Activities
 
                 try
                 {
-                    var pagarTipoConta = new { retorno = "", dinheiro = 0f, turnos = 0 };
-                    var jsonResponse = JsonConvert.DeserializeAnonymousType(response, pagarTipoConta);
+                    var definition = new { retorno = "", dinheiro = 0f, turnos = 0 };
+                    var jsonResponse = JsonConvert.DeserializeAnonymousType(response, definition);
 
                     if (jsonResponse.retorno == "unauthorized")
                     {

@@ -88,8 +88,8 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var type = new { retorno = "", modulos = new List<ModuloRede>(), dinheiro = 0.0, rodada = 0, turnos = 0, acesso_antecipado = 0 };
-                        var response = JsonConvert.DeserializeAnonymousType(data, type);
+                        var definition = new { retorno = "", modulos = new List<ModuloRede>(), dinheiro = 0.0, rodada = 0, turnos = 0, acesso_antecipado = 0 };
+                        var response = JsonConvert.DeserializeAnonymousType(data, definition);
 
                         if (response.retorno == "unauthorized")
                         {

@@ -82,8 +82,8 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var x = new { retorno = "", qtde_formas_pagto = 0, qtde_caixas= 0 };
-                        var _response = (JsonConvert.DeserializeAnonymousType(response, x));
+                        var definition = new { retorno = "", qtde_formas_pagto = 0, qtde_caixas= 0 };
+                        var _response = (JsonConvert.DeserializeAnonymousType(response, definition));
 
                         if(_response.retorno == "unauthorized")
                         {

@@ -68,8 +68,8 @@ namespace PriteMex.Activities {
 
                 if (IsFinishing == false) {
                     try {
-                        var d = new { retorno = "", caixas = new System.Collections.Generic.List<Caixa>() };
-                        var response = JsonConvert.DeserializeAnonymousType(taskResult, d);
+                        var definition = new { retorno = "", caixas = new System.Collections.Generic.List<Caixa>() };
+                        var response = JsonConvert.DeserializeAnonymousType(taskResult, definition);
                         if (response.retorno == "unauthorized") {
                             Application.SynchronizationContext.Post((object o) => {
                                 loginHelper.ClearUsuario();

@@ -68,8 +68,8 @@ namespace PriteMex.Activities {
 
                 if (IsFinishing == false) {
                     try {
-                        var d = new { retorno = "", formas_pagto = new System.Collections.Generic.List<TipoPagto>() };
-                        var response = JsonConvert.DeserializeAnonymousType(taskResult, d);
+                        var definition = new { retorno = "", formas_pagto = new System.Collections.Generic.List<TipoPagto>() };
+                        var response = JsonConvert.DeserializeAnonymousType(taskResult, definition);
                         if (response.retorno == "unauthorized") {
                             Application.SynchronizationContext.Post((object o) => {
                                 loginHelper.ClearUsuario();

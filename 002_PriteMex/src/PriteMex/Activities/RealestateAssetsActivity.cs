@@ -71,8 +71,8 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var baseObject = new { retorno = "", ativos = new AtivosImobiliarios() };
-                        var response = JsonConvert.DeserializeAnonymousType(responseContent, baseObject);
+                        var definition = new { retorno = "", ativos = new AtivosImobiliarios() };
+                        var response = JsonConvert.DeserializeAnonymousType(responseContent, definition);
 
                         if (response.retorno == "unauthorized")
                         {

@@ -109,8 +109,8 @@ namespace PriteMex.Activities
                         try
                         {
                             // get response
-                            var structType = new { retorno = "", leilao = new AtivoImobiliarioLeilao() };
-                            var parsedResponse = JsonConvert.DeserializeAnonymousType(response, structType);
+                            var definition = new { retorno = "", leilao = new AtivoImobiliarioLeilao() };
+                            var parsedResponse = JsonConvert.DeserializeAnonymousType(response, definition);
 
                             switch (parsedResponse.retorno)
                             {
@@ -207,8 +207,8 @@ namespace PriteMex.Activities
                     try
                     {
                         // get response
-                        var structType = new { retorno = "", erro_mesmo_usuario = 0, erro_max_lance = 0, turnos = 0 };
-                        var parsedResponse = JsonConvert.DeserializeAnonymousType(response, structType);
+                        var definition = new { retorno = "", erro_mesmo_usuario = 0, erro_max_lance = 0, turnos = 0 };
+                        var parsedResponse = JsonConvert.DeserializeAnonymousType(response, definition);
 
                         switch (parsedResponse.retorno)
                         {

@@ -135,8 +135,8 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var DefinitionResponse = new { retorno = "", turnos = 0, dinheiro = 0.0 };
-                        var response = JsonConvert.DeserializeAnonymousType(content, DefinitionResponse);
+                        var definition = new { retorno = "", turnos = 0, dinheiro = 0.0 };
+                        var response = JsonConvert.DeserializeAnonymousType(content, definition);
 
                         if (response.retorno == "unauthorized")
                         {

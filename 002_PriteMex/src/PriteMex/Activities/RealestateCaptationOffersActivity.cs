@@ -86,8 +86,8 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var example = new { retorno = "", ofertas = new List<ResidenciaImobiliaria>() };
-                        var response = JsonConvert.DeserializeAnonymousType(result, example);
+                        var definition = new { retorno = "", ofertas = new List<ResidenciaImobiliaria>() };
+                        var response = JsonConvert.DeserializeAnonymousType(result, definition);
 
                         if (response.retorno == "unauthorized")
                         {

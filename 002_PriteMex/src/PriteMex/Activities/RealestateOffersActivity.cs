@@ -78,8 +78,8 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var baseObject = new { retorno = "", ofertas = new OfertasImobiliarias() };
-                        var response = JsonConvert.DeserializeAnonymousType(responseContent, baseObject);
+                        var definition = new { retorno = "", ofertas = new OfertasImobiliarias() };
+                        var response = JsonConvert.DeserializeAnonymousType(responseContent, definition);
 
                         if (response.retorno == "unauthorized")
                         {

@@ -145,8 +145,8 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var anyType = new { retorno = "", dinheiro = (float)0, turnos = (int)0 };
-                        var responseContent = JsonConvert.DeserializeAnonymousType(response, anyType);
+                        var definition = new { retorno = "", dinheiro = (float)0, turnos = (int)0 };
+                        var responseContent = JsonConvert.DeserializeAnonymousType(response, definition);
 
                         if (responseContent.retorno == "unauthorized")
                         {

@@ -116,8 +116,8 @@ namespace PriteMex.Activities
 
                 try
                 {
-                    var demoOptions = new { retorno = "", itens = new List<ItemCosmetico>(), saldo = 0 };
-                    var response = JsonConvert.DeserializeAnonymousType(responseRequest, demoOptions);
+                    var definition = new { retorno = "", itens = new List<ItemCosmetico>(), saldo = 0 };
+                    var response = JsonConvert.DeserializeAnonymousType(responseRequest, definition);
                     if (response.retorno == "unauthorized")
                     {
                         Application.SynchronizationContext.Post((_) => {
@@ -281,8 +281,8 @@ namespace PriteMex.Activities
 
                 try
                 {
-                    var demoOptions = new { retorno = "" };
-                    var response = JsonConvert.DeserializeAnonymousType(responseRequest, demoOptions);
+                    var definition = new { retorno = "" };
+                    var response = JsonConvert.DeserializeAnonymousType(responseRequest, definition);
                     if (response.retorno == "diamante-insuficiente")
                     {
                         Application.SynchronizationContext.Post((_) => {

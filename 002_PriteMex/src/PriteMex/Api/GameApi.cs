@@ -36,13 +36,13 @@ namespace PriteMex.Api
                             return false;
                         }
 
-                        var json_schema = new
+                        var definition = new
                         {
                             retorno = "",
                             access_token = "",
                             refresh_token = "",
                         };
-                        var jsonAPIResultObj = JsonConvert.DeserializeAnonymousType(resultContent, json_schema);
+                        var jsonAPIResultObj = JsonConvert.DeserializeAnonymousType(resultContent, definition);
                         if (jsonAPIResultObj.retorno == "ok")
                         {
                             usuario.accessToken = jsonAPIResultObj.access_token;

@@ -161,10 +161,10 @@ namespace PriteMex.Fragments
                     try
                     {
                         // Declare response
-                        var json_response = new { retorno = String.Empty, personagem = new Personagem(), empresas = new List<Empresa> { } };
+                        var definition = new { retorno = String.Empty, personagem = new Personagem(), empresas = new List<Empresa> { } };
 
                         // Deserialize response
-                        var response = JsonConvert.DeserializeAnonymousType(result, json_response);
+                        var response = JsonConvert.DeserializeAnonymousType(result, definition);
 
                         // Check if status is OK
                         if (response.retorno != "ok") { throw new System.Exception("Invalid return: " + response.retorno); }
@@ -490,10 +490,10 @@ namespace PriteMex.Fragments
                     {
 
                         // Declare response
-                        var json_response = new { retorno = String.Empty, personagem = 0, inventario = new List<InventarioItem> { } };
+                        var definition = new { retorno = String.Empty, personagem = 0, inventario = new List<InventarioItem> { } };
 
                         // Deserialize response
-                        var response = JsonConvert.DeserializeAnonymousType(result, json_response);
+                        var response = JsonConvert.DeserializeAnonymousType(result, definition);
 
                         // Check if return is unauthorized
                         if (response.retorno == "unauthorized")
