@@ -1,147 +1,147 @@
 // A plain stand-in of the game's server (not the game): the /bank/ and /imob/ paths and the character's properties.
 using Newtonsoft.Json.Linq;
-using static PriteMex.GameServer.G;
+using static PriteMex.GameServer.Json;
 
 namespace PriteMex.GameServer
 {
     public static partial class GameServer
     {
-        static JObject BankSummary(JObject e) => JObject.FromObject(new { qtde_linhas_credito = L(e, "linhas_credito").Count, qtde_propostas = L(e, "propostas").Count(p => (string)p["status"] == "pendente"), qtde_contratos = L(e, "contratos").Count, vr_total_credito = L(e, "contratos").Sum(x => (double)x["vr_credito"]), vr_total_contrato = L(e, "contratos").Sum(x => (double)x["vr_total_contrato"]), margem_lucro = 0.0, lucro_esperado = L(e, "contratos").Sum(x => (double)x["vr_total_contrato"] - (double)x["vr_credito"]) });
-        static JObject ImobSummary(C c, JObject e) => JObject.FromObject(new { qtde_captacao = L(e, "captacao").Count, qtde_corretagem = L(e, "corretagem").Count, qtde_compra = Auctions(c, e, false).Count(), qtde_venda = OnSale(e).Count(), qtde_disputando = Auctions(c, e, true).Count(), vr_total_custo = OnSale(e).Sum(a => (double)a["vr_compra"]), vr_total_venda = OnSale(e).Sum(a => (double)a["vr_venda"]), margem_lucro = 0.0, lucro_esperado = OnSale(e).Sum(a => (double)a["vr_venda"] - (double)a["vr_compra"]) });
-        static JObject ImobAssets(JObject e) => JObject.FromObject(new { qtde_imoveis = L(e, "imoveis").Count(a => (string)a["tipo"] == "I"), qtde_lotes = L(e, "imoveis").Count(a => (string)a["tipo"] == "L"), vr_patrimonio = L(e, "imoveis").Sum(a => (double)a["vr_compra"]) });
-        static IEnumerable<JToken> OnSale(JObject e) => L(e, "imoveis").Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer);
-        static IEnumerable<JObject> Auctions(C c, JObject e, bool mine) => c.W["leiloes"].Children<JObject>().Where(l => !mine || L(l, "lances").Any(b => (int)b["id_empresa"] == (int)e["id_empresa"])).Select(l => Auction(l, e));
-        static JObject Auction(JObject l, JObject e) => G.Merge(new JObject(((JObject)l.DeepClone()).Properties().Where(p => p.Name != "lances")) { ["lances"] = new JArray(L(l, "lances").Reverse().Select(b => b.DeepClone())) }, new { vr_ultimo_lance = L(l, "lances").Select(b => (double?)b["vr_lance"]).LastOrDefault(), vr_seu_lance = L(l, "lances").Where(b => (int)b["id_empresa"] == (int)e["id_empresa"]).Select(b => (double?)b["vr_lance"]).LastOrDefault() });
-        static IEnumerable<JObject> Search(JArray a, C c) => a.Children<JObject>().Where(x => (c.N(1) == 0 || (int?)x["rodada"] == c.N(1)) && (string.IsNullOrEmpty((string)c["search"]) || x.ToString().Contains((string)c["search"], StringComparison.OrdinalIgnoreCase)));
+        static JObject BankSummary(JObject e) => JObject.FromObject(new { qtde_linhas_credito = List(e, "linhas_credito").Count, qtde_propostas = List(e, "propostas").Count(p => (string)p["status"] == "pendente"), qtde_contratos = List(e, "contratos").Count, vr_total_credito = List(e, "contratos").Sum(x => (double)x["vr_credito"]), vr_total_contrato = List(e, "contratos").Sum(x => (double)x["vr_total_contrato"]), margem_lucro = 0.0, lucro_esperado = List(e, "contratos").Sum(x => (double)x["vr_total_contrato"] - (double)x["vr_credito"]) });
+        static JObject ImobSummary(RequestContext c, JObject e) => JObject.FromObject(new { qtde_captacao = List(e, "captacao").Count, qtde_corretagem = List(e, "corretagem").Count, qtde_compra = Auctions(c, e, false).Count(), qtde_venda = OnSale(e).Count(), qtde_disputando = Auctions(c, e, true).Count(), vr_total_custo = OnSale(e).Sum(a => (double)a["vr_compra"]), vr_total_venda = OnSale(e).Sum(a => (double)a["vr_venda"]), margem_lucro = 0.0, lucro_esperado = OnSale(e).Sum(a => (double)a["vr_venda"] - (double)a["vr_compra"]) });
+        static JObject ImobAssets(JObject e) => JObject.FromObject(new { qtde_imoveis = List(e, "imoveis").Count(a => (string)a["tipo"] == "I"), qtde_lotes = List(e, "imoveis").Count(a => (string)a["tipo"] == "L"), vr_patrimonio = List(e, "imoveis").Sum(a => (double)a["vr_compra"]) });
+        static IEnumerable<JToken> OnSale(JObject e) => List(e, "imoveis").Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer);
+        static IEnumerable<JObject> Auctions(RequestContext c, JObject e, bool mine) => c.World["leiloes"].Children<JObject>().Where(l => !mine || List(l, "lances").Any(b => (int)b["id_empresa"] == (int)e["id_empresa"])).Select(l => Auction(l, e));
+        static JObject Auction(JObject l, JObject e) => Json.Merge(new JObject(((JObject)l.DeepClone()).Properties().Where(p => p.Name != "lances")) { ["lances"] = new JArray(List(l, "lances").Reverse().Select(b => b.DeepClone())) }, new { vr_ultimo_lance = List(l, "lances").Select(b => (double?)b["vr_lance"]).LastOrDefault(), vr_seu_lance = List(l, "lances").Where(b => (int)b["id_empresa"] == (int)e["id_empresa"]).Select(b => (double?)b["vr_lance"]).LastOrDefault() });
+        static IEnumerable<JObject> Search(JArray a, RequestContext c) => a.Children<JObject>().Where(x => (c.PathInt(1) == 0 || (int?)x["rodada"] == c.PathInt(1)) && (string.IsNullOrEmpty((string)c["search"]) || x.ToString().Contains((string)c["search"], StringComparison.OrdinalIgnoreCase)));
 
         // The applicant as its profile shows it now: rounds, revenue and score from the business's metrics.
-        static JObject Solicitante(C c, JObject p)
+        static JObject Solicitante(RequestContext c, JObject p)
         {
             var b = c.Biz.FirstOrDefault(x => (int)x["id_empresa"] == (int?)p["id_empresa_solicitante"]); if (b == null) return p;
-            var m = Metricas(c, b); return G.Merge((JObject)p.DeepClone(), new { solicitante = new { qtde_rodadas_atividade = m["tempo_atividade"], faturamento_rodada = m["receita_media"], score_credito = m["score_credito"] } });
+            var m = Metricas(c, b); return Json.Merge((JObject)p.DeepClone(), new { solicitante = new { qtde_rodadas_atividade = m["tempo_atividade"], faturamento_rodada = m["receita_media"], score_credito = m["score_credito"] } });
         }
         static double Perc(IEnumerable<JObject> g, string k) => 100.0 * g.Sum(x => (int)x[k]) / Math.Max(1, g.Sum(x => (int)x["qtde_parcelas"]));
 
-        static void AddBankImob(Dictionary<string, Func<C, object>> H)
+        static void AddBankImob(Dictionary<string, Func<RequestContext, object>> handlers)
         {
-            H["getBankEmprestimos"] = c => new { ofertas = BankSummary(c.E()) };
-            H["getBankLinhasCredito"] = H["getBankLinhasCreditoCriterios"] = c => new { linhas_credito = L(c.E(), "linhas_credito"), max_linhas_credito = 5 };
-            Func<bool, Func<C, object>> line = isNew => c =>
+            handlers["getBankEmprestimos"] = c => new { ofertas = BankSummary(c.Empresa()) };
+            handlers["getBankLinhasCredito"] = handlers["getBankLinhasCreditoCriterios"] = c => new { linhas_credito = List(c.Empresa(), "linhas_credito"), max_linhas_credito = 5 };
+            Func<bool, Func<RequestContext, object>> line = isNew => c =>
             {
-                var e = c.E(); var l = isNew ? new JObject { ["id_produto_financeiro"] = c.Id(), ["dbanco"] = e["nome_fantasia"], ["criterios"] = JObject.FromObject(new { score_min = 0, tempo_atividade_min = 0, faturamento_min = 0.0, max_contratos_ativos = 1 }) } : Find(e["linhas_credito"], "id_produto_financeiro", c["id_produto_financeiro"], "linha-invalida");
-                if (isNew && L(e, "linhas_credito").Count >= 5) throw new Fail("max-linhas-credito");
-                if (c.V("min_vr_credito") <= 0 || c.V("max_vr_credito") < c.V("min_vr_credito") || c.I("min_qtde_parcelas") <= 0 || c.I("max_qtde_parcelas") < c.I("min_qtde_parcelas")) throw new Fail("valor-insuficiente");
+                var e = c.Empresa(); var l = isNew ? new JObject { ["id_produto_financeiro"] = c.NextId(), ["dbanco"] = e["nome_fantasia"], ["criterios"] = JObject.FromObject(new { score_min = 0, tempo_atividade_min = 0, faturamento_min = 0.0, max_contratos_ativos = 1 }) } : Find(e["linhas_credito"], "id_produto_financeiro", c["id_produto_financeiro"], "linha-invalida");
+                if (isNew && List(e, "linhas_credito").Count >= 5) throw new Fail("max-linhas-credito");
+                if (c.BodyDouble("min_vr_credito") <= 0 || c.BodyDouble("max_vr_credito") < c.BodyDouble("min_vr_credito") || c.BodyInt("min_qtde_parcelas") <= 0 || c.BodyInt("max_qtde_parcelas") < c.BodyInt("min_qtde_parcelas")) throw new Fail("valor-insuficiente");
                 var r = c.Pay(0, e);
                 l["dproduto"] = c["nome_linha"]; foreach (var k in new[] { "min_vr_credito", "max_vr_credito", "min_qtde_parcelas", "max_qtde_parcelas", "perc_taxa_parcela" }) l[k] = c[k];
                 l["garantia_recebiveis"] = (bool?)c["exige_garantia"] == true || (int?)c["exige_garantia"] == 1 ? 1 : 0;
-                if (isNew) L(e, "linhas_credito").Add(l);
-                return G.Merge(r, new { erro_aposentado = false });
+                if (isNew) List(e, "linhas_credito").Add(l);
+                return Json.Merge(r, new { erro_aposentado = false });
             };
-            H["criarLinhaCreditoEmprestimo"] = line(true); H["alterarLinhaCreditoEmprestimo"] = line(false);
-            H["removerLinhaCreditoEmprestimo"] = c => { var e = c.E(); var l = Find(e["linhas_credito"], "id_produto_financeiro", c["id_produto_financeiro"], "linha-invalida"); var r = c.Pay(0, e); l.Remove(); return r; };
-            H["setBankLinhasCreditoCriterios"] = c =>
+            handlers["criarLinhaCreditoEmprestimo"] = line(true); handlers["alterarLinhaCreditoEmprestimo"] = line(false);
+            handlers["removerLinhaCreditoEmprestimo"] = c => { var e = c.Empresa(); var l = Find(e["linhas_credito"], "id_produto_financeiro", c["id_produto_financeiro"], "linha-invalida"); var r = c.Pay(0, e); l.Remove(); return r; };
+            handlers["setBankLinhasCreditoCriterios"] = c =>
             {
-                var e = c.E(); var l = Find(e["linhas_credito"], "id_produto_financeiro", c["id_produto_financeiro"], "linha-invalida"); var r = c.Pay(0, e);
-                l["criterios"] = JObject.FromObject(new { score_min = c.I("score_min"), tempo_atividade_min = c.I("tempo_atividade_min"), faturamento_min = c.V("faturamento_min"), max_contratos_ativos = c.I("max_contratos_ativos") }); return r;
+                var e = c.Empresa(); var l = Find(e["linhas_credito"], "id_produto_financeiro", c["id_produto_financeiro"], "linha-invalida"); var r = c.Pay(0, e);
+                l["criterios"] = JObject.FromObject(new { score_min = c.BodyInt("score_min"), tempo_atividade_min = c.BodyInt("tempo_atividade_min"), faturamento_min = c.BodyDouble("faturamento_min"), max_contratos_ativos = c.BodyInt("max_contratos_ativos") }); return r;
             };
-            H["getBankPropostas"] = c => new { propostas = Search(L(c.E(), "propostas"), c).Where(p => (string)p["status"] == "pendente").Select(p => Solicitante(c, p)) };
-            H["getBankPropostasPorRodada"] = c => new { propostas = L(c.E(), "propostas").Children<JObject>().Where(p => (string)p["status"] == "pendente").GroupBy(p => (int)p["rodada"]).Select(g => new { rodada = g.Key, qtde_propostas = g.Count(), vr_credito_solicitado = g.Sum(p => (double)p["vr_credito"]), vr_lucro_estimado = g.Sum(p => (double)p["vr_total_taxa"]) }) };
-            H["setBankPropostaStatus"] = c =>
+            handlers["getBankPropostas"] = c => new { propostas = Search(List(c.Empresa(), "propostas"), c).Where(p => (string)p["status"] == "pendente").Select(p => Solicitante(c, p)) };
+            handlers["getBankPropostasPorRodada"] = c => new { propostas = List(c.Empresa(), "propostas").Children<JObject>().Where(p => (string)p["status"] == "pendente").GroupBy(p => (int)p["rodada"]).Select(g => new { rodada = g.Key, qtde_propostas = g.Count(), vr_credito_solicitado = g.Sum(p => (double)p["vr_credito"]), vr_lucro_estimado = g.Sum(p => (double)p["vr_total_taxa"]) }) };
+            handlers["setBankPropostaStatus"] = c =>
             {
-                var e = c.E(); var p = Find(e["propostas"], "id_proposta", c["id_proposta"], "proposta-invalida");
+                var e = c.Empresa(); var p = Find(e["propostas"], "id_proposta", c["id_proposta"], "proposta-invalida");
                 if ((string)p["status"] != "pendente") throw new Fail("proposta-invalida");
                 bool ok = (bool?)c["aprovar"] ?? false; var r = c.Pay(ok ? (double)p["vr_credito"] : 0, e);
                 p["status"] = ok ? "aprovada" : "R"; p["motivo_rejeitado"] = ok ? null : c["motivo_rejeitado"];
                 var borrower = c.Biz.FirstOrDefault(b => (int)b["id_empresa"] == (int?)p["id_empresa_solicitante"]);
-                var sv = borrower == null ? null : L(borrower, "servicos").FirstOrDefault(s => (int?)s["proposta_emprestimo"]?["id_proposta"] == (int)p["id_proposta"]);
+                var sv = borrower == null ? null : List(borrower, "servicos").FirstOrDefault(s => (int?)s["proposta_emprestimo"]?["id_proposta"] == (int)p["id_proposta"]);
                 if (sv != null) sv["proposta_emprestimo"] = p.DeepClone();
                 if (ok)
                 {
-                    var k = JObject.FromObject(new { id_contrato = c.Id(), qtde_parcelas = p["qtde_parcelas"], perc_taxa_parcela = p["perc_taxa_parcela"], vr_credito = p["vr_credito"], vr_total_taxa = p["vr_total_taxa"], vr_total_contrato = p["vr_total_contrato"], vr_parcela = p["vr_parcela"], qtde_parcelas_pagas = 0, qtde_parcelas_pendentes = p["qtde_parcelas"], qtde_parcelas_atraso = 0, dcliente = p["solicitante"]["nome_fantasia"], dbanco = e["nome_fantasia"], garantia_recebiveis = p["garantia_recebiveis"], qtde_rodadas_atraso = 0, finalizado_at = (string)null, rodada = c.W["rodada"], id_empresa_cliente = p["id_empresa_solicitante"] });
-                    L(e, "contratos").Add(k);
-                    if (borrower != null) { borrower["dinheiro"] = (double)borrower["dinheiro"] + (double)p["vr_credito"]; if (sv is JObject o) { o.Remove("proposta_emprestimo"); G.Merge(o, new { dservico = "Loan", vr_rodada = k["vr_parcela"], rodadas_restantes = k["qtde_parcelas_pendentes"], contrato_emprestimo = k.DeepClone() }); } }
+                    var k = JObject.FromObject(new { id_contrato = c.NextId(), qtde_parcelas = p["qtde_parcelas"], perc_taxa_parcela = p["perc_taxa_parcela"], vr_credito = p["vr_credito"], vr_total_taxa = p["vr_total_taxa"], vr_total_contrato = p["vr_total_contrato"], vr_parcela = p["vr_parcela"], qtde_parcelas_pagas = 0, qtde_parcelas_pendentes = p["qtde_parcelas"], qtde_parcelas_atraso = 0, dcliente = p["solicitante"]["nome_fantasia"], dbanco = e["nome_fantasia"], garantia_recebiveis = p["garantia_recebiveis"], qtde_rodadas_atraso = 0, finalizado_at = (string)null, rodada = c.World["rodada"], id_empresa_cliente = p["id_empresa_solicitante"] });
+                    List(e, "contratos").Add(k);
+                    if (borrower != null) { borrower["dinheiro"] = (double)borrower["dinheiro"] + (double)p["vr_credito"]; if (sv is JObject o) { o.Remove("proposta_emprestimo"); Json.Merge(o, new { dservico = "Loan", vr_rodada = k["vr_parcela"], rodadas_restantes = k["qtde_parcelas_pendentes"], contrato_emprestimo = k.DeepClone() }); } }
                 }
                 return r;
             };
-            H["getBankContratos"] = c => new { contratos = Search(L(c.E(), "contratos"), c) };
-            H["getBankContratosPorRodada"] = c => new { contratos = L(c.E(), "contratos").Children<JObject>().GroupBy(p => (int)p["rodada"]).Select(g => new { rodada = g.Key, qtde_contratos = g.Count(), vr_credito_solicitado = g.Sum(p => (double)p["vr_credito"]), vr_lucro_esperado = g.Sum(p => (double)p["vr_total_taxa"]), perc_pago = Perc(g, "qtde_parcelas_pagas"), perc_pendente = Perc(g, "qtde_parcelas_pendentes"), perc_inadimplente = Perc(g, "qtde_parcelas_atraso") }) };
-            H["cancelarContratoEmprestimo"] = c => { var e = c.E(); var k = Find(e["contratos"], "id_contrato", c["id_contrato"], "contrato-invalido"); var r = c.Pay(0, e); k.Remove(); return r; };
+            handlers["getBankContratos"] = c => new { contratos = Search(List(c.Empresa(), "contratos"), c) };
+            handlers["getBankContratosPorRodada"] = c => new { contratos = List(c.Empresa(), "contratos").Children<JObject>().GroupBy(p => (int)p["rodada"]).Select(g => new { rodada = g.Key, qtde_contratos = g.Count(), vr_credito_solicitado = g.Sum(p => (double)p["vr_credito"]), vr_lucro_esperado = g.Sum(p => (double)p["vr_total_taxa"]), perc_pago = Perc(g, "qtde_parcelas_pagas"), perc_pendente = Perc(g, "qtde_parcelas_pendentes"), perc_inadimplente = Perc(g, "qtde_parcelas_atraso") }) };
+            handlers["cancelarContratoEmprestimo"] = c => { var e = c.Empresa(); var k = Find(e["contratos"], "id_contrato", c["id_contrato"], "contrato-invalido"); var r = c.Pay(0, e); k.Remove(); return r; };
 
-            H["getPersonagemPropriedades"] = c => new { propriedades = L(c.Pj, "propriedades").Select(a => G.Merge((JObject)a.DeepClone(), new { dempresa = L(c.Pj, "empresas").FirstOrDefault(e => (int)e["id_empresa"] == ((int?)a["id_empresa"] ?? 0))?["nome_fantasia"] })) };
-            H["comprarPropriedadePersonagem"] = c =>
+            handlers["getPersonagemPropriedades"] = c => new { propriedades = List(c.CurrentPersonagem, "propriedades").Select(a => Json.Merge((JObject)a.DeepClone(), new { dempresa = List(c.CurrentPersonagem, "empresas").FirstOrDefault(e => (int)e["id_empresa"] == ((int?)a["id_empresa"] ?? 0))?["nome_fantasia"] })) };
+            handlers["comprarPropriedadePersonagem"] = c =>
             {
-                var seller = c.Chars.FirstOrDefault(p => p != c.P && L(p, "propriedades").Any(a => (int)a["id_ativo"] == c.I("id_ativo") && a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer));
-                var a = seller != null ? Find(seller["propriedades"], "id_ativo", c["id_ativo"]) : Find(c.W["imoveis"], "id_ativo", c["id_ativo"], "imovel-invalido");
+                var seller = c.Chars.FirstOrDefault(p => p != c.Personagem && List(p, "propriedades").Any(a => (int)a["id_ativo"] == c.BodyInt("id_ativo") && a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer));
+                var a = seller != null ? Find(seller["propriedades"], "id_ativo", c["id_ativo"]) : Find(c.World["imoveis"], "id_ativo", c["id_ativo"], "imovel-invalido");
                 double price = (double?)a["vr_venda"] ?? (double)a["vr_compra"]; var r = c.Pay(price);
-                if (seller != null) { a.Remove(); seller["dinheiro"] = (double)seller["dinheiro"] + price; } else { a = (JObject)a.DeepClone(); a["id_ativo"] = c.Id(); }
-                a["vr_compra"] = price; a["vr_venda"] = null; a["dt_venda"] = null; a["estruturas"] ??= c.W["estruturas"].DeepClone(); L(c.Pj, "propriedades").Add(a); return r;
+                if (seller != null) { a.Remove(); seller["dinheiro"] = (double)seller["dinheiro"] + price; } else { a = (JObject)a.DeepClone(); a["id_ativo"] = c.NextId(); }
+                a["vr_compra"] = price; a["vr_venda"] = null; a["dt_venda"] = null; a["estruturas"] ??= c.World["estruturas"].DeepClone(); List(c.CurrentPersonagem, "propriedades").Add(a); return r;
             };
-            Func<bool, Func<C, object>> sale = on => c =>
+            Func<bool, Func<RequestContext, object>> sale = on => c =>
             {
-                var a = Find(c.Pj["propriedades"], "id_ativo", c["id_ativo"], "imovel-invalido"); c.Pay(0);
+                var a = Find(c.CurrentPersonagem["propriedades"], "id_ativo", c["id_ativo"], "imovel-invalido"); c.Pay(0);
                 a["vr_venda"] = on ? (double?)c["vr_venda"] ?? (double?)a["vr_base"] ?? 0 : null;
                 a["dt_venda"] = on ? DateTime.UtcNow.ToString("s") : null;
-                return new { turnos = c.Pj["turnos"], ativo = a };
+                return new { turnos = c.CurrentPersonagem["turnos"], ativo = a };
             };
-            H["setOfertaVendaPropriedadePersonagem"] = sale(true); H["removerOfertaVendaPropriedadePersonagem"] = sale(false);
+            handlers["setOfertaVendaPropriedadePersonagem"] = sale(true); handlers["removerOfertaVendaPropriedadePersonagem"] = sale(false);
 
-            H["getImobOfertas"] = c => new { ofertas = ImobSummary(c, c.E()) };
-            H["getImobAtivos"] = c => new { ativos = ImobAssets(c.E()) };
-            H["getImobImoveis"] = c => new { imoveis = L(c.E(), "imoveis") };
-            H["getImobOfertasVenda"] = c => new { ofertas = OnSale(c.E()) };
-            H["getImobOfertasCaptacao"] = c => new { ofertas = L(c.E(), "captacao") };
-            H["getImobOfertasCorretagem"] = c => new { ofertas = L(c.E(), "corretagem").Select(x => Strip((JObject)x)) };
-            H["getImobOfertasCompra"] = c => new { leiloes = c.I("propriedades_personagem") == 1 ? c.Chars.SelectMany(p => L(p, "propriedades").Children<JObject>().Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer).Select(a => G.Merge((JObject)a.DeepClone(), new { dvendedor = p["nome"] + " " + p["sobrenome"] }))) : Auctions(c, c.E(), false).Where(l => (int)l["finalizado"] == 0) };
-            H["getImobOfertasDisputando"] = c => new { leiloes = Auctions(c, c.E(), true) };
-            H["getImobLeilao"] = c =>
+            handlers["getImobOfertas"] = c => new { ofertas = ImobSummary(c, c.Empresa()) };
+            handlers["getImobAtivos"] = c => new { ativos = ImobAssets(c.Empresa()) };
+            handlers["getImobImoveis"] = c => new { imoveis = List(c.Empresa(), "imoveis") };
+            handlers["getImobOfertasVenda"] = c => new { ofertas = OnSale(c.Empresa()) };
+            handlers["getImobOfertasCaptacao"] = c => new { ofertas = List(c.Empresa(), "captacao") };
+            handlers["getImobOfertasCorretagem"] = c => new { ofertas = List(c.Empresa(), "corretagem").Select(x => Strip((JObject)x)) };
+            handlers["getImobOfertasCompra"] = c => new { leiloes = c.BodyInt("propriedades_personagem") == 1 ? c.Chars.SelectMany(p => List(p, "propriedades").Children<JObject>().Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer).Select(a => Json.Merge((JObject)a.DeepClone(), new { dvendedor = p["nome"] + " " + p["sobrenome"] }))) : Auctions(c, c.Empresa(), false).Where(l => (int)l["finalizado"] == 0) };
+            handlers["getImobOfertasDisputando"] = c => new { leiloes = Auctions(c, c.Empresa(), true) };
+            handlers["getImobLeilao"] = c =>
             {
-                var l = Find(c.W["leiloes"], "id_leilao", c.A.Length > 0 ? c.N(0) : c.I("id_leilao"), "leilao-invalido");
-                var e = c.P == null ? null : L(c.Pj, "empresas").Children<JObject>().FirstOrDefault(x => (int)x["id_segmento"] == 3);
+                var l = Find(c.World["leiloes"], "id_leilao", c.PathArgs.Length > 0 ? c.PathInt(0) : c.BodyInt("id_leilao"), "leilao-invalido");
+                var e = c.Personagem == null ? null : List(c.CurrentPersonagem, "empresas").Children<JObject>().FirstOrDefault(x => (int)x["id_segmento"] == 3);
                 return new { leilao = Auction(l, e ?? new JObject { ["id_empresa"] = 0 }) };
             };
-            H["setImobLeilaoLance"] = c =>
+            handlers["setImobLeilaoLance"] = c =>
             {
-                var e = c.E(); var l = Find(c.W["leiloes"], "id_leilao", c["id_leilao"], "leilao-invalido"); var v = c.V("vr_lance"); var last = L(l, "lances").LastOrDefault();
+                var e = c.Empresa(); var l = Find(c.World["leiloes"], "id_leilao", c["id_leilao"], "leilao-invalido"); var v = c.BodyDouble("vr_lance"); var last = List(l, "lances").LastOrDefault();
                 if ((int)l["finalizado"] == 1) throw new Fail("leilao-invalido");
-                if (last != null && (int)last["id_empresa"] == (int)e["id_empresa"]) return new { turnos = c.Pj["turnos"], erro_mesmo_usuario = 1, erro_max_lance = 0 };
-                if (v > 2.5 * ((double?)last?["vr_lance"] ?? (double)l["vr_lance_inicial"])) return new { turnos = c.Pj["turnos"], erro_mesmo_usuario = 0, erro_max_lance = 1 };
+                if (last != null && (int)last["id_empresa"] == (int)e["id_empresa"]) return new { turnos = c.CurrentPersonagem["turnos"], erro_mesmo_usuario = 1, erro_max_lance = 0 };
+                if (v > 2.5 * ((double?)last?["vr_lance"] ?? (double)l["vr_lance_inicial"])) return new { turnos = c.CurrentPersonagem["turnos"], erro_mesmo_usuario = 0, erro_max_lance = 1 };
                 if (v < Math.Max((double)l["vr_lance_inicial"], (double?)last?["vr_lance"] + 0.01 ?? 0)) throw new Fail("lance-invalido");
-                c.Pay(0, e); L(l, "lances").Add(JObject.FromObject(new { vr_lance = v, dt_lance = DateTime.UtcNow.ToString("s"), id_empresa = e["id_empresa"], empresa = e["nome_fantasia"] }));
-                return new { turnos = c.Pj["turnos"], erro_mesmo_usuario = 0, erro_max_lance = 0 };
+                c.Pay(0, e); List(l, "lances").Add(JObject.FromObject(new { vr_lance = v, dt_lance = DateTime.UtcNow.ToString("s"), id_empresa = e["id_empresa"], empresa = e["nome_fantasia"] }));
+                return new { turnos = c.CurrentPersonagem["turnos"], erro_mesmo_usuario = 0, erro_max_lance = 0 };
             };
-            H["setImobOfertaCaptacao"] = c =>
+            handlers["setImobOfertaCaptacao"] = c =>
             {
-                var e = c.E(); var x = Find(e["captacao"], "id_residencia", c["id_residencia"]); var r = c.Pay(0, e);
+                var e = c.Empresa(); var x = Find(e["captacao"], "id_residencia", c["id_residencia"]); var r = c.Pay(0, e);
                 if ((bool?)c["avaliar"] != true) x.Remove();
-                return G.Merge(r, new { pontuacao = x["pontuacao"], preco_m2 = x["preco_m2"], preco_sugerido = x["preco_sugerido"] });
+                return Json.Merge(r, new { pontuacao = x["pontuacao"], preco_m2 = x["preco_m2"], preco_sugerido = x["preco_sugerido"] });
             };
-            H["setImobAceitarCaptacao"] = c =>
+            handlers["setImobAceitarCaptacao"] = c =>
             {
-                var e = c.E(); var x = Find(e["captacao"], "id_residencia", c["id_residencia"]); var r = c.Pay(0, e); x.Remove();
+                var e = c.Empresa(); var x = Find(e["captacao"], "id_residencia", c["id_residencia"]); var r = c.Pay(0, e); x.Remove();
                 // Visitors scheduled for the new brokerage, newest first: one pays the price, the one before finds it too high.
-                double pv = (double)x["preco_sugerido"]; var vis = new JArray(new[] { (pv, "The visitor made an offer at the asking price"), (pv * 0.9, "The visitor found the price too high") }.Select(v => JObject.FromObject(new { id_visitacao = c.Id(), vr_max_compra = v.Item1, comentario = v.Item2, created_at = DateTime.UtcNow.ToString("s") })));
-                L(e, "corretagem").Add(G.Merge((JObject)x.DeepClone(), new { id_corretagem = c.Id(), vr_venda = pv, qtde_agendamentos = vis.Count, visitacoes = vis })); return r;
+                double pv = (double)x["preco_sugerido"]; var vis = new JArray(new[] { (pv, "The visitor made an offer at the asking price"), (pv * 0.9, "The visitor found the price too high") }.Select(v => JObject.FromObject(new { id_visitacao = c.NextId(), vr_max_compra = v.Item1, comentario = v.Item2, created_at = DateTime.UtcNow.ToString("s") })));
+                List(e, "corretagem").Add(Json.Merge((JObject)x.DeepClone(), new { id_corretagem = c.NextId(), vr_venda = pv, qtde_agendamentos = vis.Count, visitacoes = vis })); return r;
             };
-            H["getImobOfertasCorretagemVisitacoes"] = c => new { visitacoes = L(Find(c.E()["corretagem"], "id_corretagem", c["id_corretagem"], "corretagem-invalida"), "visitacoes") };
-            H["setImobCorretagemRealizarVisitacao"] = c =>
+            handlers["getImobOfertasCorretagemVisitacoes"] = c => new { visitacoes = List(Find(c.Empresa()["corretagem"], "id_corretagem", c["id_corretagem"], "corretagem-invalida"), "visitacoes") };
+            handlers["setImobCorretagemRealizarVisitacao"] = c =>
             {
-                var e = c.E(); var b = Find(e["corretagem"], "id_corretagem", c["id_corretagem"], "corretagem-invalida"); var v = Find(b["visitacoes"], "id_visitacao", c["id_visitacao"], "visitacao-invalida");
+                var e = c.Empresa(); var b = Find(e["corretagem"], "id_corretagem", c["id_corretagem"], "corretagem-invalida"); var v = Find(b["visitacoes"], "id_visitacao", c["id_visitacao"], "visitacao-invalida");
                 bool sold = (double)b["vr_venda"] <= (double)v["vr_max_compra"]; double com = sold ? (double)b["vr_venda"] * (double)b["perc_comissao_imo"] / 100 : 0;
                 var r = c.Pay(-com, e); v["dt_visitacao"] = DateTime.UtcNow.ToString("s"); v["feedback_msg"] = v["comentario"];
                 if (sold) b.Remove();
-                return G.Merge(r, new { compra_realizada = sold, vr_comissao = com, feedback_msg = v["feedback_msg"] });
+                return Json.Merge(r, new { compra_realizada = sold, vr_comissao = com, feedback_msg = v["feedback_msg"] });
             };
-            H["imobComprarPropriedadePersonagem"] = c =>
+            handlers["imobComprarPropriedadePersonagem"] = c =>
             {
-                var e = c.E(); var seller = c.Chars.FirstOrDefault(p => L(p, "propriedades").Any(a => (int)a["id_ativo"] == c.I("id_ativo") && a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer)) ?? throw new Fail("imovel-invalido");
+                var e = c.Empresa(); var seller = c.Chars.FirstOrDefault(p => List(p, "propriedades").Any(a => (int)a["id_ativo"] == c.BodyInt("id_ativo") && a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer)) ?? throw new Fail("imovel-invalido");
                 var a = Find(seller["propriedades"], "id_ativo", c["id_ativo"]); double price = (double)a["vr_venda"]; var r = c.Pay(price, e);
-                a.Remove(); seller["dinheiro"] = (double)seller["dinheiro"] + price; a["vr_compra"] = price; a["vr_venda"] = null; a["dimobiliaria"] = e["nome_fantasia"]; L(e, "imoveis").Add(a); return r;
+                a.Remove(); seller["dinheiro"] = (double)seller["dinheiro"] + price; a["vr_compra"] = price; a["vr_venda"] = null; a["dimobiliaria"] = e["nome_fantasia"]; List(e, "imoveis").Add(a); return r;
             };
-            H["setImobOfertaVenda"] = c =>
+            handlers["setImobOfertaVenda"] = c =>
             {
-                var e = c.E(); var a = Find(e["imoveis"], "id_ativo", c["id_ativo"], "imovel-invalido"); var v = (double?)(c["vr_venda"] ?? c["preco_venda"]) ?? 0; double b = (double?)a["vr_base"] ?? (double)a["vr_compra"];
-                if (v != 0 && (v < b * 0.5 || v > b * 2)) return new { turnos = c.Pj["turnos"], erro_vr_min = v < b * 0.5 ? b * 0.5 : 0, erro_vr_max = v > b * 2 ? b * 2 : 0 };
-                c.Pay(0, e); a["vr_venda"] = v == 0 ? null : v; return new { turnos = c.Pj["turnos"], erro_aposentado = false };
+                var e = c.Empresa(); var a = Find(e["imoveis"], "id_ativo", c["id_ativo"], "imovel-invalido"); var v = (double?)(c["vr_venda"] ?? c["preco_venda"]) ?? 0; double b = (double?)a["vr_base"] ?? (double)a["vr_compra"];
+                if (v != 0 && (v < b * 0.5 || v > b * 2)) return new { turnos = c.CurrentPersonagem["turnos"], erro_vr_min = v < b * 0.5 ? b * 0.5 : 0, erro_vr_max = v > b * 2 ? b * 2 : 0 };
+                c.Pay(0, e); a["vr_venda"] = v == 0 ? null : v; return new { turnos = c.CurrentPersonagem["turnos"], erro_aposentado = false };
             };
         }
     }
