@@ -225,8 +225,8 @@ namespace PriteMex.Activities
 
             if (usuario != null)
             {
-                var serializeMyObject = JsonConvert.SerializeObject(usuario);
-                outState.PutString("savedUsuario", serializeMyObject);
+                var savedUsuario = JsonConvert.SerializeObject(usuario);
+                outState.PutString("savedUsuario", savedUsuario);
             }
         }
 

@@ -296,8 +296,8 @@ namespace PriteMex.Activities {
             base.OnSaveInstanceState(outState);
 
             if ( usuario != null ) {
-                var mySerializedObject = JsonConvert.SerializeObject(usuario);
-                outState.PutString("savedUsuario", mySerializedObject);
+                var savedUsuario = JsonConvert.SerializeObject(usuario);
+                outState.PutString("savedUsuario", savedUsuario);
             }
         }
 

@@ -519,8 +519,8 @@ namespace PriteMex.Activities
 
             if (usuario != null)
             {
-                String listFacilitiesJson = JsonConvert.SerializeObject(usuario);
-                outState.PutString("savedUsuario", listFacilitiesJson);
+                String savedUsuario = JsonConvert.SerializeObject(usuario);
+                outState.PutString("savedUsuario", savedUsuario);
             }
         }
     }

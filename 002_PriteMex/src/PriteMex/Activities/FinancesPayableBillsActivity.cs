@@ -360,8 +360,8 @@ namespace PriteMex.Activities
 
       if (usuario != null)
       {
-        var convUsuario = JsonConvert.SerializeObject(usuario);
-        outState.PutString("savedUsuario", convUsuario);
+        var savedUsuario = JsonConvert.SerializeObject(usuario);
+        outState.PutString("savedUsuario", savedUsuario);
       }
     }
 

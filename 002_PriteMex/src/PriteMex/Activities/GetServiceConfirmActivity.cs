@@ -43,9 +43,9 @@ namespace PriteMex.Activities
             loginHelper = new LoginHelper(this);
             if (savedInstanceState != null) //tentativa de reconstruir objeto
             {
-                string response = savedInstanceState.GetString("savedUsuario");
-                if (response != null)
-                    loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(response), true);
+                string savedUsuario = savedInstanceState.GetString("savedUsuario");
+                if (savedUsuario != null)
+                    loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(savedUsuario), true);
             }
             usuario = loginHelper.GetUsuario();
 

@@ -38,10 +38,10 @@ namespace PriteMex.Activities
 
             if(savedInstanceState != null)
             {
-                string savedData = savedInstanceState.GetString("savedUsuario");
+                string savedUsuario = savedInstanceState.GetString("savedUsuario");
 
-                if(savedData != null)
-                    loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(savedData));
+                if(savedUsuario != null)
+                    loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(savedUsuario));
             }
 
 
@@ -275,8 +275,8 @@ namespace PriteMex.Activities
 
             if(this.usuario != null)
             {
-                string savedData = JsonConvert.SerializeObject(this.usuario);
-                outState.PutString("savedUsuario", savedData);
+                string savedUsuario = JsonConvert.SerializeObject(this.usuario);
+                outState.PutString("savedUsuario", savedUsuario);
             }
         }
 

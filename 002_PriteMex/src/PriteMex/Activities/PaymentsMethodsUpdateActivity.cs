@@ -63,10 +63,10 @@ namespace PriteMex.Activities
 
             if (savedInstanceState != null)
             {
-                string lastUsuario = savedInstanceState.GetString("savedUsuario");
-                if (lastUsuario != null)
+                string savedUsuario = savedInstanceState.GetString("savedUsuario");
+                if (savedUsuario != null)
                 {
-                    loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(lastUsuario), true);
+                    loginHelper.SetUsuario(JsonConvert.DeserializeObject<Usuario>(savedUsuario), true);
                 }
             }
 
@@ -353,8 +353,8 @@ namespace PriteMex.Activities
 
             if (usuario != null)
             {
-                string lastUsuario = JsonConvert.SerializeObject(usuario);
-                outState.PutString("savedUsuario", lastUsuario);
+                string savedUsuario = JsonConvert.SerializeObject(usuario);
+                outState.PutString("savedUsuario", savedUsuario);
             }
         }
 

@@ -298,8 +298,8 @@ namespace PriteMex.Activities
             if (usuario != null)
             {
                 // Save user's current data
-                string str = JsonConvert.SerializeObject(usuario);
-                outState.PutString("savedUsuario", str);
+                string savedUsuario = JsonConvert.SerializeObject(usuario);
+                outState.PutString("savedUsuario", savedUsuario);
             }
         }
 

@@ -47,8 +47,8 @@ namespace PriteMex.Activities
 
             if (savedInstanceState != null)
             {
-                var jusuario = savedInstanceState.GetString("savedUsuario");
-                if (jusuario != null) loginHelper.SetUsuario(Newtonsoft.Json.JsonConvert.DeserializeObject<Usuario>(jusuario), true);
+                var savedUsuario = savedInstanceState.GetString("savedUsuario");
+                if (savedUsuario != null) loginHelper.SetUsuario(Newtonsoft.Json.JsonConvert.DeserializeObject<Usuario>(savedUsuario), true);
             }
 
             usuario = loginHelper.GetUsuario();
@@ -149,8 +149,8 @@ namespace PriteMex.Activities
 
             if (usuario != null)
             {
-                var jusuario = Newtonsoft.Json.JsonConvert.SerializeObject(usuario);
-                outState.PutString("savedUsuario", jusuario);
+                var savedUsuario = Newtonsoft.Json.JsonConvert.SerializeObject(usuario);
+                outState.PutString("savedUsuario", savedUsuario);
             }
         }
     }

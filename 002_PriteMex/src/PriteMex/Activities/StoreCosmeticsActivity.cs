@@ -251,8 +251,8 @@ namespace PriteMex.Activities
             base.OnSaveInstanceState(outState);
             if (usuario != null)
             {
-                string serializedObject = JsonConvert.SerializeObject(usuario);
-                outState.PutString("savedUsuario", serializedObject);
+                string savedUsuario = JsonConvert.SerializeObject(usuario);
+                outState.PutString("savedUsuario", savedUsuario);
             }
         }
 
