@@ -6,40 +6,40 @@ namespace PriteMex.GameServer
 {
     public static partial class GameServer
     {
-        static JObject Session(RequestContext c, Dictionary<string, (string, bool)> tokens, JObject u)
+        static JObject Session(RequestContext c, Dictionary<string, (string, bool)> tokens, JObject user)
         {
-            string a = "a" + Guid.NewGuid().ToString("N"), r = "r" + Guid.NewGuid().ToString("N");
-            tokens[a] = ((string)u["email"], false); tokens[r] = ((string)u["email"], true);
-            c.User = u; c.Personagem = u["personagens"].Children<JObject>().FirstOrDefault(p => (int)p["id_personagem"] == ((int?)u["atual"] ?? 0));
-            return new JObject { ["access_token"] = a, ["refresh_token"] = r, ["email"] = u["email"], ["usuario"] = u["usuario"], ["rodada"] = c.World["rodada"], ["acesso_antecipado"] = u["acesso_antecipado"] ?? 0, ["personagem"] = c.Personagem == null ? null : Pers(c, c.Personagem) };
+            string accessToken = "a" + Guid.NewGuid().ToString("N"), refreshToken = "r" + Guid.NewGuid().ToString("N");
+            tokens[accessToken] = ((string)user["email"], false); tokens[refreshToken] = ((string)user["email"], true);
+            c.User = user; c.Personagem = user["personagens"].Children<JObject>().FirstOrDefault(p => (int)p["id_personagem"] == ((int?)user["atual"] ?? 0));
+            return new JObject { ["access_token"] = accessToken, ["refresh_token"] = refreshToken, ["email"] = user["email"], ["usuario"] = user["usuario"], ["rodada"] = c.World["rodada"], ["acesso_antecipado"] = user["acesso_antecipado"] ?? 0, ["personagem"] = c.Personagem == null ? null : PersonagemJson(c, c.Personagem) };
         }
 
-        static JArray Inv(RequestContext c, JObject owner, string key) => new(List(owner, "inventario").Children<JObject>().Select(i => { var x = (JObject)i.DeepClone(); x["equipped"] = (string)i["em"] == key ? 1 : 0; x.Remove("em"); return x; }));
+        static JArray InventarioJson(RequestContext c, JObject owner, string key) => new(List(owner, "inventario").Children<JObject>().Select(i => { var x = (JObject)i.DeepClone(); x["equipped"] = (string)i["em"] == key ? 1 : 0; x.Remove("em"); return x; }));
 
-        static double Patrimonio(JObject p) => (double)p["dinheiro"] + List(p, "empresas").Sum(e => (double)e["dinheiro"] + ((double?)e["valuation"] ?? 0)) + List(p, "redes").Sum(r => (double)r["dinheiro"]) + List(p, "propriedades").Sum(a => (double?)a["vr_compra"] ?? 0);
+        static double Patrimonio(JObject personagem) => (double)personagem["dinheiro"] + List(personagem, "empresas").Sum(e => (double)e["dinheiro"] + ((double?)e["valuation"] ?? 0)) + List(personagem, "redes").Sum(r => (double)r["dinheiro"]) + List(personagem, "propriedades").Sum(a => (double?)a["vr_compra"] ?? 0);
 
         // a business's metrics from its own state: rounds since founding, sales reports and receivables less bills; an overdue bill lowers the score
-        static JObject Metricas(RequestContext c, JObject e)
+        static JObject Metricas(RequestContext c, JObject empresa)
         {
-            int rodada = (int)c.World["rodada"], n = rodada - ((int?)e["rodada_fundacao"] ?? rodada) + 1;
-            double receita = List(e, "relatorios").Sum(r => (double)r["vr_total_venda"]) + List(e, "contas_a_receber").Sum(x => (double)x["valor"]), contas = List(e, "contas_a_pagar").Concat(List(e, "contas_pagas")).Sum(x => (double)x["valor"]);
-            return JObject.FromObject(new { tempo_atividade = n, receita_media = receita / n, lucro_medio = (receita - contas) / n, score_credito = 500 + 15 * (n - 1) - 50 * List(e, "contas_a_pagar").Count(x => (int)x["rodada_vencto"] < rodada) });
+            int rodada = (int)c.World["rodada"], tempoAtividade = rodada - ((int?)empresa["rodada_fundacao"] ?? rodada) + 1;
+            double receita = List(empresa, "relatorios").Sum(r => (double)r["vr_total_venda"]) + List(empresa, "contas_a_receber").Sum(x => (double)x["valor"]), contas = List(empresa, "contas_a_pagar").Concat(List(empresa, "contas_pagas")).Sum(x => (double)x["valor"]);
+            return JObject.FromObject(new { tempo_atividade = tempoAtividade, receita_media = receita / tempoAtividade, lucro_medio = (receita - contas) / tempoAtividade, score_credito = 500 + 15 * (tempoAtividade - 1) - 50 * List(empresa, "contas_a_pagar").Count(x => (int)x["rodada_vencto"] < rodada) });
         }
-        static JObject Pers(RequestContext c, JObject p)
+        static JObject PersonagemJson(RequestContext c, JObject personagem)
         {
-            var u = c.Users.First(u => u["personagens"].Contains(p));
-            var o = Strip(p); o["patrimonio"] = Patrimonio(p); o["aposentadoria"] = p["aposentadoria"]; o["usuario"] = u["usuario"]; o["inventario"] = Inv(c, u, "p" + p["id_personagem"]);
+            var user = c.Users.First(u => u["personagens"].Contains(personagem));
+            var json = Strip(personagem); json["patrimonio"] = Patrimonio(personagem); json["aposentadoria"] = personagem["aposentadoria"]; json["usuario"] = user["usuario"]; json["inventario"] = InventarioJson(c, user, "p" + personagem["id_personagem"]);
             var all = c.Chars.ToList();
-            o["rank_dinheiro"] = all.Count(x => (double)x["dinheiro"] > (double)p["dinheiro"]) + 1;
-            o["rank_patrimonio"] = all.Count(x => Patrimonio(x) > Patrimonio(p)) + 1;
-            return o;
+            json["rank_dinheiro"] = all.Count(x => (double)x["dinheiro"] > (double)personagem["dinheiro"]) + 1;
+            json["rank_patrimonio"] = all.Count(x => Patrimonio(x) > Patrimonio(personagem)) + 1;
+            return json;
         }
 
-        static JObject Emp(RequestContext c, JObject e) { var o = Strip(e); o["qtde_funcionarios"] = List(e, "funcionarios").Count; return o; }
+        static JObject EmpresaJson(RequestContext c, JObject empresa) { var json = Strip(empresa); json["qtde_funcionarios"] = List(empresa, "funcionarios").Count; return json; }
 
-        static JObject SetInv(RequestContext c, JObject item, int equipped, int? idp, int? ide)
+        static JObject SetItemEquipado(RequestContext c, JObject item, int equipped, int? idPersonagem, int? idEmpresa)
         {
-            string key = idp != null ? "p" + idp : ide != null ? "e" + ide : null;
+            string key = idPersonagem != null ? "p" + idPersonagem : idEmpresa != null ? "e" + idEmpresa : null;
             if (equipped == 1 && key != null)
             {
                 foreach (var o in List(c.User, "inventario").Children<JObject>().Where(o => (string)o["em"] == key && (int)o["item"]["id_tipo_cosmetico"] == (int)item["item"]["id_tipo_cosmetico"])) o["em"] = null;
@@ -86,12 +86,12 @@ namespace PriteMex.GameServer
                 var p = (JObject)c.World["novo_personagem"].DeepClone();
                 p["id_personagem"] = c.NextId(); p["nome"] = c["nome"]; p["sobrenome"] = c["sobrenome"];
                 List(c.User, "personagens").Add(p); c.User["atual"] = p["id_personagem"]; c.Personagem = p;
-                return new { personagem = Pers(c, p) };
+                return new { personagem = PersonagemJson(c, p) };
             };
-            handlers["getPersonagens"] = c => new { personagens = c.User["personagens"].Children<JObject>().Select(p => Pers(c, p)) };
+            handlers["getPersonagens"] = c => new { personagens = c.User["personagens"].Children<JObject>().Select(p => PersonagemJson(c, p)) };
             handlers["deletarPersonagem"] = c =>
             {
-                find(c, c.BodyInt("id_personagem")).Remove();
+                PersonagemDoUsuario(c, c.BodyInt("id_personagem")).Remove();
                 if ((int?)c.User["atual"] == c.BodyInt("id_personagem")) c.User["atual"] = c.User["personagens"].FirstOrDefault()?["id_personagem"];
                 return new { };
             };
@@ -104,54 +104,54 @@ namespace PriteMex.GameServer
             };
             handlers["getDadosPersonagem"] = c =>
             {
-                var p = find(c, c.PathInt(0)); c.User["atual"] = p["id_personagem"]; c.Personagem = p;
-                return new { rodada = c.World["rodada"], acesso_antecipado = c.User["acesso_antecipado"] ?? 0, personagem = Pers(c, p), fluxo_caixa = List(p, "fluxo_caixa"), evolucao_patrimonial = List(p, "evolucao_patrimonial"), qtde_empresas = List(p, "empresas").Count };
+                var p = PersonagemDoUsuario(c, c.PathInt(0)); c.User["atual"] = p["id_personagem"]; c.Personagem = p;
+                return new { rodada = c.World["rodada"], acesso_antecipado = c.User["acesso_antecipado"] ?? 0, personagem = PersonagemJson(c, p), fluxo_caixa = List(p, "fluxo_caixa"), evolucao_patrimonial = List(p, "evolucao_patrimonial"), qtde_empresas = List(p, "empresas").Count };
             };
             handlers["getPersonagemAlertas"] = c => new { alertas = List(c.CurrentPersonagem, "alertas") };
             handlers["getNovidades"] = c => new { alertas = c.World["novidades"] };
 
-            Func<RequestContext, object> inv = c => new { inventario = Inv(c, c.User, c.PathArgs.Length > 0 && c.PathInt(0) > 0 ? "p" + c.PathInt(0) : "p" + c.CurrentPersonagem["id_personagem"]), itens = Inv(c, c.User, "") };
+            Func<RequestContext, object> inv = c => new { inventario = InventarioJson(c, c.User, c.PathArgs.Length > 0 && c.PathInt(0) > 0 ? "p" + c.PathInt(0) : "p" + c.CurrentPersonagem["id_personagem"]), itens = InventarioJson(c, c.User, "") };
             handlers["getUsuarioInventario"] = inv; handlers["getPersonagemInventario"] = inv;
-            handlers["getEmpresaInventario"] = c => new { inventario = Inv(c, c.User, "e" + c.Empresa()["id_empresa"]) };
+            handlers["getEmpresaInventario"] = c => new { inventario = InventarioJson(c, c.User, "e" + c.Empresa()["id_empresa"]) };
             handlers["setInventarioItem"] = c =>
             {
                 var item = Find(c.World["cosmeticos"], "id_cosmetico", c.PathInt(0), "item-invalido");
                 List(c.User, "inventario").Add(new JObject { ["id_inventario_item"] = c.NextId(), ["id_usuario"] = 1, ["quantity"] = c["quantity"], ["quantity_used"] = 0, ["item"] = item.DeepClone() });
-                return new { inventario = Inv(c, c.User, "") };
+                return new { inventario = InventarioJson(c, c.User, "") };
             };
             Func<RequestContext, object> alter = c =>
             {
                 var it = Find(c.User["inventario"], "id_inventario_item", c.PathInt(0), "item-invalido");
                 if (c["quantity"]?.Type is JTokenType.Integer or JTokenType.Float) it["quantity"] = c["quantity"];
-                SetInv(c, it, c.BodyInt("equipped"), (int?)c["id_personagem"], (int?)c["id_empresa"]);
+                SetItemEquipado(c, it, c.BodyInt("equipped"), (int?)c["id_personagem"], (int?)c["id_empresa"]);
                 return new { };
             };
             handlers["alterInventarioItem"] = alter; handlers["updateInventarioItem"] = alter;
             handlers["updateInventarioItens"] = c =>
             {
-                int? idp = (int?)c["id_personagem"], ide = (int?)c["id_empresa"];
-                foreach (var i in List(c.Body, "itens").Children<JObject>()) SetInv(c, Find(c.User["inventario"], "id_inventario_item", i["id_inventario_item"], "item-invalido"), (int?)i["equipped"] ?? 0, idp, ide);
-                var key = idp != null ? "p" + idp : "e" + ide;
-                return new { personagem = idp ?? 0, inventario = Inv(c, c.User, key), itens = Inv(c, c.User, key) };
+                int? idPersonagem = (int?)c["id_personagem"], idEmpresa = (int?)c["id_empresa"];
+                foreach (var i in List(c.Body, "itens").Children<JObject>()) SetItemEquipado(c, Find(c.User["inventario"], "id_inventario_item", i["id_inventario_item"], "item-invalido"), (int?)i["equipped"] ?? 0, idPersonagem, idEmpresa);
+                var key = idPersonagem != null ? "p" + idPersonagem : "e" + idEmpresa;
+                return new { personagem = idPersonagem ?? 0, inventario = InventarioJson(c, c.User, key), itens = InventarioJson(c, c.User, key) };
             };
             handlers["removeInventarioItem"] = c => { Find(c.User["inventario"], "id_inventario_item", c.PathInt(0), "item-invalido").Remove(); return new { }; };
 
             handlers["getRankingsPersonagens"] = c =>
             {
                 var byPat = (c.PathArgs.FirstOrDefault() ?? "").StartsWith("p");
-                var list = c.Chars.Select(p => Pers(c, p)).OrderByDescending(p => (double)p[byPat ? "patrimonio" : "dinheiro"]).ToList();
+                var list = c.Chars.Select(p => PersonagemJson(c, p)).OrderByDescending(p => (double)p[byPat ? "patrimonio" : "dinheiro"]).ToList();
                 return new { personagens = list, rank_personagem = c.Personagem == null ? 0 : list.FindIndex(p => (int)p["id_personagem"] == (int)c.Personagem["id_personagem"]) + 1 };
             };
             handlers["getRankingPersonagemInfo"] = c =>
             {
                 var p = c.Chars.FirstOrDefault(p => (int)p["id_personagem"] == c.PathInt(0)) ?? throw new Fail("personagem-invalido");
-                return new { personagem = Pers(c, p), empresas = List(p, "empresas").Children<JObject>().Select(e => Emp(c, e)) };
+                return new { personagem = PersonagemJson(c, p), empresas = List(p, "empresas").Children<JObject>().Select(e => EmpresaJson(c, e)) };
             };
             handlers["getRankingEmpresaInfo"] = c =>
             {
                 var e = c.Biz.FirstOrDefault(e => (int)e["id_empresa"] == c.PathInt(0)) ?? throw new Fail("empresa-invalida");
                 var u = c.Users.First(u => u["personagens"].Children().Any(p => List(p, "empresas").Contains(e)));
-                return new { metricas = Metricas(c, e), inventario = Inv(c, u, "e" + e["id_empresa"]) };
+                return new { metricas = Metricas(c, e), inventario = InventarioJson(c, u, "e" + e["id_empresa"]) };
             };
 
             handlers["getDadosLoja"] = c => Json.Merge((JObject)c.World["loja"].DeepClone(), new { saldo = c.User["diamantes"] });
@@ -184,6 +184,6 @@ namespace PriteMex.GameServer
             };
         }
 
-        static JObject find(RequestContext c, int id) => c.User["personagens"].Children<JObject>().FirstOrDefault(p => (int)p["id_personagem"] == id) ?? throw new Fail("personagem-invalido");
+        static JObject PersonagemDoUsuario(RequestContext c, int id) => c.User["personagens"].Children<JObject>().FirstOrDefault(p => (int)p["id_personagem"] == id) ?? throw new Fail("personagem-invalido");
     }
 }

@@ -13,7 +13,7 @@ namespace PriteMex.GameServer
             return handlers;
         }
 
-        static JObject Rede(RequestContext c, JObject r) => Json.Merge(Strip(r), new { empresa_ativa_idx = 0, empresas = c.Units(r).Select(e => Json.Merge(Emp(c, e), new { inventario = Inv(c, c.User, "e" + e["id_empresa"]) })) });
+        static JObject Rede(RequestContext c, JObject r) => Json.Merge(Strip(r), new { empresa_ativa_idx = 0, empresas = c.Units(r).Select(e => Json.Merge(EmpresaJson(c, e), new { inventario = InventarioJson(c, c.User, "e" + e["id_empresa"]) })) });
         static IEnumerable<JObject> Unchained(RequestContext c) => List(c.CurrentPersonagem, "empresas").Children<JObject>().Where(e => !List(c.CurrentPersonagem, "redes").Any(r => r["empresas_ids"].Any(i => (int)i == (int)e["id_empresa"])));
         static IEnumerable<JObject> Offers(RequestContext c, string k, JObject e) => c.World[k].Children<JObject>().Where(o => o["id_ramo_atividade"] == null || (int)o["id_ramo_atividade"] == (int)e["id_ramo_atividade"]);
         static JObject Estoque(JObject e, IEnumerable<JToken> ps = null) { ps ??= List(e, "produtos"); return new() { ["qtde_produtos"] = (int)ps.Sum(p => (double)p["qtde_estoque"]), ["max_produtos"] = List(e, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "estoque")?["capacidade"] ?? 1000, ["vr_total_custo"] = ps.Sum(p => (double)p["qtde_estoque"] * (double)p["vr_un_custo"]), ["qualidade_media"] = ps.Select(p => (double)p["qualidade"]).DefaultIfEmpty(0).Average() }; }
@@ -50,8 +50,8 @@ namespace PriteMex.GameServer
 
         static void AddBusiness(Dictionary<string, Func<RequestContext, object>> handlers)
         {
-            handlers["getPersonagemRedesEmpresas"] = c => new { redes = List(c.CurrentPersonagem, "redes").Children<JObject>().Select(r => Rede(c, r)).Concat(c.PathInt(0) == 1 ? Unchained(c).Select(e => new JObject { ["id_rede"] = 0, ["drede"] = e["nome_fantasia"], ["id_ramo_atividade"] = e["id_ramo_atividade"], ["dramo_atividade"] = e["dramo_atividade"], ["dinheiro"] = e["dinheiro"], ["empresa_ativa_idx"] = 0, ["empresas"] = new JArray(Emp(c, e)) }) : []) };
-            handlers["getPersonagemEmpresasSemRede"] = c => new { empresas = Unchained(c).Select(e => Emp(c, e)) };
+            handlers["getPersonagemRedesEmpresas"] = c => new { redes = List(c.CurrentPersonagem, "redes").Children<JObject>().Select(r => Rede(c, r)).Concat(c.PathInt(0) == 1 ? Unchained(c).Select(e => new JObject { ["id_rede"] = 0, ["drede"] = e["nome_fantasia"], ["id_ramo_atividade"] = e["id_ramo_atividade"], ["dramo_atividade"] = e["dramo_atividade"], ["dinheiro"] = e["dinheiro"], ["empresa_ativa_idx"] = 0, ["empresas"] = new JArray(EmpresaJson(c, e)) }) : []) };
+            handlers["getPersonagemEmpresasSemRede"] = c => new { empresas = Unchained(c).Select(e => EmpresaJson(c, e)) };
             handlers["getRegioes"] = c => new { regioes = c.World["regioes"] };
             handlers["getRegiao"] = c => { var r = Find(c.World["regioes"], "id_regiao", c.PathInt(0), "regiao-invalida"); return new { regiao = Strip(r), faixas_renda = r["faixas_renda"], faixas_etarias = r["faixas_etarias"] }; };
             handlers["searchOfertasEmpresa"] = c =>
@@ -96,7 +96,7 @@ namespace PriteMex.GameServer
                 if (own != null) own["id_empresa"] = e["id_empresa"];
                 if (preco > 0) { if (seller != null) seller["dinheiro"] = (double)seller["dinheiro"] + preco; im.Remove(); im["vr_compra"] = preco; im["vr_venda"] = null; im["id_empresa"] = e["id_empresa"]; List(c.CurrentPersonagem, "propriedades").Add(im); }
                 List(c.CurrentPersonagem, "empresas").Add(e);
-                return Json.Merge(r, new { empresa = Emp(c, e) });
+                return Json.Merge(r, new { empresa = EmpresaJson(c, e) });
             };
             handlers["getEmpresaModulos"] = c =>
             {
@@ -133,7 +133,7 @@ namespace PriteMex.GameServer
                 if (im.Parent != c.CurrentPersonagem["propriedades"]) { var seller = c.Chars.FirstOrDefault(p => p["propriedades"] == im.Parent); if (seller != null) seller["dinheiro"] = (double)seller["dinheiro"] + preco; im.Remove(); im["vr_compra"] = preco; im["vr_venda"] = null; im["dt_venda"] = null; List(c.CurrentPersonagem, "propriedades").Add(im); }
                 foreach (var o in List(c.CurrentPersonagem, "propriedades").Where(o => (int?)o["id_empresa"] == (int)e["id_empresa"])) o["id_empresa"] = null;
                 im["id_empresa"] = e["id_empresa"];
-                return Json.Merge(r, new { empresa = Emp(c, e) });
+                return Json.Merge(r, new { empresa = EmpresaJson(c, e) });
             };
             handlers["getReestruturacaoImovel"] = c =>
             {

@@ -27,7 +27,7 @@ namespace PriteMex.GameServer
             handlers["getEmpresaContasAPagar"] = c => { var e = c.Empresa(); return new { dinheiro = e["dinheiro"], contas_a_pagar = Rodadas(c, List(e, "contas_a_pagar").Concat(List(e, "contas_pagas")).Cast<JObject>(), true), assistente_financeiro = List(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == 3) }; };
             handlers["getEmpresaContasAPagarAssistente"] = c => { var e = c.Empresa(); return new { contas_a_pagar = Rodadas(c, List(e, "contas_a_pagar").Concat(List(e, "contas_pagas")).Cast<JObject>(), false) }; };
             handlers["getEmpresaContasAReceber"] = c => { var e = c.Empresa(); return new { dinheiro = e["dinheiro"], contas_a_receber = Group(List(e, "contas_a_receber").Children<JObject>(), "contas_a_receber") }; };
-            handlers["pagarContaEmpresa"] = c => { var e = c.Empresa(); var r = PayBills(c, [(e, Find(e["contas_a_pagar"], "id_conta", c["id_conta"], "conta-invalida"))], e); return Json.Merge(r, new { empresa = Emp(c, e) }); };
+            handlers["pagarContaEmpresa"] = c => { var e = c.Empresa(); var r = PayBills(c, [(e, Find(e["contas_a_pagar"], "id_conta", c["id_conta"], "conta-invalida"))], e); return Json.Merge(r, new { empresa = EmpresaJson(c, e) }); };
             handlers["pagarTipoContaEmpresaAssistente"] = c => { var e = c.Empresa(); return PayBills(c, List(e, "contas_a_pagar").Children<JObject>().Where(b => (int)b["rodada_vencto"] == c.BodyInt("rodada_vencto") && Sel(c["contas_selecionadas"], b)).Select(b => (e, b)), e); };
             handlers["transferirDinheiroEmpresa"] = c =>
             {
