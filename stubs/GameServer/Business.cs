@@ -13,35 +13,35 @@ namespace PriteMex.GameServer
             return handlers;
         }
 
-        static JObject Rede(RequestContext c, JObject r) => Json.Merge(Strip(r), new { empresa_ativa_idx = 0, empresas = c.Units(r).Select(e => Json.Merge(EmpresaJson(c, e), new { inventario = InventarioJson(c, c.User, "e" + e["id_empresa"]) })) });
+        static JObject RedeJson(RequestContext c, JObject rede) => Json.Merge(Strip(rede), new { empresa_ativa_idx = 0, empresas = c.Units(rede).Select(e => Json.Merge(EmpresaJson(c, e), new { inventario = InventarioJson(c, c.User, "e" + e["id_empresa"]) })) });
         static IEnumerable<JObject> Unchained(RequestContext c) => List(c.CurrentPersonagem, "empresas").Children<JObject>().Where(e => !List(c.CurrentPersonagem, "redes").Any(r => r["empresas_ids"].Any(i => (int)i == (int)e["id_empresa"])));
-        static IEnumerable<JObject> Offers(RequestContext c, string k, JObject e) => c.World[k].Children<JObject>().Where(o => o["id_ramo_atividade"] == null || (int)o["id_ramo_atividade"] == (int)e["id_ramo_atividade"]);
-        static JObject Estoque(JObject e, IEnumerable<JToken> ps = null) { ps ??= List(e, "produtos"); return new() { ["qtde_produtos"] = (int)ps.Sum(p => (double)p["qtde_estoque"]), ["max_produtos"] = List(e, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "estoque")?["capacidade"] ?? 1000, ["vr_total_custo"] = ps.Sum(p => (double)p["qtde_estoque"] * (double)p["vr_un_custo"]), ["qualidade_media"] = ps.Select(p => (double)p["qualidade"]).DefaultIfEmpty(0).Average() }; }
-        static JObject Area(JObject e, JObject a)
+        static IEnumerable<JObject> Offers(RequestContext c, string key, JObject empresa) => c.World[key].Children<JObject>().Where(o => o["id_ramo_atividade"] == null || (int)o["id_ramo_atividade"] == (int)empresa["id_ramo_atividade"]);
+        static JObject Estoque(JObject empresa, IEnumerable<JToken> produtos = null) { produtos ??= List(empresa, "produtos"); return new() { ["qtde_produtos"] = (int)produtos.Sum(p => (double)p["qtde_estoque"]), ["max_produtos"] = List(empresa, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "estoque")?["capacidade"] ?? 1000, ["vr_total_custo"] = produtos.Sum(p => (double)p["qtde_estoque"] * (double)p["vr_un_custo"]), ["qualidade_media"] = produtos.Select(p => (double)p["qualidade"]).DefaultIfEmpty(0).Average() }; }
+        static JObject Area(JObject empresa, JObject area)
         {
-            var ps = List(e, "produtos").Where(p => (int?)p["id_tipo_area_venda"] == (int)a["id_tipo_area_venda"]).ToList();
-            double custo = ps.Sum(p => (double)p["qtde_area_venda"] * (double)p["vr_un_custo"]), venda = ps.Sum(p => (double)p["qtde_area_venda"] * (double)p["vr_un_venda"]);
-            return Json.Merge((JObject)a.DeepClone(), new { qtde_produtos = (int)ps.Sum(p => (double)p["qtde_area_venda"]), vr_total_custo = custo, vr_total_venda = venda, lucro_esperado = venda - custo, margem_lucro = custo > 0 ? (venda - custo) / custo * 100 : 0 });
+            var produtos = List(empresa, "produtos").Where(p => (int?)p["id_tipo_area_venda"] == (int)area["id_tipo_area_venda"]).ToList();
+            double custo = produtos.Sum(p => (double)p["qtde_area_venda"] * (double)p["vr_un_custo"]), venda = produtos.Sum(p => (double)p["qtde_area_venda"] * (double)p["vr_un_venda"]);
+            return Json.Merge((JObject)area.DeepClone(), new { qtde_produtos = (int)produtos.Sum(p => (double)p["qtde_area_venda"]), vr_total_custo = custo, vr_total_venda = venda, lucro_esperado = venda - custo, margem_lucro = custo > 0 ? (venda - custo) / custo * 100 : 0 });
         }
 
         // a restructuring pays each level bought (niveis_reestruturacao above 0); capacities go between base (level 1) and current by the levels
-        static double Reestr(JToken l) => l?.Sum(s => ((double?)s["upgrade_custo"] ?? 0) * Math.Max((int?)s["niveis_reestruturacao"] ?? 0, 0)) ?? 0;
-        static JArray Niveis(JToken l, int sign) => new(l.Select(s => { int da = (int)s["proxima_area"] - (int)s["area"], a = (int)s["area"] + sign * da * ((int)s["nivel"] - 1); return Json.Merge((JObject)s.DeepClone(), new { capacidade = (int)s["capacidade"] + sign * ((int?)s["upgrade_capacidade"] ?? 0) * ((int)s["nivel"] - 1), area = a, proxima_area = a + da, niveis_reestruturacao = 0 }); }).Select(s => Json.Merge(s, new { proxima_capacidade = (int)s["capacidade"] + ((int?)s["upgrade_capacidade"] ?? 0) })));
+        static double CustoReestruturacao(JToken estruturas) => estruturas?.Sum(s => ((double?)s["upgrade_custo"] ?? 0) * Math.Max((int?)s["niveis_reestruturacao"] ?? 0, 0)) ?? 0;
+        static JArray Niveis(JToken estruturas, int sign) => new(estruturas.Select(s => { int da = (int)s["proxima_area"] - (int)s["area"], a = (int)s["area"] + sign * da * ((int)s["nivel"] - 1); return Json.Merge((JObject)s.DeepClone(), new { capacidade = (int)s["capacidade"] + sign * ((int?)s["upgrade_capacidade"] ?? 0) * ((int)s["nivel"] - 1), area = a, proxima_area = a + da, niveis_reestruturacao = 0 }); }).Select(s => Json.Merge(s, new { proxima_capacidade = (int)s["capacidade"] + ((int?)s["upgrade_capacidade"] ?? 0) })));
 
         // where a business can go: the character's free properties (nothing to pay), the market and other players' listings; no structures means the base ones
         static IEnumerable<JObject> Livres(RequestContext c) => List(c.CurrentPersonagem, "propriedades").Children<JObject>().Where(a => a["id_empresa"] == null || a["id_empresa"].Type == JTokenType.Null);
         static IEnumerable<JObject> Anuncios(RequestContext c) => c.Chars.Where(p => p != c.Personagem).SelectMany(p => List(p, "propriedades").Children<JObject>()).Where(a => a["vr_venda"]?.Type is JTokenType.Float or JTokenType.Integer);
         static JObject Imovel(RequestContext c, int id) => Livres(c).Concat(c.World["imoveis"].Children<JObject>()).Concat(Anuncios(c)).FirstOrDefault(a => (int)a["id_ativo"] == id);
-        static double Preco(RequestContext c, JObject im) => im == null || im.Parent == c.CurrentPersonagem["propriedades"] ? 0 : (double?)im["vr_venda"] ?? 0;
-        static JToken Estr(RequestContext c, JToken im) => im?["estruturas"] is JArray { Count: > 0 } l ? l : c.World["estruturas"];
+        static double Preco(RequestContext c, JObject imovel) => imovel == null || imovel.Parent == c.CurrentPersonagem["propriedades"] ? 0 : (double?)imovel["vr_venda"] ?? 0;
+        static JToken EstruturasImovel(RequestContext c, JToken imovel) => imovel?["estruturas"] is JArray { Count: > 0 } estruturas ? estruturas : c.World["estruturas"];
 
         // what closing settles: the business's cash (C), its bills and the services' cancellation fees (D), and the total (T) the character receives
-        static List<JObject> Contas(JObject e)
+        static List<JObject> Contas(JObject empresa)
         {
-            var l = new List<JObject> { new() { ["descricao"] = "Business cash", ["valor"] = e["dinheiro"], ["tipo"] = "C" } };
-            l.AddRange(List(e, "contas_a_pagar").Select(b => new JObject { ["descricao"] = b["descricao"], ["valor"] = -(double)b["valor"], ["tipo"] = "D" }));
-            l.AddRange(List(e, "servicos").Select(s => new JObject { ["descricao"] = "Cancel " + s["dservico"], ["valor"] = -((double?)s["vr_cancelamento"] ?? 0), ["tipo"] = "D" }));
-            l.Add(new JObject { ["descricao"] = "Total", ["valor"] = l.Sum(x => (double)x["valor"]), ["tipo"] = "T" }); return l;
+            var contas = new List<JObject> { new() { ["descricao"] = "Business cash", ["valor"] = empresa["dinheiro"], ["tipo"] = "C" } };
+            contas.AddRange(List(empresa, "contas_a_pagar").Select(b => new JObject { ["descricao"] = b["descricao"], ["valor"] = -(double)b["valor"], ["tipo"] = "D" }));
+            contas.AddRange(List(empresa, "servicos").Select(s => new JObject { ["descricao"] = "Cancel " + s["dservico"], ["valor"] = -((double?)s["vr_cancelamento"] ?? 0), ["tipo"] = "D" }));
+            contas.Add(new JObject { ["descricao"] = "Total", ["valor"] = contas.Sum(x => (double)x["valor"]), ["tipo"] = "T" }); return contas;
         }
 
         // the building that comes with an offer (id_ativo 0), listed first when founding a business
@@ -50,7 +50,7 @@ namespace PriteMex.GameServer
 
         static void AddBusiness(Dictionary<string, Func<RequestContext, object>> handlers)
         {
-            handlers["getPersonagemRedesEmpresas"] = c => new { redes = List(c.CurrentPersonagem, "redes").Children<JObject>().Select(r => Rede(c, r)).Concat(c.PathInt(0) == 1 ? Unchained(c).Select(e => new JObject { ["id_rede"] = 0, ["drede"] = e["nome_fantasia"], ["id_ramo_atividade"] = e["id_ramo_atividade"], ["dramo_atividade"] = e["dramo_atividade"], ["dinheiro"] = e["dinheiro"], ["empresa_ativa_idx"] = 0, ["empresas"] = new JArray(EmpresaJson(c, e)) }) : []) };
+            handlers["getPersonagemRedesEmpresas"] = c => new { redes = List(c.CurrentPersonagem, "redes").Children<JObject>().Select(r => RedeJson(c, r)).Concat(c.PathInt(0) == 1 ? Unchained(c).Select(e => new JObject { ["id_rede"] = 0, ["drede"] = e["nome_fantasia"], ["id_ramo_atividade"] = e["id_ramo_atividade"], ["dramo_atividade"] = e["dramo_atividade"], ["dinheiro"] = e["dinheiro"], ["empresa_ativa_idx"] = 0, ["empresas"] = new JArray(EmpresaJson(c, e)) }) : []) };
             handlers["getPersonagemEmpresasSemRede"] = c => new { empresas = Unchained(c).Select(e => EmpresaJson(c, e)) };
             handlers["getRegioes"] = c => new { regioes = c.World["regioes"] };
             handlers["getRegiao"] = c => { var r = Find(c.World["regioes"], "id_regiao", c.PathInt(0), "regiao-invalida"); return new { regiao = Strip(r), faixas_renda = r["faixas_renda"], faixas_etarias = r["faixas_etarias"] }; };
@@ -69,7 +69,7 @@ namespace PriteMex.GameServer
             handlers["searchOfertasImoveis"] = c => new
             {
                 ofertas = (c.BodyInt("propriedades_personagem") == 1 ? Livres(c) : Padrao(c).Concat(c.World["imoveis"].Concat(Anuncios(c))))
-                    .Select(a => Json.Merge((JObject)a.DeepClone(), new { estruturas = Estr(c, a), dimobiliaria = (string)a["dimobiliaria"] ?? "Market" }))
+                    .Select(a => Json.Merge((JObject)a.DeepClone(), new { estruturas = EstruturasImovel(c, a), dimobiliaria = (string)a["dimobiliaria"] ?? "Market" }))
             };
             handlers["fundarEmpresa"] = c =>
             {
@@ -90,7 +90,7 @@ namespace PriteMex.GameServer
                 {
                     ["id_empresa"] = c.NextId(), ["nome_fantasia"] = nome, ["id_ativo"] = im["id_ativo"], ["area_util_total"] = im["area_util_total"], ["area_util_construida"] = im["area_util_construida"], ["id_regiao"] = im["id_regiao"], ["dregiao"] = im["dregiao"],
                     ["id_ramo_atividade"] = of["id_ramo_atividade"], ["dramo_atividade"] = of["dramo_atividade"], ["id_segmento"] = of["id_segmento"], ["dsegmento"] = of["dsegmento"],
-                    ["dinheiro"] = 0.0, ["rodada_fundacao"] = c.World["rodada"], ["valuation"] = of["valor"], ["status_type"] = "ok", ["status_msg"] = "Open", ["avaliacao_geral"] = null, ["estruturas"] = Estr(c, im).DeepClone(),
+                    ["dinheiro"] = 0.0, ["rodada_fundacao"] = c.World["rodada"], ["valuation"] = of["valor"], ["status_type"] = "ok", ["status_msg"] = "Open", ["avaliacao_geral"] = null, ["estruturas"] = EstruturasImovel(c, im).DeepClone(),
                     ["areas_venda"] = (int)of["id_segmento"] == 1 ? c.World["areas_venda"].DeepClone() : new JArray(), ["formas_pagto"] = c.World["tipos_pagto"].DeepClone()
                 };
                 if (own != null) own["id_empresa"] = e["id_empresa"];
@@ -102,15 +102,15 @@ namespace PriteMex.GameServer
             {
                 var e = c.Empresa(); int seg = (int)e["id_segmento"];
                 var rede = List(c.CurrentPersonagem, "redes").Children<JObject>().FirstOrDefault(r => r["empresas_ids"].Any(i => (int)i == (int)e["id_empresa"]));
-                JObject M(string k, string d, string prop, object v) => new() { ["cmodulo"] = k, ["dmodulo"] = d, [prop] = v == null ? null : JToken.FromObject(v) };
-                var mods = new List<JObject> { M("info", "Business", "info", new { nome_fantasia = e["nome_fantasia"], segmento_ramo = e["dramo_atividade"], avaliacao_geral = e["avaliacao_geral"], status = e["status_msg"], qtde_novas_atividades = List(e, "atividades").Count(a => (int?)a["lido"] != 1), qtde_novos_alertas = List(e, "alertas").Count(a => (int?)a["lido"] != 1), config_pagamentos = seg == 1, rede = rede == null ? null : Json.Merge(Rede(c, rede), new { empresa_ativa_idx = rede["empresas_ids"].Select(i => (int)i).ToList().IndexOf((int)e["id_empresa"]) }) }) };
-                if (seg == 1) { mods.Add(M("mostruario", "Showcase", "mostruario", List(e, "areas_venda").Children<JObject>().Select(a => Area(e, a)).FirstOrDefault())); mods.Add(M("estoque", "Storage", "estoque", Estoque(e))); }
-                if (seg == 2) mods.Add(M("bank_emprestimos", "Loans", "bank_emprestimos", BankSummary(e)));
-                if (seg == 3) { mods.Add(M("ofertas_imobiliarias", "Offers", "ofertas_imobiliarias", ImobSummary(c, e))); mods.Add(M("ativos_imobiliarios", "Assets", "ativos_imobiliarios", ImobAssets(e))); }
-                mods.Add(M("funcionarios", "Employees", "funcionarios", new { qtde_funcionarios = List(e, "funcionarios").Count, qualidade_media = List(e, "funcionarios").Select(f => (double)f["qualidade"]).DefaultIfEmpty(0).Average(), max_funcionarios = e["max_funcionarios"] ?? 10 }));
-                mods.Add(M("servicos", "Services", "servicos", new { tipos_servico = List(e, "servicos").GroupBy(s => (string)s["dtipo_servico"]).Select(g => new { dtipo_servico = g.Key, qtde_contratos = g.Count(), vr_contratos = g.Sum(s => (double)s["vr_rodada"]) }) }));
-                mods.Add(M("estrutura", "Structures", "estruturas", new { estruturas = List(e, "estruturas") }));
-                mods.Add(M("financeiro", "Finances", "financeiro", new { fluxo_caixa = List(e, "fluxo_caixa") }));
+                JObject Modulo(string codigo, string descricao, string prop, object valor) => new() { ["cmodulo"] = codigo, ["dmodulo"] = descricao, [prop] = valor == null ? null : JToken.FromObject(valor) };
+                var mods = new List<JObject> { Modulo("info", "Business", "info", new { nome_fantasia = e["nome_fantasia"], segmento_ramo = e["dramo_atividade"], avaliacao_geral = e["avaliacao_geral"], status = e["status_msg"], qtde_novas_atividades = List(e, "atividades").Count(a => (int?)a["lido"] != 1), qtde_novos_alertas = List(e, "alertas").Count(a => (int?)a["lido"] != 1), config_pagamentos = seg == 1, rede = rede == null ? null : Json.Merge(RedeJson(c, rede), new { empresa_ativa_idx = rede["empresas_ids"].Select(i => (int)i).ToList().IndexOf((int)e["id_empresa"]) }) }) };
+                if (seg == 1) { mods.Add(Modulo("mostruario", "Showcase", "mostruario", List(e, "areas_venda").Children<JObject>().Select(a => Area(e, a)).FirstOrDefault())); mods.Add(Modulo("estoque", "Storage", "estoque", Estoque(e))); }
+                if (seg == 2) mods.Add(Modulo("bank_emprestimos", "Loans", "bank_emprestimos", BankSummary(e)));
+                if (seg == 3) { mods.Add(Modulo("ofertas_imobiliarias", "Offers", "ofertas_imobiliarias", ImobSummary(c, e))); mods.Add(Modulo("ativos_imobiliarios", "Assets", "ativos_imobiliarios", ImobAssets(e))); }
+                mods.Add(Modulo("funcionarios", "Employees", "funcionarios", new { qtde_funcionarios = List(e, "funcionarios").Count, qualidade_media = List(e, "funcionarios").Select(f => (double)f["qualidade"]).DefaultIfEmpty(0).Average(), max_funcionarios = e["max_funcionarios"] ?? 10 }));
+                mods.Add(Modulo("servicos", "Services", "servicos", new { tipos_servico = List(e, "servicos").GroupBy(s => (string)s["dtipo_servico"]).Select(g => new { dtipo_servico = g.Key, qtde_contratos = g.Count(), vr_contratos = g.Sum(s => (double)s["vr_rodada"]) }) }));
+                mods.Add(Modulo("estrutura", "Structures", "estruturas", new { estruturas = List(e, "estruturas") }));
+                mods.Add(Modulo("financeiro", "Finances", "financeiro", new { fluxo_caixa = List(e, "fluxo_caixa") }));
                 var rel = List(e, "relatorios").LastOrDefault(x => (int?)x["lido"] != 1); if (rel != null) rel["lido"] = 1; // the summary of a new report shows once
                 return new { modulos = mods, dinheiro = e["dinheiro"], rodada = c.World["rodada"], turnos = c.CurrentPersonagem["turnos"], relatorio = rel };
             };
@@ -127,9 +127,9 @@ namespace PriteMex.GameServer
             };
             handlers["trocarImovelEmpresa"] = c =>
             {
-                var e = c.Empresa(); var im = Imovel(c, c.BodyInt("id_ativo")) ?? throw new Fail("imovel-invalido"); var preco = Preco(c, im); var r = c.Pay(preco + Reestr(c["reestruturacao"]), e);
+                var e = c.Empresa(); var im = Imovel(c, c.BodyInt("id_ativo")) ?? throw new Fail("imovel-invalido"); var preco = Preco(c, im); var r = c.Pay(preco + CustoReestruturacao(c["reestruturacao"]), e);
                 foreach (var k in new[] { "id_ativo", "area_util_total", "area_util_construida", "id_regiao", "dregiao" }) e[k] = im[k];
-                e["estruturas"] = Niveis(c["reestruturacao"] is JArray a && a.Count > 0 ? a : Estr(c, im), 1);
+                e["estruturas"] = Niveis(c["reestruturacao"] is JArray a && a.Count > 0 ? a : EstruturasImovel(c, im), 1);
                 if (im.Parent != c.CurrentPersonagem["propriedades"]) { var seller = c.Chars.FirstOrDefault(p => p["propriedades"] == im.Parent); if (seller != null) seller["dinheiro"] = (double)seller["dinheiro"] + preco; im.Remove(); im["vr_compra"] = preco; im["vr_venda"] = null; im["dt_venda"] = null; List(c.CurrentPersonagem, "propriedades").Add(im); }
                 foreach (var o in List(c.CurrentPersonagem, "propriedades").Where(o => (int?)o["id_empresa"] == (int)e["id_empresa"])) o["id_empresa"] = null;
                 im["id_empresa"] = e["id_empresa"];
@@ -140,9 +140,9 @@ namespace PriteMex.GameServer
                 var im = Imovel(c, c.PathInt(0));
                 var e = c.PathArgs.Length > 1 ? List(c.CurrentPersonagem, "empresas").Children<JObject>().FirstOrDefault(x => (int)x["id_empresa"] == c.PathInt(1)) : null;
                 var own = e != null && (int?)e["id_ativo"] == c.PathInt(0); // the business's own building: its structures at base capacity, nothing to pay for the building
-                return new { estruturas = own ? Niveis(e["estruturas"], -1) : Estr(c, im), vr_base = own ? 0 : Preco(c, im) };
+                return new { estruturas = own ? Niveis(e["estruturas"], -1) : EstruturasImovel(c, im), vr_base = own ? 0 : Preco(c, im) };
             };
-            handlers["reestruturarImovelEmpresa"] = c => { var e = c.Empresa(); var r = c.Pay(Reestr(c["reestruturacao"]), e); e["estruturas"] = Niveis(c["reestruturacao"], 1); return r; };
+            handlers["reestruturarImovelEmpresa"] = c => { var e = c.Empresa(); var r = c.Pay(CustoReestruturacao(c["reestruturacao"]), e); e["estruturas"] = Niveis(c["reestruturacao"], 1); return r; };
             handlers["getEmpresaContasParaFechar"] = c => new { contas = Contas(c.Empresa()) };
             handlers["fecharEmpresa"] = c =>
             {
@@ -166,7 +166,7 @@ namespace PriteMex.GameServer
             };
             handlers["demitirFuncionario"] = c => { var e = c.Empresa(); var r = c.Pay(0, e); Find(e["funcionarios"], "id_funcionario", c["id_funcionario"], "funcionario-invalido").Remove(); return r; };
             // the staff of a role as they are now, each with the items last saved for them
-            JArray withRole(JObject e, int cargo, string k, JToken saved) => new(List(e, "funcionarios").Where(f => (int?)f["cargo"]?["id_cargo"] == cargo).Select(f => new JObject { [k] = f, ["itens"] = saved?.FirstOrDefault(x => (int?)x[k]?["id_funcionario"] == (int)f["id_funcionario"])?["itens"] ?? new JArray() }));
+            JArray withRole(JObject empresa, int cargo, string roleKey, JToken saved) => new(List(empresa, "funcionarios").Where(f => (int?)f["cargo"]?["id_cargo"] == cargo).Select(f => new JObject { [roleKey] = f, ["itens"] = saved?.FirstOrDefault(x => (int?)x[roleKey]?["id_funcionario"] == (int)f["id_funcionario"])?["itens"] ?? new JArray() }));
             handlers["getEmpresaFuncaoComprador"] = c =>
             {
                 var e = c.Empresa(); var s = (JObject)(e["comprador"] ??= new JObject { ["id_estrategia"] = 1, ["vr_caixa_minimo"] = 0.0 });

@@ -127,7 +127,7 @@ namespace PriteMex.GameServer
             handlers["pagarContaRedeEmpresas"] = c =>
             {
                 var rd = c.Rede(); var e = c.Units(rd).FirstOrDefault(e => List(e, "contas_a_pagar").Any(b => (int)b["id_conta"] == c.BodyInt("conta"))) ?? throw new Fail("conta-invalida");
-                var r = PayBills(c, [(e, Find(e["contas_a_pagar"], "id_conta", c["conta"]))], rd); return Json.Merge(r, new { rede = Rede(c, rd) });
+                var r = PayBills(c, [(e, Find(e["contas_a_pagar"], "id_conta", c["conta"]))], rd); return Json.Merge(r, new { rede = RedeJson(c, rd) });
             };
             handlers["pagarTipoContaRedeEmpresasAssistente"] = handlers["pagarTipoContaRedeEmpresasGerente"] = c => { var rd = c.Rede(); return PayBills(c, c.Units(rd).SelectMany((e, i) => List(e, "contas_a_pagar").Children<JObject>().Where(b => (int)b["rodada_vencto"] == c.BodyInt("rodada_vencto") && (Sel(c["contas_selecionadas"], b) || c["contas_selecionadas"].Any(s => s.ToString() == b["id_tipo_conta"] + "-" + i))).Select(b => (e, b))).ToList(), rd); };
             handlers["getRedeEmpresasPublicidadesGerente"] = c => { var rd = c.Rede(); return new { servicos = ChainAds(c, rd), gerente_pg_atrasado = SemGerente(c, rd, 2), assistentes = Assistentes(c, rd, 4) }; };
