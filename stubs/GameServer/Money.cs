@@ -6,14 +6,14 @@ namespace PriteMex.GameServer
 {
     public static partial class GameServer
     {
-        static bool Sel(JToken sel, JObject bill) => sel == null || sel.Any(s => s.ToString() == bill["id_tipo_conta"]?.ToString() || s.ToString() == bill["id_conta"]?.ToString());
-        static IEnumerable<JObject> ChainBills(RequestContext c, JObject r) => c.Units(r).Select((e, i) => (e, i)).SelectMany(x => List(x.e, "contas_a_pagar").Concat(List(x.e, "contas_pagas")).Cast<JObject>().Select(b => Json.Merge((JObject)b.DeepClone(), new { ordem_rede = x.i, sigla_rede = x.e["sigla_rede"] ?? r["drede"] })));
+        static bool Selecionada(JToken selecionadas, JObject bill) => selecionadas == null || selecionadas.Any(s => s.ToString() == bill["id_tipo_conta"]?.ToString() || s.ToString() == bill["id_conta"]?.ToString());
+        static IEnumerable<JObject> ChainBills(RequestContext c, JObject rede) => c.Units(rede).Select((e, i) => (e, i)).SelectMany(x => List(x.e, "contas_a_pagar").Concat(List(x.e, "contas_pagas")).Cast<JObject>().Select(b => Json.Merge((JObject)b.DeepClone(), new { ordem_rede = x.i, sigla_rede = x.e["sigla_rede"] ?? rede["drede"] })));
         // a bill list by round: every round with a bill, paid or not, and the current round; pagas keeps the paid bills in the lists
-        static JArray Rodadas(RequestContext c, IEnumerable<JObject> bills, bool pagas) { var l = bills.ToList(); return new(l.Select(b => (int)b["rodada_vencto"]).Append((int)c.World["rodada"]).Distinct().Order().Select(r => new JObject { ["rodada_vencto"] = r, ["contas_a_pagar"] = new JArray(l.Where(b => (int)b["rodada_vencto"] == r && (pagas || b["rodada_pagto"] == null))) })); }
+        static JArray Rodadas(RequestContext c, IEnumerable<JObject> bills, bool pagas) { var list = bills.ToList(); return new(list.Select(b => (int)b["rodada_vencto"]).Append((int)c.World["rodada"]).Distinct().Order().Select(r => new JObject { ["rodada_vencto"] = r, ["contas_a_pagar"] = new JArray(list.Where(b => (int)b["rodada_vencto"] == r && (pagas || b["rodada_pagto"] == null))) })); }
         static IEnumerable<object> Resumo(IEnumerable<JToken> bills) => bills.Where(b => b["rodada_pagto"] == null).GroupBy(b => (int)b["rodada_vencto"]).OrderBy(g => g.Key).Select(g => new { rodada_vencto = g.Key, qtde_contas = g.Count(), vr_contas = g.Sum(b => (double)b["valor"]) });
-        static bool SemGerente(RequestContext c, JObject rd, int cargo) => !Cargos(c, rd).Any(x => (int)x["id_cargo"] == cargo && x["funcionario"]?.Type == JTokenType.Object);
-        static IEnumerable<bool> Assistentes(RequestContext c, JObject rd, int cargo) => c.Units(rd).Select(e => List(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == cargo));
-        static IEnumerable<JObject> ChainAds(RequestContext c, JObject r) => c.Units(r).Select((e, i) => (e, i)).SelectMany(x => List(x.e, "servicos").Children<JObject>().Where(s => (int?)s["id_tipo_servico"] == 2).Select(s => Json.Merge((JObject)s.DeepClone(), new { id_empresa = x.e["id_empresa"], ordem_rede = x.i, sigla_rede = x.e["sigla_rede"] ?? r["drede"] })));
+        static bool SemGerente(RequestContext c, JObject rede, int cargo) => !Cargos(c, rede).Any(x => (int)x["id_cargo"] == cargo && x["funcionario"]?.Type == JTokenType.Object);
+        static IEnumerable<bool> Assistentes(RequestContext c, JObject rede, int cargo) => c.Units(rede).Select(e => List(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == cargo));
+        static IEnumerable<JObject> ChainAds(RequestContext c, JObject rede) => c.Units(rede).Select((e, i) => (e, i)).SelectMany(x => List(x.e, "servicos").Children<JObject>().Where(s => (int?)s["id_tipo_servico"] == 2).Select(s => Json.Merge((JObject)s.DeepClone(), new { id_empresa = x.e["id_empresa"], ordem_rede = x.i, sigla_rede = x.e["sigla_rede"] ?? rede["drede"] })));
         static JObject PayBills(RequestContext c, IEnumerable<(JObject e, JObject b)> bills, JObject src)
         {
             var list = bills.ToList(); var r = c.Pay(list.Sum(x => (double)x.b["valor"]), src);
@@ -28,7 +28,7 @@ namespace PriteMex.GameServer
             handlers["getEmpresaContasAPagarAssistente"] = c => { var e = c.Empresa(); return new { contas_a_pagar = Rodadas(c, List(e, "contas_a_pagar").Concat(List(e, "contas_pagas")).Cast<JObject>(), false) }; };
             handlers["getEmpresaContasAReceber"] = c => { var e = c.Empresa(); return new { dinheiro = e["dinheiro"], contas_a_receber = Group(List(e, "contas_a_receber").Children<JObject>(), "contas_a_receber") }; };
             handlers["pagarContaEmpresa"] = c => { var e = c.Empresa(); var r = PayBills(c, [(e, Find(e["contas_a_pagar"], "id_conta", c["id_conta"], "conta-invalida"))], e); return Json.Merge(r, new { empresa = EmpresaJson(c, e) }); };
-            handlers["pagarTipoContaEmpresaAssistente"] = c => { var e = c.Empresa(); return PayBills(c, List(e, "contas_a_pagar").Children<JObject>().Where(b => (int)b["rodada_vencto"] == c.BodyInt("rodada_vencto") && Sel(c["contas_selecionadas"], b)).Select(b => (e, b)), e); };
+            handlers["pagarTipoContaEmpresaAssistente"] = c => { var e = c.Empresa(); return PayBills(c, List(e, "contas_a_pagar").Children<JObject>().Where(b => (int)b["rodada_vencto"] == c.BodyInt("rodada_vencto") && Selecionada(c["contas_selecionadas"], b)).Select(b => (e, b)), e); };
             handlers["transferirDinheiroEmpresa"] = c =>
             {
                 var e = c.Empresa(); var v = c.BodyDouble("valor"); bool dep = (string)c["tipo_transferencia"] == "D";
@@ -42,7 +42,7 @@ namespace PriteMex.GameServer
             handlers["getEmpresaFormasPagtoResumo"] = c => { var e = c.Empresa(); return new { qtde_formas_pagto = List(e, "formas_pagto").Count(f => f["forma_pagto"]?.Type == JTokenType.Object), qtde_caixas = Caixas(e).Count }; };
             handlers["getEmpresaFormasPagto"] = c => new { formas_pagto = List(c.Empresa(), "formas_pagto") };
             handlers["searchOfertasFormasPagto"] = c => new { ofertas = c.World["ofertas_formas_pagto"].Where(o => (int)o["id_tipo_produto"] == c.BodyInt("id_tipo_produto")) };
-            Func<string, Func<RequestContext, object>> fp = op => c =>
+            Func<string, Func<RequestContext, object>> formaPagto = op => c =>
             {
                 var e = c.Empresa(); var of = Find(c.World["ofertas_formas_pagto"], "id_produto_financeiro", c["id_produto_financeiro"]);
                 var t = Find(e["formas_pagto"], "id_tipo_produto", of["id_tipo_produto"], "oferta-invalida"); var r = c.Pay(0, e);
@@ -50,7 +50,7 @@ namespace PriteMex.GameServer
                 else { if (op == "c") t["forma_pagto"] = of.DeepClone(); t["forma_pagto"]["qtde_parcelas_atual"] = c.BodyInt("qtde_parcelas"); t["forma_pagto"]["perc_juros_parcela"] = c.BodyDouble("perc_juros_parcela"); }
                 return r;
             };
-            handlers["contratarFormasPagto"] = fp("c"); handlers["atualizarFormaPagto"] = fp("u"); handlers["cancelarFormaPagto"] = fp("x");
+            handlers["contratarFormasPagto"] = formaPagto("c"); handlers["atualizarFormaPagto"] = formaPagto("u"); handlers["cancelarFormaPagto"] = formaPagto("x");
             handlers["getEmpresaCaixas"] = c => new { caixas = Caixas(c.Empresa()) };
 
             handlers["getEmpresaServicos"] = c => { var e = c.Empresa(); return new { servicos = List(e, "servicos"), assistente_marketing = List(e, "funcionarios").Any(f => (int?)f["cargo"]?["id_cargo"] == 4) }; };
@@ -129,7 +129,7 @@ namespace PriteMex.GameServer
                 var rd = c.Rede(); var e = c.Units(rd).FirstOrDefault(e => List(e, "contas_a_pagar").Any(b => (int)b["id_conta"] == c.BodyInt("conta"))) ?? throw new Fail("conta-invalida");
                 var r = PayBills(c, [(e, Find(e["contas_a_pagar"], "id_conta", c["conta"]))], rd); return Json.Merge(r, new { rede = RedeJson(c, rd) });
             };
-            handlers["pagarTipoContaRedeEmpresasAssistente"] = handlers["pagarTipoContaRedeEmpresasGerente"] = c => { var rd = c.Rede(); return PayBills(c, c.Units(rd).SelectMany((e, i) => List(e, "contas_a_pagar").Children<JObject>().Where(b => (int)b["rodada_vencto"] == c.BodyInt("rodada_vencto") && (Sel(c["contas_selecionadas"], b) || c["contas_selecionadas"].Any(s => s.ToString() == b["id_tipo_conta"] + "-" + i))).Select(b => (e, b))).ToList(), rd); };
+            handlers["pagarTipoContaRedeEmpresasAssistente"] = handlers["pagarTipoContaRedeEmpresasGerente"] = c => { var rd = c.Rede(); return PayBills(c, c.Units(rd).SelectMany((e, i) => List(e, "contas_a_pagar").Children<JObject>().Where(b => (int)b["rodada_vencto"] == c.BodyInt("rodada_vencto") && (Selecionada(c["contas_selecionadas"], b) || c["contas_selecionadas"].Any(s => s.ToString() == b["id_tipo_conta"] + "-" + i))).Select(b => (e, b))).ToList(), rd); };
             handlers["getRedeEmpresasPublicidadesGerente"] = c => { var rd = c.Rede(); return new { servicos = ChainAds(c, rd), gerente_pg_atrasado = SemGerente(c, rd, 2), assistentes = Assistentes(c, rd, 4) }; };
             handlers["pagarPublicidadesRedeEmpresasGerente"] = c =>
             {
@@ -161,10 +161,10 @@ namespace PriteMex.GameServer
             handlers["demitirFuncionarioRede"] = c => { var rd = c.Rede(); var cg = Cargos(c, rd).FirstOrDefault(x => (int?)x["funcionario"]?["id_funcionario"] == c.BodyInt("id_funcionario")) ?? throw new Fail("funcionario-invalido"); var r = c.Pay(0); cg["funcionario"] = null; return r; };
         }
 
-        static double Renewal(JToken s) => (double?)s["vr_sinal"] ?? (double)s["vr_rodada"]; // an ad renews at its down payment, else one round
+        static double Renewal(JToken servico) => (double?)servico["vr_sinal"] ?? (double)servico["vr_rodada"]; // an ad renews at its down payment, else one round
         // the checkouts of the structure's level, each run by a cashier in hiring order; a cashier takes 4 payments an hour per point of quality
-        static JArray Caixas(JObject e) { var fs = List(e, "funcionarios").Where(f => (int?)f["cargo"]?["id_cargo"] == 5).ToList(); return JArray.FromObject(Enumerable.Range(0, (int?)List(e, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "caixas")?["capacidade"] ?? 0).Select(i => new { num_caixa = i + 1, doperador = i < fs.Count ? (string)fs[i]["dfuncionario"] : null, dstatus = i < fs.Count ? "Operating" : "Closed", is_operating = i < fs.Count, capacidade = i < fs.Count ? (int)(4 * (double)fs[i]["qualidade"]) : 0 })); }
-        static JArray Cargos(RequestContext c, JObject rd) => (JArray)(rd["cargos"] ??= c.World["cargos_rede"].DeepClone());
-        static void Sigla(JObject rd, RequestContext c) { int i = 0; foreach (var e in c.Units(rd)) e["sigla_rede"] = ((string)rd["drede"]).ToUpper()[..Math.Min(3, ((string)rd["drede"]).Length)] + "-" + ++i; }
+        static JArray Caixas(JObject empresa) { var operadores = List(empresa, "funcionarios").Where(f => (int?)f["cargo"]?["id_cargo"] == 5).ToList(); return JArray.FromObject(Enumerable.Range(0, (int?)List(empresa, "estruturas").FirstOrDefault(s => (string)s["cod_estrutura"] == "caixas")?["capacidade"] ?? 0).Select(i => new { num_caixa = i + 1, doperador = i < operadores.Count ? (string)operadores[i]["dfuncionario"] : null, dstatus = i < operadores.Count ? "Operating" : "Closed", is_operating = i < operadores.Count, capacidade = i < operadores.Count ? (int)(4 * (double)operadores[i]["qualidade"]) : 0 })); }
+        static JArray Cargos(RequestContext c, JObject rede) => (JArray)(rede["cargos"] ??= c.World["cargos_rede"].DeepClone());
+        static void Sigla(JObject rede, RequestContext c) { int i = 0; foreach (var e in c.Units(rede)) e["sigla_rede"] = ((string)rede["drede"]).ToUpper()[..Math.Min(3, ((string)rede["drede"]).Length)] + "-" + ++i; }
     }
 }
