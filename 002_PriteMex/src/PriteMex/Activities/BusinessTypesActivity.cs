@@ -43,9 +43,9 @@ namespace PriteMex.Activities
             SetContentView(Resource.Layout.activity_business_types);
 
             var wrapper = FindViewById<AndroidX.Core.Widget.NestedScrollView>(Resource.Id.content);
-            View content = ((LayoutInflater)((Activity)this).GetSystemService("layout_inflater")).
+            View content = ((LayoutInflater)GetSystemService("layout_inflater")).
                 Inflate(Resource.Layout.content_business_types, null);
-            ((ViewGroup)wrapper).AddView(content);
+            wrapper.AddView(content);
 
             loginHelper = new LoginHelper(this);
             if (savedInstanceState != null)

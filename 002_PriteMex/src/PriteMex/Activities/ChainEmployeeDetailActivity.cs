@@ -33,7 +33,7 @@ namespace PriteMex.Activities
             SetContentView(Resource.Layout.activity_acompanhar_oferta_funcionario);
 
             NestedScrollView container = FindViewById<NestedScrollView>(Resource.Id.container);
-            View view = (View)((LayoutInflater)GetSystemService(Android.Content.Context.LayoutInflaterService)).Inflate(Resource.Layout.view_funcionario_detalhes_rede, null);
+            View view = ((LayoutInflater)GetSystemService(Android.Content.Context.LayoutInflaterService)).Inflate(Resource.Layout.view_funcionario_detalhes_rede, null);
             container.AddView(view);
             container.SetBackgroundColor(Color.ParseColor("#fcfcfc"));
 

@@ -53,7 +53,7 @@ namespace PriteMex.Activities
             var main = FindViewById<NestedScrollView>(Resource.Id.activity_chain_finances_transfer_root);
             var child = ((LayoutInflater)GetSystemService(Android.Content.Context.LayoutInflaterService)).Inflate(Resource.Layout.layout_chain_finances_transfer, null, false);
             main.SetBackgroundColor(Color.ParseColor("#fcfcfc"));
-            ((ViewGroup)main).AddView(child);
+            main.AddView(child);
 
             loginHelper = new LoginHelper(this);
             if (savedInstanceState != null)

@@ -180,7 +180,7 @@ namespace PriteMex.Activities
                 {
                     if (selectedServices.Any(x => new KeyValuePair<int, int>(y.id_servico, y.id_empresa.Value).Equals(x)))
                     {
-                        vr_servicos += (double)y.vr_sinal.Value;
+                        vr_servicos += y.vr_sinal.Value;
                     }
                 });
             }

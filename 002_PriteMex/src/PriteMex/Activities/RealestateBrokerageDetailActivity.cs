@@ -252,7 +252,7 @@ namespace PriteMex.Activities
                 ImobApi imobApi = new ImobApi(new GameApi());
                 var responseContent = imobApi.GetImobOfertasCorretagemVisitacoes(this.usuario, this.loginHelper, id_empresa, id_corretagem).Result;
 
-                if (!((Activity)this).IsFinishing)
+                if (!IsFinishing)
                 {
                     try
                     {
@@ -343,7 +343,7 @@ namespace PriteMex.Activities
                 ImobApi imobApi = new ImobApi(new GameApi());
                 var responseContent = imobApi.SetImobCorretagemRealizarVisitacao(this.usuario, this.loginHelper, id_empresa, this.imovel.id_corretagem.Value, id_visitacao).Result;
 
-                if (!((Activity)this).IsFinishing)
+                if (!IsFinishing)
                 {
                     try
                     {

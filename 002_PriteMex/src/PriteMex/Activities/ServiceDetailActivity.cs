@@ -145,7 +145,7 @@ namespace PriteMex.Activities
                 {
                     try
                     {
-                        var definition = new { retorno = "", dinheiro = (float)0, turnos = (int)0 };
+                        var definition = new { retorno = "", dinheiro = (float)0, turnos = 0 };
                         var responseContent = JsonConvert.DeserializeAnonymousType(response, definition);
 
                         if (responseContent.retorno == "unauthorized")

@@ -258,7 +258,7 @@ namespace PriteMex.Adapters
                 cb.Checked = (contasSelecionadas == null || contasSelecionadas.Any(x => new KeyValuePair<int, string>(pageSelected, item.id_tipo_conta.ToString() + "-" + item.ordem_rede.ToString()).Equals(x)));
                 cb.CheckedChange += delegate (object s, CompoundButton.CheckedChangeEventArgs e)
                 {
-                    CheckboxChecked(e.IsChecked, (int)item.id_tipo_conta, item.ordem_rede.ToString());
+                    CheckboxChecked(e.IsChecked, item.id_tipo_conta, item.ordem_rede.ToString());
                 };
             }
 

@@ -120,11 +120,11 @@ namespace PriteMex.Adapters
 
                     if ((int)Build.VERSION.SdkInt >= 24)
                     {
-                        vh.descriptionText.TextFormatted = (Java.Lang.ICharSequence)Html.FromHtml(str, FromHtmlOptions.ModeLegacy);
+                        vh.descriptionText.TextFormatted = Html.FromHtml(str, FromHtmlOptions.ModeLegacy);
                     }
                     else
                     {
-                        vh.descriptionText.TextFormatted = (Java.Lang.ICharSequence)Html.FromHtml(str);
+                        vh.descriptionText.TextFormatted = Html.FromHtml(str);
                     }
 
                     if (e.venda.nome_foto != null)
@@ -141,11 +141,11 @@ namespace PriteMex.Adapters
 
                     if ((int)Build.VERSION.SdkInt >= 24)
                     {
-                        vh.descriptionText.TextFormatted = (Java.Lang.ICharSequence)Html.FromHtml(str, FromHtmlOptions.ModeLegacy);
+                        vh.descriptionText.TextFormatted = Html.FromHtml(str, FromHtmlOptions.ModeLegacy);
                     }
                     else
                     {
-                        vh.descriptionText.TextFormatted = (Java.Lang.ICharSequence)Html.FromHtml(str);
+                        vh.descriptionText.TextFormatted = Html.FromHtml(str);
                     }
 
                     if (e.corretagem.nome_foto != null)
@@ -163,11 +163,11 @@ namespace PriteMex.Adapters
 
                     if ((int)Build.VERSION.SdkInt >= 24)
                     {
-                        vh.descriptionText.TextFormatted = (Java.Lang.ICharSequence)Html.FromHtml(str, FromHtmlOptions.ModeLegacy);
+                        vh.descriptionText.TextFormatted = Html.FromHtml(str, FromHtmlOptions.ModeLegacy);
                     }
                     else
                     {
-                        vh.descriptionText.TextFormatted = (Java.Lang.ICharSequence)Html.FromHtml(str);
+                        vh.descriptionText.TextFormatted = Html.FromHtml(str);
                     }
 
                     if (e.emprestimo.nome_foto != null)

@@ -17,8 +17,7 @@ namespace RaltaTor.Helpers
         {
             DisplayMetrics displayMetrics = new DisplayMetrics();
             context.WindowManager.DefaultDisplay.GetMetrics(displayMetrics);
-            var intPx = Convert.ToInt32((TypedValue.ApplyDimension(ComplexUnitType.Dip, input, displayMetrics)));
-            return intPx;
+            return Convert.ToInt32((TypedValue.ApplyDimension(ComplexUnitType.Dip, input, displayMetrics)));
         }
     }
 }

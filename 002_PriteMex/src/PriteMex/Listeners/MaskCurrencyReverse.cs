@@ -75,7 +75,7 @@ namespace PriteMex.Listeners
                     else
                         cleanString = str.Substring(0, str.LastIndexOf('.') - 1) + "." + str.Substring(str.LastIndexOf('.') - 1, 1) + str.Substring(str.LastIndexOf('.') + 1);
                 }
-                (_editText as TextView).Text = cleanString;
+                _editText.Text = cleanString;
                 _editText.SetSelection(cleanString.Length);
             }
             catch (System.ArgumentOutOfRangeException)
