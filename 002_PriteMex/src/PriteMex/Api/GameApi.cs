@@ -15,9 +15,9 @@ namespace PriteMex.Api
         private string credentials;
         public GameApi()
         {
-            var Key_161 = "YOUR_API_CLIENT_ID";
-            var Key_162 = "YOUR_API_CLIENT_SECRET";
-            this.credentials = Convert.ToBase64String(Encoding.ASCII.GetBytes(Key_161 + ":" + Key_162));
+            var clientId = "YOUR_API_CLIENT_ID";
+            var clientSecret = "YOUR_API_CLIENT_SECRET";
+            this.credentials = Convert.ToBase64String(Encoding.ASCII.GetBytes(clientId + ":" + clientSecret));
         }
         public bool TryRefreshToken(Usuario usuario, LoginHelper loginHelper)
         {
