@@ -192,7 +192,7 @@ namespace PriteMex.Activities
                             {
                                 loginHelper.ClearUsuario();
 
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "dinheiro-insuficiente")
@@ -293,7 +293,7 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && (int)resultCode == 0)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && (int)resultCode == 0)
             {
                 Finish();
             }

@@ -188,7 +188,7 @@ namespace PriteMex.Activities
                         Android.App.Application.SynchronizationContext.Post(_ => 
                         { 
                             this.loginHelper.ClearUsuario();
-                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1); 
+                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN); 
                         }, null); 
                     } else if(response.retorno == "turno-insuficiente") {
                         Android.App.Application.SynchronizationContext.Post(_ => 
@@ -246,7 +246,7 @@ namespace PriteMex.Activities
         }
         protected override void OnActivityResult (int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if(requestCode == 1 && resultCode == Result.Canceled) {
+            if(requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Canceled) {
                 this.Finish();
                 return;
             }

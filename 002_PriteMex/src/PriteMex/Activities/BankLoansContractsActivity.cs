@@ -90,7 +90,7 @@ namespace PriteMex.Activities
                         Android.App.Application.SynchronizationContext.Post((e) =>
                         {
                             this.loginHelper.ClearUsuario();
-                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), Helpers.RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                     }
                     else if (jsonResponse.retorno == "ok")
@@ -162,7 +162,7 @@ namespace PriteMex.Activities
             }
             else
             {
-                if (requestCode == 1)
+                if (requestCode == Helpers.RequestActivityResults.RESULT_RELOGIN)
                 {
                     this.Finish();
                 }

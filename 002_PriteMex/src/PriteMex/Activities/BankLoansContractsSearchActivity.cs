@@ -115,7 +115,7 @@ namespace PriteMex.Activities
                             Android.App.Application.SynchronizationContext.Post(_ =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno != "ok")
@@ -185,7 +185,7 @@ namespace PriteMex.Activities
                 loader.Visibility = ViewStates.Visible;
                 asyncGetBankContratos(usuario.empresa.id_empresa, searchEdt.Text);
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

@@ -103,7 +103,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post((e) =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")
@@ -174,7 +174,7 @@ namespace PriteMex.Activities
                 return;
             }
 
-            if (requestCode == 1)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

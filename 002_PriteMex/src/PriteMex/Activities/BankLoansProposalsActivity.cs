@@ -88,7 +88,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post((e) =>
                             {
                                 this.loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (_response.retorno == "ok")
@@ -154,7 +154,7 @@ namespace PriteMex.Activities
                 this.loader.Visibility = ViewStates.Visible;
                 asyncGetBankPropostas(this.usuario.empresa.id_empresa, Intent.GetIntExtra("round", 0));
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

@@ -77,7 +77,7 @@ namespace PriteMex.Activities
                         Android.App.Application.SynchronizationContext.Post(_ => 
                         { 
                             this.loginHelper.ClearUsuario();
-                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1); 
+                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN); 
                         }, null); 
                     } else if(response.retorno != "ok") {
                         throw new Exception("Invalid return: " + response.retorno);
@@ -130,7 +130,7 @@ namespace PriteMex.Activities
                 this.asyncGetBankPropostasPorRodada(this.usuario.empresa.id_empresa);
                 return;
             }
-            if(requestCode == 1) {
+            if(requestCode == RequestActivityResults.RESULT_RELOGIN) {
                 this.Finish();
                 return;
             }

@@ -177,7 +177,7 @@ namespace PriteMex.Activities
                             {
                                 loginHelper.ClearUsuario();
 
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
 
                             return;
@@ -351,11 +351,11 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok)
             {
                 this.asyncGetDadosPersonagem();
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 this.Finish();
             }

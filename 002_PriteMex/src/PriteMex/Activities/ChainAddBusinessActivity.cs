@@ -144,7 +144,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(_ =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")
@@ -219,7 +219,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(_ =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "rede-invalida")

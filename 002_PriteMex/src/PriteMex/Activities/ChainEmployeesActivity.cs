@@ -89,7 +89,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(_ =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
 
                         }
@@ -180,11 +180,11 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok)
             {
                 asyncGetRedeCargosFuncionarios(usuario.rede.id_rede);
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

@@ -127,7 +127,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(e =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (data.retorno == "ok")
@@ -239,7 +239,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(e =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (data.retorno == "dinheiro-insuficiente")

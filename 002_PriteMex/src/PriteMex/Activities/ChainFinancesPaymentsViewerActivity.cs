@@ -85,7 +85,7 @@ namespace PriteMex.Activities
                             if (parsedResponse.retorno == "unauthorized")
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }
                             else if (parsedResponse.retorno == "ok")
                             {

@@ -225,7 +225,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(_ => {
 
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
 
                             }, null);
                         }
@@ -293,11 +293,11 @@ namespace PriteMex.Activities
         }
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok)
             {
                 asyncTransferirValorRedeEmpresas(usuario.rede.id_rede, transferValue, transferType);
             }
-            else if (requestCode == 1) { Finish(); }
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN) { Finish(); }
         }
     }
 }

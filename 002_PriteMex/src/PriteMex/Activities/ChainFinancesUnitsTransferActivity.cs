@@ -203,7 +203,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(_ =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                             return;
                         }
@@ -344,7 +344,7 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok) // result unauthorized get data
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok) // result unauthorized get data
                 asyncGetRedeEmpresasSaldoUnidades(usuario.rede.id_rede);
 
             else if (requestCode == 2 && resultCode == Result.Ok) // result unauthorized transfer data

@@ -85,7 +85,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(_ =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
 
                         }

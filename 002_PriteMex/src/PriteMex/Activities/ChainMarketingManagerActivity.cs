@@ -104,7 +104,7 @@ namespace PriteMex.Activities
                         {
                             Android.App.Application.SynchronizationContext.Post(_ => {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")
@@ -206,7 +206,7 @@ namespace PriteMex.Activities
                         {
                             Android.App.Application.SynchronizationContext.Post(_ => {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "dinheiro-insuficiente")

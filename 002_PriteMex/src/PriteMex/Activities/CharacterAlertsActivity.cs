@@ -94,7 +94,7 @@ namespace PriteMex.Activities
                             Android.App.Application.SynchronizationContext.Post(e =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")
@@ -140,12 +140,12 @@ namespace PriteMex.Activities
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
             // Character updated event
-            if ((requestCode == 1 && (int)resultCode == -1) || requestCode == 2)
+            if ((requestCode == RequestActivityResults.RESULT_RELOGIN && (int)resultCode == -1) || requestCode == 2)
             {
                 refresher.Refreshing = true;
                 asyncGetPersonagemAlertas(usuario.personagem.id_personagem);
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

@@ -121,7 +121,7 @@ namespace PriteMex.Activities
                                 loginHelper.ClearUsuario();
                                 StartActivityForResult(
                                     new Android.Content.Intent(this, typeof(MainActivity)),
-                                    1);
+                                    RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "dinheiro-insuficiente")

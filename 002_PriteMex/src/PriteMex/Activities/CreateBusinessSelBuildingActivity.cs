@@ -137,7 +137,7 @@ namespace PriteMex.Activities
                             {
                                 this.loginHelper.ClearUsuario();
 
-                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (result.retorno == "ok")

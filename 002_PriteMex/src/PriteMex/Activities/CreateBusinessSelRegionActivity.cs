@@ -80,7 +80,7 @@ namespace PriteMex.Activities
                         {
                             Application.SynchronizationContext.Post(_ => {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if(response.retorno == "ok")
@@ -128,9 +128,9 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok) // retorno de login bem sucedido na recuperacao de usuario
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok) // retorno de login bem sucedido na recuperacao de usuario
                 asyncGetRegioes();
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 // login nao aconteceu com sucesso, fechar tela por falha de recuperar usuario
                 this.Finish();

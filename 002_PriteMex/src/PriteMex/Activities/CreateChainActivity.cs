@@ -99,7 +99,7 @@ namespace PriteMex.Activities
                             loginHelper.ClearUsuario();
 
                             // vai para main activity
-                            StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                     }
                     else if (response.retorno == "ok")

@@ -203,7 +203,7 @@ namespace PriteMex.Activities
                             {
                                 loginHelper.ClearUsuario();
                                 Intent i = new Intent(this, typeof(MainActivity));
-                                StartActivityForResult(i, 1);
+                                StartActivityForResult(i, RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (jsonRet.retorno == "rede-invalida")

@@ -94,7 +94,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(_ =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")
@@ -171,7 +171,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(_ =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")

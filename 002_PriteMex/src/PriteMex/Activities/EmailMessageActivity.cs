@@ -101,7 +101,7 @@ namespace PriteMex.Activities
                             {
                                 loginHelper.ClearUsuario();
 
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
 
                             return;

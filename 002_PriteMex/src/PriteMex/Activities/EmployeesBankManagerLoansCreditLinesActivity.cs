@@ -88,7 +88,7 @@ namespace PriteMex.Activities
                         Android.App.Application.SynchronizationContext.Post((e) =>
                         {
                             this.loginHelper.ClearUsuario();
-                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                     }
                     else if (jsonResponse.retorno == "ok")
@@ -164,7 +164,7 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if((requestCode == 1 && resultCode == Result.Ok) || requestCode == 2)
+            if((requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok) || requestCode == 2)
             {
                 this.asyncGetBankLinhasCreditoCriterios(this.usuario.empresa.id_empresa);
             }

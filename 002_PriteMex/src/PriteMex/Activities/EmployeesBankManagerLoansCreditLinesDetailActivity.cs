@@ -180,7 +180,7 @@ namespace PriteMex.Activities
                     {
                         Application.SynchronizationContext.Post((_) => {
                             loginHelper.ClearUsuario();
-                            StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                         return;
                     }
@@ -248,7 +248,7 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Canceled)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Canceled)
             {
                 Finish();
                 return;

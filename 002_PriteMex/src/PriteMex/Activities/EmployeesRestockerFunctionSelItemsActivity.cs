@@ -100,7 +100,7 @@ namespace PriteMex.Activities
                             Android.App.Application.SynchronizationContext.Post(_ =>
                             {
                                 this.loginHelper.ClearUsuario();
-                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (deserializedAnonymousType.retorno == "ok")
@@ -224,11 +224,11 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok)
             {
                 this.asyncSearchOfertasProduto(this.usuario.empresa.id_empresa);
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 this.Finish();
             }

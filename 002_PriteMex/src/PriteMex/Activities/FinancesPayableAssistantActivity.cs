@@ -141,7 +141,7 @@ namespace PriteMex.Activities
                         {
                             this.loginHelper.ClearUsuario();
 
-                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                     }
                     else if (jsonResponse.retorno == "ok")
@@ -214,7 +214,7 @@ namespace PriteMex.Activities
                         {
                             this.loginHelper.ClearUsuario();
 
-                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                     }
                     else if (jsonResponse.retorno == "dinheiro-insuficiente")

@@ -106,7 +106,7 @@ namespace PriteMex.Activities
                 loginHelper.ClearUsuario();
 
                 Intent intent = new Intent(this, typeof(MainActivity));
-                StartActivityForResult(intent, 1);
+                StartActivityForResult(intent, RequestActivityResults.RESULT_RELOGIN);
               }, null);
             }
             else if (response.retorno == "ok")
@@ -130,7 +130,7 @@ namespace PriteMex.Activities
                   adapter.CardAssistantClick += () => 
                   {
                     Intent intent = new Intent(this, typeof(FinancesPayableAssistantActivity));
-                    StartActivityForResult(intent, 1);
+                    StartActivityForResult(intent, RequestActivityResults.RESULT_RELOGIN);
                   };
 
                   adapter.PayBtnClick += (conta) => 
@@ -232,7 +232,7 @@ namespace PriteMex.Activities
                 loginHelper.ClearUsuario();
 
                 Intent intent = new Intent(this, typeof(MainActivity));
-                StartActivityForResult(intent, 1);
+                StartActivityForResult(intent, RequestActivityResults.RESULT_RELOGIN);
               }, null);
             }
             else if (response.retorno == "conta-invalida")
@@ -367,7 +367,7 @@ namespace PriteMex.Activities
 
     protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
     {
-      if (requestCode == 1 && resultCode == Result.Ok)
+      if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok)
       {
         loader.Visibility = ViewStates.Visible;
         viewPager.Visibility = ViewStates.Gone;

@@ -98,7 +98,7 @@ namespace PriteMex.Activities
                 loginHelper.ClearUsuario();
 
                 Intent intent = new Intent(this, typeof(MainActivity));
-                StartActivityForResult(intent, 1);
+                StartActivityForResult(intent, RequestActivityResults.RESULT_RELOGIN);
               }, null);
             }
             else if (response.retorno == "ok")

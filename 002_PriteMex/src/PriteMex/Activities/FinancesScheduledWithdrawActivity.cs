@@ -156,7 +156,7 @@ namespace PriteMex.Activities
                         Application.SynchronizationContext.Post(_ =>
                         {
                             loginHelper.ClearUsuario();
-                            StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                     }
                     else if (response.retorno == "ok")
@@ -298,7 +298,7 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok)
             {
                 asyncGetEmpresaSaqueProgramado(usuario.empresa.id_empresa);
             }

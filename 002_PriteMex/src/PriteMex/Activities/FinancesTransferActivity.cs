@@ -230,7 +230,7 @@ namespace PriteMex.Activities
                         // User unauthorized
                         Application.SynchronizationContext.Post(e => {
                             loginHelper.ClearUsuario();
-                            StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
 
                     } else if (response.retorno == "valor-insuficiente") {
@@ -316,9 +316,9 @@ namespace PriteMex.Activities
         {
             // User tried to log in
             // Call the same function again to retry transfer
-            if (requestCode == 1 && resultCode == Result.Ok) {
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok) {
                 asyncTransferirValorEmpresa(usuario.empresa.id_empresa, transferValue, transferType);
-            } else if (requestCode == 1) {
+            } else if (requestCode == RequestActivityResults.RESULT_RELOGIN) {
                 Finish();
             }
         }

@@ -108,7 +108,7 @@ namespace PriteMex.Activities
                             {
                                 loginHelper.ClearUsuario();
 
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")
@@ -273,10 +273,10 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok)
             {
                 asyncSearchOfertasServico(usuario.empresa.id_empresa);
-            } else if (requestCode == 1)
+            } else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

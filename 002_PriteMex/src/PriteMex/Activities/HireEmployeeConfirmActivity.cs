@@ -146,7 +146,7 @@ namespace PriteMex.Activities
                                 Application.SynchronizationContext.Post(_ =>
                                 {
                                     this.loginHelper.ClearUsuario();
-                                    this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                    this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                                 }, null);
                                 break;
                             case "oferta-invalida":

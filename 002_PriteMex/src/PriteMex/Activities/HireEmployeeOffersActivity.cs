@@ -91,7 +91,7 @@ namespace PriteMex.Activities
                                 Application.SynchronizationContext.Post(_ =>
                                 {
                                     this.loginHelper.ClearUsuario();
-                                    this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                    this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                                 }, null);
                                 break;
                             case "ok":

@@ -96,7 +96,7 @@ namespace PriteMex.Activities
                             // Redireciona para login
                             Application.SynchronizationContext.Post(_ => {
                                 this.loginHelper.ClearUsuario();
-                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if(responseObj.retorno == "ok")
@@ -282,11 +282,11 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if(requestCode == 1 && resultCode == Result.Ok)
+            if(requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok)
             {
                 this.asyncGetEmpresaModulos(this.usuario.empresa.id_empresa);
             }
-            else if(requestCode == 1)
+            else if(requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 // Usuario cancelou ação de login
                 Finish();

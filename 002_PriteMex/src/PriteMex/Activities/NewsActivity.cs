@@ -97,7 +97,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(_ =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")
@@ -153,12 +153,12 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if ((requestCode == 1 && resultCode == Result.Ok) || requestCode == 2)
+            if ((requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok) || requestCode == 2)
             {
                 refresher.Refreshing = true;
                 asyncGetNews(usuario.personagem.id_personagem);
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

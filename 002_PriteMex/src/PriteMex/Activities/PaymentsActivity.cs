@@ -90,7 +90,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post((e) =>
                             {
                                 this.loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (_response.retorno == "ok")
@@ -149,12 +149,12 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok || requestCode == 2)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok || requestCode == 2)
             {
                 this.refresher.Refreshing = true;
                 this.asyncGetEmpresaFormasPagtoResumo(this.usuario.empresa.id_empresa);
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

@@ -92,7 +92,7 @@ namespace PriteMex.Activities
                             {
                                 loginHelper.ClearUsuario();
 
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")
@@ -154,11 +154,11 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if ((requestCode == 1 && resultCode == Result.Ok) || (requestCode == 2 && resultCode == Result.Canceled))
+            if ((requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok) || (requestCode == 2 && resultCode == Result.Canceled))
             {
                 asyncSearchOfertasFormaPagto(usuario.empresa.id_empresa, Intent.GetIntExtra("id_tipo_produto", 0));
             }
-            else if (requestCode == 1 || requestCode == 2)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN || requestCode == 2)
             {
                 Finish();
             }

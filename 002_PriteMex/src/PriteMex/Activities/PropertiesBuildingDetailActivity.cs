@@ -244,7 +244,7 @@ namespace PriteMex.Activities
                                 {
                                     this.loginHelper.ClearUsuario();
 
-                                    this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                    this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                                 }, null);
                                 break;
                             case "turno-insuficiente":
@@ -342,7 +342,7 @@ namespace PriteMex.Activities
                                 {
                                     this.loginHelper.ClearUsuario();
 
-                                    this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                    this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                                 }, null);
                                 break;
                             case "turno-insuficiente":
@@ -424,11 +424,11 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok)
             {
                 this.asyncSetImobOfertaVenda();
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 this.Finish();
             }

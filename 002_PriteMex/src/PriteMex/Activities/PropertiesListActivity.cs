@@ -92,7 +92,7 @@ namespace PriteMex.Activities
                         Application.SynchronizationContext.Post(_ =>
                         {
                             loginHelper.ClearUsuario();
-                            StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                     }
                     else if (response.retorno == "ok")
@@ -286,11 +286,11 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            if ((requestCode == 1 && resultCode == Result.Ok) || requestCode == 2)
+            if ((requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok) || requestCode == 2)
             {
                 asyncGetPersonagemPropriedades();
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

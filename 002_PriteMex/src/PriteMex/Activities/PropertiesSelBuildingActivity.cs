@@ -105,7 +105,7 @@ namespace PriteMex.Activities
                         Application.SynchronizationContext.Post(_ =>
                         {
                             loginHelper.ClearUsuario();
-                            StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                         return;
                     }
@@ -264,7 +264,7 @@ namespace PriteMex.Activities
                         Application.SynchronizationContext.Post(_ =>
                         {
                             loginHelper.ClearUsuario();
-                            StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                         return;
                     }
@@ -357,12 +357,12 @@ namespace PriteMex.Activities
         }
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok)
             {
                 asyncSearchOfertasImoveis();
                 return;
             }
-            if (requestCode == 1)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

@@ -106,7 +106,7 @@ namespace PriteMex.Activities
                         {
                             loginHelper.ClearUsuario();
 
-                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                         return;
                     }
@@ -254,11 +254,11 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if ((requestCode == 1 || requestCode == 2) && resultCode == Result.Ok)
+            if ((requestCode == RequestActivityResults.RESULT_RELOGIN || requestCode == 2) && resultCode == Result.Ok)
             {
                 asyncSearchOfertasProduto(this.usuario.empresa.id_empresa);
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 this.Finish();
             }

@@ -118,7 +118,7 @@ namespace PriteMex.Activities
                                     Application.SynchronizationContext.Post(ignored =>
                                     {
                                         loginHelper.ClearUsuario();
-                                        StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                        StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                                     }, null);
                                     break;
                                 case "ok":
@@ -216,7 +216,7 @@ namespace PriteMex.Activities
                                 Application.SynchronizationContext.Post(ignored =>
                                 {
                                     loginHelper.ClearUsuario();
-                                    StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                    StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                                 }, null);
                                 break;
                             case "leilao-invalido":
@@ -338,7 +338,7 @@ namespace PriteMex.Activities
                 loader.Visibility = ViewStates.Visible;
                 asyncGetImobLeilao(leilao.id_leilao);
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

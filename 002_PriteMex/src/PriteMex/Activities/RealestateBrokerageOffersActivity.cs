@@ -92,7 +92,7 @@ namespace PriteMex.Activities
                             Android.App.Application.SynchronizationContext.Post((e) =>
                             {
                                 loginHelper.ClearUsuario();
-                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")
@@ -211,12 +211,12 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            if ((requestCode == 1 && (int)resultCode == -1) || requestCode == 2)
+            if ((requestCode == RequestActivityResults.RESULT_RELOGIN && (int)resultCode == -1) || requestCode == 2)
             {
                 loader.Visibility = ViewStates.Visible;
                 this.asyncGetImobOfertasCorretagem(usuario.empresa.id_empresa);
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

@@ -156,7 +156,7 @@ namespace PriteMex.Activities
                                 {
                                     loginHelper.ClearUsuario();
 
-                                    StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                    StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                                 }, null);
                             }
                             else if (response.retorno == "ok")
@@ -229,12 +229,12 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if ((requestCode == 1 && (int)resultCode == -1) ||
+            if ((requestCode == RequestActivityResults.RESULT_RELOGIN && (int)resultCode == -1) ||
                 (requestCode == 2))
             {
                 asyncGetImobOfertasDisputando(usuario.empresa.id_empresa);
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

@@ -86,7 +86,7 @@ namespace PriteMex.Activities
                             Android.App.Application.SynchronizationContext.Post(_ =>
                             {
                                 loginHelper.ClearUsuario();
-                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
 
                             return;
@@ -160,12 +160,12 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if ((requestCode == 1 && resultCode == Result.Ok) || requestCode == 2)
+            if ((requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok) || requestCode == 2)
             {
                 refresher.Refreshing = true;
                 asyncGetImobOfertas(usuario.empresa.id_empresa);
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

@@ -96,7 +96,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(prop =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")
@@ -200,7 +200,7 @@ namespace PriteMex.Activities
 
                 // Request data
                 asyncGetImobOfertasVenda(usuario.empresa.id_empresa);
-            } else if (requestCode == 1) // Double check login status
+            } else if (requestCode == RequestActivityResults.RESULT_RELOGIN) // Double check login status
             {
                 this.Finish();
             }

@@ -99,7 +99,7 @@ namespace PriteMex.Activities
                         // User unauthorized
                         Application.SynchronizationContext.Post(e => {
                             loginHelper.ClearUsuario();
-                            StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                     } else if (response.retorno == "ok") {
                         // Success!

@@ -98,7 +98,7 @@ namespace PriteMex.Activities
                             Application.SynchronizationContext.Post(e =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")
@@ -305,7 +305,7 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Android.App.Result.Ok)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Android.App.Result.Ok)
             {
                 // Refresh
                 asyncGetReestruturacaoImovel(imovel.id_ativo);

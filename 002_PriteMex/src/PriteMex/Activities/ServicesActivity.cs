@@ -112,7 +112,7 @@ namespace PriteMex.Activities
                             Android.App.Application.SynchronizationContext.Post(_ =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                             return;
                         }
@@ -256,7 +256,7 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            if (requestCode == 1 || requestCode == 2)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN || requestCode == 2)
             {
                 if (resultCode == Result.Ok)
                 {
@@ -265,7 +265,7 @@ namespace PriteMex.Activities
                 }
             }
 
-            if (requestCode == 1)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

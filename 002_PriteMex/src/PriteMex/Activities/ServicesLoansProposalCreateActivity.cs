@@ -295,7 +295,7 @@ namespace PriteMex.Activities
                             Android.App.Application.SynchronizationContext.Post(e =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "turno-insuficiente")
@@ -374,7 +374,7 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Canceled)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Canceled)
             {
                 Finish();
             }

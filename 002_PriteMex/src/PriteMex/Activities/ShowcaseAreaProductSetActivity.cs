@@ -345,7 +345,7 @@ namespace PriteMex.Activities
             void unauthorized(object e)
             {
                 loginHelper.ClearUsuario();
-                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
             }
 
             void insufficientProducts(object e)
@@ -385,11 +385,11 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Android.App.Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Android.App.Result.Ok)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Android.App.Result.Ok)
             {
                 asyncAlterarAreaVendaProduto(usuario.empresa.id_empresa, (int)showcaseArea.id_tipo_area_venda, produto.id_produto, quantitySpinner.SelectedItemPosition, produto.vr_un_custo, sellPrice);
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

@@ -86,7 +86,7 @@ namespace PriteMex.Activities
                         {
                             Android.App.Application.SynchronizationContext.Post((e) => {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (finalResponse.retorno == "ok")
@@ -147,12 +147,12 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok)
             {
                 asyncGetEmpresaAreasVenda(usuario.empresa.id_empresa);
                 return;
             }
-            if (requestCode == 1)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

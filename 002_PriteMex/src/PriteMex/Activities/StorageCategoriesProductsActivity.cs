@@ -125,7 +125,7 @@ namespace PriteMex.Activities
                         {
                             loginHelper.ClearUsuario();
 
-                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                         return;
                     }
@@ -207,11 +207,11 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if ((requestCode == 1 && resultCode == Result.Ok) || requestCode == 2)
+            if ((requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok) || requestCode == 2)
             {
                 asyncGetEmpresaCategoriaEstoqueProdutos(this.usuario.empresa.id_empresa, this.Intent.GetIntExtra("id_tipo_produto", 0));
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 this.Finish();
             }

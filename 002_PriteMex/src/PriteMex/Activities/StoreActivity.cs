@@ -145,7 +145,7 @@ namespace PriteMex.Activities
                             {
                                 loginHelper.ClearUsuario();
                                 var intent = new Intent(this, typeof(MainActivity));
-                                StartActivityForResult(intent, 1);
+                                StartActivityForResult(intent, RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response.retorno == "ok")
@@ -279,13 +279,13 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 1 && resultCode == Result.Ok || requestCode == 2)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok || requestCode == 2)
             {
                 refresher.Refreshing = true;
                 paymentMethodLayout.Visibility = Android.Views.ViewStates.Gone;
                 asyncGetDadosLoja();
             }
-            else if (requestCode == 1)
+            else if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

@@ -122,7 +122,7 @@ namespace PriteMex.Activities
                     {
                         Application.SynchronizationContext.Post((_) => {
                             loginHelper.ClearUsuario();
-                            StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                            StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                         }, null);
                         return;
                     }
@@ -234,13 +234,13 @@ namespace PriteMex.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if ((requestCode == 1 && resultCode == Result.Ok) || requestCode == 2)
+            if ((requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok) || requestCode == 2)
             {
                 asyncGetCosmeticosItens();
                 return;
             }
 
-            if (requestCode == 1)
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN)
             {
                 Finish();
             }

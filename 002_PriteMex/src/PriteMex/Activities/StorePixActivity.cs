@@ -85,7 +85,7 @@ namespace PriteMex.Activities {
                         if ( response.retorno == "unauthorized" ) {
                             Android.App.Application.SynchronizationContext.Post(_ => {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent (this, typeof (MainActivity)), 1);
+                                StartActivityForResult(new Intent (this, typeof (MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         } else if ( response.retorno != "ok" ) {
                             throw new Exception("Invalid return: "+response.retorno);
@@ -125,9 +125,9 @@ namespace PriteMex.Activities {
         }
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) {
-            if ( requestCode == 1 && resultCode == Result.Ok ) {
+            if ( requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok ) {
                 asyncGetPixInAppProduct();
-            } else if ( requestCode == 1 ) { // Not Connected (not logged in or unauthorized)
+            } else if ( requestCode == RequestActivityResults.RESULT_RELOGIN ) { // Not Connected (not logged in or unauthorized)
                 Finish();
             }
         }

@@ -79,7 +79,7 @@ namespace PriteMex.Activities {
                         if (response.retorno == "unauthorized") {
                             Application.SynchronizationContext.Post((x) => {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         } else if (response.retorno == "ok") {
                             Application.SynchronizationContext.Post((x) => {
@@ -297,7 +297,7 @@ namespace PriteMex.Activities {
                             case "unauthorized": 
                                 Application.SynchronizationContext.Post((x) => {
                                     loginHelper.ClearUsuario();
-                                    StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                    StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                                 }, null);
                                 break;
                             case "imovel-invalido":
@@ -396,7 +396,7 @@ namespace PriteMex.Activities {
         protected override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data) {
             // Ao retornar da MainActivity em um slide de Token Invalido
             // ou da escolha de um novo prédio, atualizamos a requisição
-            if(requestCode == 1 && resultCode == Result.Ok || requestCode == 3) {
+            if(requestCode == RequestActivityResults.RESULT_RELOGIN && resultCode == Result.Ok || requestCode == 3) {
                 asyncGetEmpresaEstruturas(usuario.empresa.id_empresa);
             }
             // Ao retornar da MainActivity em um slide de Token Invalido durante o upgrade

@@ -113,7 +113,7 @@ namespace PriteMex.Activities {
                         if (response.retorno == "unauthorized") {
                             Android.App.Application.SynchronizationContext.Post(_ => {
                                 loginHelper.ClearUsuario();
-                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         } else if (response.retorno == "ok") {
                             Android.App.Application.SynchronizationContext.Post(_ => {
@@ -271,7 +271,7 @@ namespace PriteMex.Activities {
                         if (response.retorno == "unauthorized") {
                             Android.App.Application.SynchronizationContext.Post(_ => {
                                 loginHelper.ClearUsuario();
-                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), 1);
+                                this.StartActivityForResult(new Intent(this, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         } else if (response.retorno == "imovel-invalido") {
                             Android.App.Application.SynchronizationContext.Post(_ => {
@@ -354,13 +354,13 @@ namespace PriteMex.Activities {
         }
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) {
-            if (requestCode == 1 && (int)resultCode == (int)Result.Ok) {
+            if (requestCode == RequestActivityResults.RESULT_RELOGIN && (int)resultCode == (int)Result.Ok) {
                 int id_ramo_atividade = Intent.GetIntExtra("id_ramo_atividade", 0);
                 int area_util_atual = Intent.GetIntExtra("area_util_atual", 0);
                 int area_util_construida = Intent.GetIntExtra("area_util_construida", 0);
 
                 asyncSearchOfertasImoveis(id_ramo_atividade, area_util_atual, area_util_construida);
-            } else if (requestCode == 1) {
+            } else if (requestCode == RequestActivityResults.RESULT_RELOGIN) {
                 this.Finish();
             } else if (requestCode == 2 && (int)resultCode == (int)Result.Ok) {
                 this.loaderLayout.Visibility = ViewStates.Gone;

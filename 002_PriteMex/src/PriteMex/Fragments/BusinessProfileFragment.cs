@@ -304,7 +304,7 @@ namespace PriteMex.Fragments
                             Application.SynchronizationContext.Post(_ =>
                             {
                                 loginHelper.ClearUsuario();
-                                StartActivityForResult(new Intent(context, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(context, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                             }, null);
                         }
                         else if (response_obj.retorno != "ok")

@@ -507,7 +507,7 @@ namespace PriteMex.Fragments
                                 loginHelper.ClearUsuario();
 
                                 // Navigate to login page
-                                StartActivityForResult(new Intent(context, typeof(MainActivity)), 1);
+                                StartActivityForResult(new Intent(context, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
 
                             }, null);
 

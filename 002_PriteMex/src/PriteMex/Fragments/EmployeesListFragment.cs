@@ -76,7 +76,7 @@ namespace PriteMex.Fragments
 							Application.SynchronizationContext.Post(_ =>
 							{
 								loginHelper.ClearUsuario();
-								StartActivityForResult(new Intent(Activity, typeof(MainActivity)), 1);
+								StartActivityForResult(new Intent(Activity, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
 							}, null);
 						}
 						else if (response.retorno != "ok")

@@ -86,7 +86,7 @@ namespace PriteMex.Fragments
 								Application.SynchronizationContext.Post((e) =>
 								{
 									this.loginHelper.ClearUsuario();
-									this.StartActivityForResult(new Intent(this.Activity, typeof(MainActivity)), 1);
+									this.StartActivityForResult(new Intent(this.Activity, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
 								}, null);
 
 								break;

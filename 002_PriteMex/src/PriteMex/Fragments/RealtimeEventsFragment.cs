@@ -103,7 +103,7 @@ namespace PriteMex.Fragments
                                 Android.App.Application.SynchronizationContext.Post(_ =>
                                 {
                                     loginHelper.ClearUsuario();
-                                    StartActivityForResult(new Intent(Activity, typeof(MainActivity)), 1);
+                                    StartActivityForResult(new Intent(Activity, typeof(MainActivity)), RequestActivityResults.RESULT_RELOGIN);
                                 }, null);
                             }
                             else if (response.retorno == "ok")
