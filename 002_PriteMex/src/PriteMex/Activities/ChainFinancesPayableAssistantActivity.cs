@@ -24,6 +24,7 @@ using Microsoft.AppCenter.Analytics;
 using Java.Util.Functions;
 using AndroidX.Fragment.App;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
+using PriteMex.Enums;
 
 namespace PriteMex.Activities
 {
@@ -86,7 +87,7 @@ namespace PriteMex.Activities
             {
                 confirmBtn.StartAnimation(new AlphaAnimation(1.0f, 0.8f));
 
-                PerformOperationFragment fragment = new PerformOperationFragment(this, usuario, "Pay bills", 1, vr_contas, usuario.rede.dinheiro, "Chain Box", "Legal Person", "Cash");
+                PerformOperationFragment fragment = new PerformOperationFragment(this, usuario, "Pay bills", EnumTipoRegistro.Pagar, vr_contas, usuario.rede.dinheiro, "Chain Box", "Legal Person", "Cash");
                 fragment.Show(SupportFragmentManager, "performOperation");
                 fragment.OnConfirm += () =>
                 {

@@ -17,6 +17,7 @@ using PriteMex.Helpers;
 using PriteMex.Models;
 using Google.Android.Material.Tabs;
 using Newtonsoft.Json;
+using PriteMex.Enums;
 
 namespace PriteMex.Activities
 {
@@ -149,7 +150,7 @@ namespace PriteMex.Activities
                                         else
                                         {
                                             // Show confirmation fragment
-                                            var fragment = new PerformOperationFragment(this, usuario, "Pay bill", 1, conta.valor, usuario.rede.dinheiro, "Chain Box", "Legal Person", "Cash");
+                                            var fragment = new PerformOperationFragment(this, usuario, "Pay bill", EnumTipoRegistro.Pagar, conta.valor, usuario.rede.dinheiro, "Chain Box", "Legal Person", "Cash");
                                             fragment.Show(this.SupportFragmentManager, "performOperation");
 
                                             // Close event callback

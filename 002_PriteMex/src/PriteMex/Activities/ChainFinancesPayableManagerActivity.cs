@@ -15,6 +15,7 @@ using PriteMex.Models;
 using Google.Android.Material.Tabs;
 using Newtonsoft.Json;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
+using PriteMex.Enums;
 
 namespace PriteMex.Activities
 {
@@ -68,7 +69,7 @@ namespace PriteMex.Activities
             {
                 confirmBtn.StartAnimation(new AlphaAnimation(1.0f, 0.8f));
 
-                PerformOperationFragment fragment = new PerformOperationFragment(this, usuario, "Pay bills", 1, vr_contas, usuario.rede.dinheiro, "Chain Box", "Legal Person", "Cash");
+                PerformOperationFragment fragment = new PerformOperationFragment(this, usuario, "Pay bills", EnumTipoRegistro.Pagar, vr_contas, usuario.rede.dinheiro, "Chain Box", "Legal Person", "Cash");
                 fragment.Show(SupportFragmentManager, "performOperation");
                 fragment.OnConfirm += () =>
                 {

@@ -17,6 +17,7 @@ using Android.Views;
 using Google.Android.Material.Tabs;
 using Android.Views.Animations;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
+using PriteMex.Enums;
 
 namespace PriteMex.Activities
 {
@@ -141,7 +142,7 @@ namespace PriteMex.Activities
                       return;
                     }
 
-                    var fragment = new PerformOperationFragment(this, usuario, "Pay bill", 1, conta.valor, usuario.empresa.dinheiro, "Business Balance", "Legal Person", "Cash");
+                    var fragment = new PerformOperationFragment(this, usuario, "Pay bill", EnumTipoRegistro.Pagar, conta.valor, usuario.empresa.dinheiro, "Business Balance", "Legal Person", "Cash");
 
                     fragment.Show(SupportFragmentManager, "performOperation");
 
