@@ -30,8 +30,8 @@ namespace Google.Android.Material.BottomSheet
     public class BottomSheetBehavior : Java.Lang.Object
     {
         public const int StateDragging = 1, StateSettling = 2, StateExpanded = 3, StateCollapsed = 4, StateHidden = 5, StateHalfExpanded = 6;
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<View, BottomSheetBehavior> of = new();
-        public static BottomSheetBehavior From(View view) => of.GetValue(view, _ => new BottomSheetBehavior());
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<View, BottomSheetBehavior> behaviors = new();
+        public static BottomSheetBehavior From(View view) => behaviors.GetValue(view, _ => new BottomSheetBehavior());
         public int State { get; set; } = StateCollapsed;
         public int PeekHeight { get; set; }
         public bool Hideable { get; set; }

@@ -294,7 +294,7 @@ namespace Android.Views
             return view;
         }
 
-        static readonly XNamespace A = "http://schemas.android.com/apk/res/android";
+        static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
         static readonly XNamespace App = "http://schemas.android.com/apk/res-auto";
         static Dictionary<string, Type> types;
 
@@ -318,17 +318,17 @@ namespace Android.Views
             var ctor = type.GetConstructor(new[] { typeof(Context) });
             var view = (View)(ctor != null ? ctor.Invoke(new object[] { context }) : Activator.CreateInstance(type));
             view.Context = context;
-            var id = (string)e.Attribute(A + "id");
+            var id = (string)e.Attribute(AndroidNs + "id");
             if (id != null) view.Id = Host.IdOf(id.Substring(id.IndexOf('/') + 1));
-            var vis = (string)e.Attribute(A + "visibility");
+            var vis = (string)e.Attribute(AndroidNs + "visibility");
             if (vis != null) view.Visibility = vis == "gone" ? ViewStates.Gone : vis == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
-            if ((string)e.Attribute(A + "enabled") == "false") view.Enabled = false;
+            if ((string)e.Attribute(AndroidNs + "enabled") == "false") view.Enabled = false;
             if (view is Android.Widget.TextView tv)
             {
-                tv.Text = Resolve((string)e.Attribute(A + "text")) ?? "";
-                tv.Hint = Resolve((string)e.Attribute(A + "hint"));
+                tv.Text = Resolve((string)e.Attribute(AndroidNs + "text")) ?? "";
+                tv.Hint = Resolve((string)e.Attribute(AndroidNs + "hint"));
             }
-            if ((string)e.Attribute(A + "checked") == "true" && view is Android.Widget.CompoundButton cb) cb.Checked = true;
+            if ((string)e.Attribute(AndroidNs + "checked") == "true" && view is Android.Widget.CompoundButton cb) cb.Checked = true;
             if (view is Google.Android.Material.Slider.BaseSlider sl && e.Attribute(App + "valueTo") is XAttribute to)
             { sl.ValueFrom = float.Parse((string)e.Attribute(App + "valueFrom") ?? "0", System.Globalization.CultureInfo.InvariantCulture); sl.ValueTo = float.Parse(to.Value, System.Globalization.CultureInfo.InvariantCulture); sl.StepSize = float.Parse((string)e.Attribute(App + "stepSize") ?? "0", System.Globalization.CultureInfo.InvariantCulture); }
             if (view is Google.Android.Material.Slider.BaseSlider th && e.Attribute(App + "values") is XAttribute vs)

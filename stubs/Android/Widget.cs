@@ -445,7 +445,6 @@ namespace Android.Widget
         public Spinner() { }
         public Spinner(Context context) : base(context) { }
         public void SetPopupBackgroundResource(int id) { }
-        public Android.Content.Res.ColorStateList BackgroundTintList2 { get; set; }
     }
 
 }
